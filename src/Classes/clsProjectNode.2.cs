@@ -39,7 +39,6 @@ using IDTMProxyBase = OEMFDTContainer.Runtime.IDTMProxyBase;
 using PWDO_FDT.Interfaces;
 using PWDO_FDT.Classes.Helpers;
 using PWDO_FDT.Controls;
-using PWDO_FDT.DbAdapter;
 
 
 

@@ -24,13 +24,9 @@ using PWUtil5;
 using DbAdapter;
 
 using PWDO_FDT.DiagnosisScan;
-using PWDO_FDT.Comparing;
-using PWDO_FDT.Exceptions;
 using PWDO_FDT.Classes.Helpers;
-using PWDO_FDT.ModuleRack;
 
 using CCView.FDT2.Helpers;
-using PWDO_FDT.Connect;
 using PWDO_FDT.Interfaces;
 
 namespace PWDO_FDT.Classes

@@ -9,22 +9,18 @@ using OEMFDTContainer.Runtime;
 using PWID.Intern.Interfaces;
 using PWDO_FDT.Interfaces;
 using PWID.Intern.Classes;
-using Jigfdt.fdt100;
+using Jigfdt.Fdt100;
 using RuntimeFrame.Interfaces.Fdt2;
 using RuntimeFrame.Interfaces;
 using RuntimeFrame.Interfaces.Fdt3;
 using PWID.Intern;
 using PWDO_FDT.Classes.Helpers;
 using System.IO.Ports;
-using PWDO_FDT.Classes.Helpers.Gateway;
 using OEMFDTContainer.Proxy;
 using System.Windows.Forms;
-using PWDO_FDT.DiagnosisWizzard;
 using Fdt.Dtm.BasicData;
 using PWID.EventArgs;
-using PWDO_FDT.Classes.DTMGeneric;
 using RuntimeFrame.Fdt1;
-using PWDO_FDT.Localization;
 using OEMFDTContainer.PACTwareCoreException;
 
 namespace PWDO_FDT.Classes
