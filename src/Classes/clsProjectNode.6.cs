@@ -1,11 +1,16 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using PWDO_FDT.Classes.Helpers;
 using PWDO_FDT.Controls;
 using PWDO_FDT.Interfaces;
+using PWID.Classes;
 using PWID.Enumerations;
+using PWID.EventArgs;
 using PWID.Exceptions;
 using PWID.Interfaces;
 using PWID.Intern.Enumerations;
@@ -1081,6 +1086,391 @@ namespace PWDO_FDT.Classes
         IAsyncResult IPACTwareProjectNodeInt.BeginOnAddChild(IPACTwareProjectNode node, AsyncCallback callback, Object state)
         {
             return AsyncResultFactory.StartAction(new ActionParameterResult1<IPACTwareProjectNode>(new AsyncResult<Boolean>(callback, state), String.Empty, node), new WaitCallback(ActionOnAddChild));
+        }
+        void IPACTwareProjectNodeInt.EndOnAddChild(IAsyncResult asyncResult)
+        {
+            AsyncResultFactory.EndActionBool(asyncResult);
+        }
+
+        /// <summary>
+        /// Worker for BeginOnRemoveChild: the child leaves the children list; an unknown child
+        /// changes nothing.
+        /// </summary>
+        private void ActionOnRemoveChild(Object state)
+        {
+            try
+            {
+                PWDebug.TraceIn();
+                ActionParameterResult1<IPACTwareProjectNode> parameter = (ActionParameterResult1<IPACTwareProjectNode>)state;
+                AsyncResult<Boolean> result = (AsyncResult<Boolean>)parameter.AsyncResult;
+                Boolean lres = false;
+                if (IsDisposed == false)
+                {
+                    lock (m_ChildrenCol)
+                    {
+                        m_ChildrenCol.Remove(parameter.Result1);
+                    }
+                    lres = true;
+                }
+                result.SetAsCompleted(lres, false);
+                PWDebug.TraceOut();
+            }
+            catch (Exception e)
+            {
+                PWDebug.ShowException(e);
+            }
+        }
+        IAsyncResult IPACTwareProjectNodeInt.BeginOnRemoveChild(IPACTwareProjectNode node, AsyncCallback callback, Object state)
+        {
+            return AsyncResultFactory.StartAction(new ActionParameterResult1<IPACTwareProjectNode>(new AsyncResult<Boolean>(callback, state), String.Empty, node), new WaitCallback(ActionOnRemoveChild));
+        }
+        void IPACTwareProjectNodeInt.EndOnRemoveChild(IAsyncResult asyncResult)
+        {
+            AsyncResultFactory.EndActionBool(asyncResult);
+        }
+
+        /// <summary>
+        /// Every child may be removed from a device node.
+        /// </summary>
+        IAsyncResult IPACTwareProjectNodeInt.BeginRemoveChildValid(IPACTwareProjectNode node, AsyncCallback callback, Object state)
+        {
+            AsyncResult<Boolean> result = new AsyncResult<Boolean>(callback, state);
+            result.SetAsCompleted(true, true);
+            return result;
+        }
+        Boolean IPACTwareProjectNodeInt.EndRemoveChildValid(IAsyncResult asyncResult)
+        {
+            return AsyncResultFactory.EndActionBool(asyncResult);
+        }
+
+        /// <summary>
+        /// The DTM runs inside the frame; there is no separate application to start or end, so
+        /// both complete at once without a reference id.
+        /// </summary>
+        IAsyncResult IPACTwareProjectNodeInt.BeginStartApplication(PACTwareEnumUserinterfaceType typ, String typinfo, AsyncCallback callback, Object state)
+        {
+            AsyncResult<String> result = new AsyncResult<String>(callback, state);
+            result.SetAsCompleted(String.Empty, true);
+            return result;
+        }
+        String IPACTwareProjectNodeInt.EndStartApplication(IAsyncResult asyncResult)
+        {
+            return AsyncResultFactory.EndActionString(asyncResult);
+        }
+        IAsyncResult IPACTwareProjectNodeInt.BeginTerminateApplication(String refid, AsyncCallback callback, Object state)
+        {
+            AsyncResult<Boolean> result = new AsyncResult<Boolean>(callback, state);
+            result.SetAsCompleted(true, true);
+            return result;
+        }
+        Boolean IPACTwareProjectNodeInt.EndTerminateApplication(IAsyncResult asyncResult)
+        {
+            return AsyncResultFactory.EndActionBool(asyncResult);
+        }
+
+        /// <summary>
+        /// Worker for BeginUpload, the counterpart of ActionDownload: one upload per node, marked
+        /// by m_UploadResult, which the DTM's OnUploadFinished, CancelUpload or a disconnect clears.
+        /// </summary>
+        private void ActionUpload(Object state)
+        {
+            try
+            {
+                PWDebug.TraceIn();
+                AsyncResult<Boolean> result = (AsyncResult<Boolean>)((ActionParameter)state).AsyncResult;
+                Exception lerror = null;
+                Boolean lres = false;
+                Boolean breturn = false;
+
+                lock (this)
+                {
+                    if (m_UploadResult != null)
+                    {
+                        breturn = true;
+                        PWDebug.ShowData(this, 1, "ActionUpload failed: Already active");
+                    }
+                    else
+                        m_UploadResult = result;
+                }
+
+                if (breturn == false)
+                {
+                    breturn = true;
+                    try
+                    {
+                        if (m_CCDtmListItem != null)
+                        {
+                            using (clsCCProxyWrapper wrapper = this.GetProxyWrapper())
+                            {
+                                IDTMProxy proxy = wrapper.GetProxy();
+                                if (proxy != null)
+                                {
+                                    try
+                                    {
+                                        ((IProxyBaseOnline)proxy).UploadParameters();
+                                        lres = true;
+                                        breturn = false;
+                                    }
+                                    catch (DTMFunctionNotSupportedException)
+                                    {
+                                        lres = true;
+                                    }
+                                    catch (Exception e)
+                                    {
+                                        PWDebug.ShowData(this, 1, "IDTMProxy->UploadParameters failed: " + e.Message);
+                                    }
+                                }
+                            }
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        lerror = e;
+                    }
+
+                    if (breturn == true)
+                    {
+                        lock (this)
+                        {
+                            if (m_UploadResult == result)
+                                m_UploadResult = null;
+                            else
+                                breturn = false;
+                        }
+                    }
+                }
+
+                if (breturn == true)
+                {
+                    if (lerror != null)
+                        result.SetAsCompleted(lerror, false);
+                    else
+                        result.SetAsCompleted(lres, false);
+                }
+                PWDebug.TraceOut();
+            }
+            catch (Exception e)
+            {
+                PWDebug.ShowException(e);
+            }
+        }
+        IAsyncResult IPACTwareProjectNodeInt.BeginUpload(AsyncCallback callback, Object state)
+        {
+            return AsyncResultFactory.StartAction(new ActionParameter(new AsyncResult<Boolean>(callback, state), String.Empty), new WaitCallback(ActionUpload));
+        }
+        Boolean IPACTwareProjectNodeInt.EndUpload(IAsyncResult asyncResult)
+        {
+            return AsyncResultFactory.EndActionBool(asyncResult);
+        }
+
+        /// <summary>
+        /// The DTM reports the end of a transfer (IDtmEvents OnDownloadFinished/OnUploadFinished
+        /// through clsFDTContainer): the pending result is taken under the lock and completed.
+        /// </summary>
+        internal void TransferFinished(Boolean download, Boolean success)
+        {
+            AsyncResult<Boolean> result = null;
+            lock (this)
+            {
+                if (download)
+                {
+                    result = m_DownloadResult;
+                    m_DownloadResult = null;
+                }
+                else
+                {
+                    result = m_UploadResult;
+                    m_UploadResult = null;
+                }
+            }
+            if (result != null)
+                result.SetAsCompleted(success, false);
+        }
+
+        /// <summary>
+        /// The DTM reports its online state; the event is raised on every call.
+        /// </summary>
+        internal void SetOnlineState(PACTwareEnumNodeOnlineState onlinestate)
+        {
+            m_OnlineState = onlinestate;
+            EventHandler<PACTwareEventBaseArgs> d = m_OnlineStateEvent;
+            if (d != null)
+                d(this, new PACTwareEventBaseArgs());
+        }
+
+        String IPropertySupport.Comment
+        {
+            get { return m_Comment; }
+            set
+            {
+                if (m_Comment != value)
+                {
+                    m_Comment = value;
+                    ((IPropertySupport)this).SetChangeFlag();
+                }
+            }
+        }
+
+        void IPropertySupport.SetChangeFlag()
+        {
+            Boolean sc = false;
+            lock (this)
+            {
+                if (!m_CommentChanged)
+                {
+                    m_CommentChanged = true;
+                    sc = true;
+                }
+            }
+            if (sc)
+                SetChangeState(m_ChangeState);
+        }
+
+        /// <summary>
+        /// The database has filed this node: its item carries the catalogue entry's id, so the node
+        /// can be restored from it, and an empty "Data" sub-item filled on every save.
+        /// </summary>
+        private void PWDB_AddPersistentObject(IAsyncResult result)
+        {
+            try
+            {
+                PWDebug.TraceIn();
+                m_PersistentDataItem = m_PWDOInt.PWBO.Database.EndAddPersistentObject(result);
+                m_PersistentDataItem.Value = m_CatalogueNode.Id;
+                m_PersistentDataItem.AddItem("Data", null);
+                PWDebug.TraceOut();
+            }
+            catch (Exception ex)
+            {
+                PWDebug.ShowException(ex);
+            }
+        }
+
+        /// <summary>
+        /// Writes the node's fields in the form the restoring constructor reads.
+        /// </summary>
+        private void PWDB_BeforeSaveEvent(Object sender, PACTwareEventBaseArgs e)
+        {
+            try
+            {
+                PWDebug.TraceIn();
+                IPACTwarePersistentDataItem pdi = m_PersistentDataItem;
+                if (pdi != null)
+                {
+                    using (MemoryStream stream = new MemoryStream())
+                    {
+                        using (PWDataWriter data = new PWDataWriter(stream, "PROJECTNODE", "50"))
+                        {
+                            int cnt = 0;
+                            data.AddData("CreationDate", m_CreationDate);
+                            data.AddData("ChangeDate", m_ChangeDate);
+                            data.AddData("Caption", m_Caption);
+                            data.AddData("Tagname", m_Tagname);
+                            data.AddData("Address", m_Address);
+                            data.AddData("Comment", m_Comment);
+                            lock (m_PersDataCol)
+                            {
+                                foreach (KeyValuePair<String, String> de in m_PersDataCol)
+                                {
+                                    cnt++;
+                                    data.AddData("DataId" + cnt.ToString(), de.Key);
+                                    data.AddData("Data" + cnt.ToString(), de.Value);
+                                }
+                            }
+                            data.Close();
+                            pdi.GetItem("Data").Value = Encoding.UTF8.GetString(stream.ToArray());
+                        }
+                    }
+                }
+                PWDebug.TraceOut();
+            }
+            catch (Exception ex)
+            {
+                PWDebug.ShowException(ex);
+            }
+        }
+
+        private void PWDB_AfterSaveEvent(Object sender, PACTwareEventActionProjectArgs e)
+        {
+            try
+            {
+                PWDebug.TraceIn();
+                m_CommentChanged = false;
+                m_PersistentDataChanged = false;
+                SetChangeState(PACTwareEnumNodeChangeState.OK);
+                PWDebug.TraceOut();
+            }
+            catch (Exception ex)
+            {
+                PWDebug.ShowException(ex);
+            }
+        }
+
+        /// <summary>
+        /// The function the node opens when the DTM names no default: the first visible UI
+        /// function of the parameter group (as the Parameter menu orders it), else the first
+        /// visible UI function.
+        /// </summary>
+        private FunctionItem GetStandardFunction(FunctionInfo functions)
+        {
+            UiFunction first = null;
+            if (functions.FunctionItems != null)
+            {
+                foreach (Fdt.ApplicationId appid in new Fdt.ApplicationId[] { OEMFDTContainer.Proxy.Provider.CommParam, OEMFDTContainer.Proxy.Provider.TagData, Fdt.ApplicationId.Factory })
+                {
+                    foreach (FunctionItem item in functions.FunctionItems)
+                    {
+                        UiFunction ui = item as UiFunction;
+                        if (ui == null || ui.Hidden)
+                            continue;
+                        if (ui.ApplicationId == appid)
+                            return ui;
+                        if (first == null)
+                            first = ui;
+                    }
+                }
+            }
+            return first;
+        }
+
+        /// <summary>
+        /// The extended device menu: the DTM's functions that the device menu does not already
+        /// show under Parameter, Identification, Diagnosis or Maintenance.
+        /// </summary>
+        private List<PACTwareMenuItem> GetMenuDeviceAdditional()
+        {
+            List<PACTwareMenuItem> colitems = new List<PACTwareMenuItem>();
+            if (m_LoadException != null)
+                return colitems;
+
+            List<Fdt.ApplicationId> stdids = new List<Fdt.ApplicationId>() { OEMFDTContainer.Proxy.Provider.CommParam, OEMFDTContainer.Proxy.Provider.TagData, Fdt.ApplicationId.Factory,
+                OEMFDTContainer.Proxy.Provider.Identification, OEMFDTContainer.Proxy.Provider.Diagnosis, OEMFDTContainer.Proxy.Provider.Maintenance };
+            using (clsCCProxyWrapper proxywrapper = GetProxyWrapper())
+            {
+                IDTMProxy dtmproxy = proxywrapper.GetProxy();
+                if (dtmproxy != null)
+                {
+                    FunctionInfo functioninfo = null;
+                    try
+                    {
+                        functioninfo = dtmproxy.DTMFunctions;
+                    }
+                    catch (Exception exc)
+                    {
+                        PWDebug.ShowData(this, 1, "IDTMProxy.DTMFunctions Error: " + exc.Message);
+                    }
+                    if ((functioninfo != null) && (functioninfo.FunctionItems != null))
+                    {
+                        foreach (FunctionItem item in functioninfo.FunctionItems)
+                        {
+                            Fdt.ApplicationId? appid = (item is CommandFunction) ? ((CommandFunction)item).ApplicationId : (item is UiFunction) ? ((UiFunction)item).ApplicationId : (item is FunctionGroup) ? ((FunctionGroup)item).ApplicationId : null;
+                            if (appid.HasValue == false || stdids.Contains(appid.Value) == false)
+                                AddMenu(colitems, null, item, dtmproxy as IFDT12xDTMProxy);
+                        }
+                    }
+                }
+            }
+            return colitems;
         }
         #endregion
     }

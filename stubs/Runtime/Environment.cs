@@ -1,0 +1,64 @@
+// Stand-in for the FDT container runtime (OEMFDTContainer.Runtime.Callbacks): the frame-side window, dialog and DTM UI host interfaces (the DTM UI status facade is Fdt.Dtm.Ui's).
+using System;
+using Fdt.Dtm.Ui;
+
+namespace OEMFDTContainer.Runtime.Callbacks
+{
+    public interface IEnvironmentWindow
+    {
+        void RequestFocus();
+        bool OnDtmCloseRequest();
+        void CloseWindow();
+    }
+
+    public interface IEnvironmentDialog
+    {
+        void ShowModal();
+    }
+
+    public interface IEnvironmentWindowCallback
+    {
+        void CloseRequest(bool force);
+    }
+
+    public interface IEnvironmentWindowCallbackFdt2 : IEnvironmentWindowCallback
+    {
+        IUiStatusFacade UiStatus { get; }
+        IStandardActions StandardActions { get; }
+        IApplicationSpecificActions CustomActions { get; }
+    }
+
+    // FDT 1.2 DTM user interfaces shown remotely; the host adds nothing of its own.
+    public interface IEnvironmentDtmUiHostRemote
+    {
+    }
+
+    // The host's AddWPFControl(System.Windows.UIElement) is not declared here: this assembly does not reference WPF.
+    public interface IEnvironmentDtmUiHostWpf
+    {
+    }
+
+    public interface IEnvironmentDtmUiHostFdt1UserControl
+    {
+        void AddControl(System.Windows.Forms.UserControl control);
+    }
+
+    public interface IEnvironmentDtmUiHostFdt2
+    {
+        void AddWinFormsControl(System.Windows.Forms.Control control);
+    }
+
+    public interface IEnvironmentDtmUiHostFdt3
+    {
+        IDtmWebUiHost AddWebUi(string webUiPackagePath, string startPage, string dtmSystemTag, Guid dtmTypeId);
+    }
+
+    public interface IDtmWebUiHost
+    {
+    }
+
+    public interface IDtmWebUiHostFactory
+    {
+        IDtmWebUiHost LoadDtmWebUi(string webUiPackagePath, string startPage, string dtmSystemTag, Guid dtmTypeId);
+    }
+}
