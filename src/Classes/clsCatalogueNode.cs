@@ -7,8 +7,6 @@ using System.Threading;
 using OEMFDTContainer.Runtime;
 using PWDO_FDT.Classes.Helpers;
 using PWID;
-using PWID.Behaviors;
-using PWID.Behaviors.Catalogue;
 using PWID.Classes;
 using PWID.Enumerations;
 using PWID.EventArgs;

@@ -8,7 +8,6 @@ using PWUtil5;
 using OEMFDTContainer.Runtime;
 using PWID.Intern.Interfaces;
 using PWDO_FDT.Interfaces;
-using PWID.Intern.Classes;
 using Jigfdt.Fdt100;
 using RuntimeFrame.Interfaces.Fdt2;
 using RuntimeFrame.Interfaces;

@@ -950,7 +950,7 @@ namespace PWDO_FDT.Classes
                                                     // and keeps waiting.
                                                     if (perf.TimeElapstMS > 10000)
                                                     {
-                                                        if (modMessage.ShowMessage(m_PWDOInt.PWMainLanguage, m_PWDOInt.PWPOUiKernel, enumMessage.UserInterfaceRequestTimeout, PACTwareEnumMessageTypes.MB_YESNO | PACTwareEnumMessageTypes.MB_ICONQUESTION | PACTwareEnumMessageTypes.MB_DEFBUTTON2) == PACTwareEnumMessageReturn.IDYES)
+                                                        if (modMessage.ShowMessage(m_PWDOInt.PWMainLanguage, m_PWDOInt.PWPOUiKernel, enumMessage.UserInterfaceRequestTimeout, PACTwareEnumMessageTypes.MB_YESNO | PACTwareEnumMessageTypes.MB_ICONQUESTION | PACTwareEnumMessageTypes.MB_DEFBUTTON2, "") == PACTwareEnumMessageReturn.IDYES)
                                                         {
                                                             lerror = new PACTwareExceptionUserCancel();
                                                             lreturn = true;

@@ -10,7 +10,6 @@ using PWID.Interfaces;
 using PWID.Enumerations;
 using PWID.Intern.Enumerations;
 using PWID.Intern.Interfaces;
-using PWID.Interfaces.Logging;
 using PWID.Classes;
 using PWID.EventArgs;
 using PACTware.Print;
@@ -197,7 +196,7 @@ public class clsProjectNodeChannel : clsPWBase, IPACTwareProjectNode2, IPACTware
 		}
 		// Every database save re-serializes this node's settings into its persistent item.
 		m_PWDOInt.PWBO.Database.BeforeSaveEvent += new EventHandler<PACTwareEventBaseArgs>(PWDB_BeforeSaveEvent);
-		m_PWDOInt.PWBO.Database.AfterSaveEvent -= new EventHandler<PACTwareEventActionProjectArgs>(PWDB_AfterSaveEvent);
+		m_PWDOInt.PWBO.Database.AfterSaveEvent += new EventHandler<PACTwareEventActionProjectArgs>(PWDB_AfterSaveEvent);
 		// Caption, tagname and device name all show the channel name. Nothing shown here changes
 		// them later.
 		m_Caption = m_ChannelName;

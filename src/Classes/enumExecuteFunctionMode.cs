@@ -28,5 +28,10 @@ namespace PWDO_FDT.Classes
         /// Bring window to focus
         /// </summary>
         ActiveUIActivated = 4,
+
+        /// <summary>
+        /// The UI was activated and handed over its control
+        /// </summary>
+        UIActivated = 5,
     }
 }

@@ -160,7 +160,7 @@ namespace PWDO_FDT.Controls
             this.imgListState.Images.SetKeyName(3, "OnlineStateConnectedOnline");
             this.imgListState.Images.SetKeyName(4, "OnlineStateDisconnecting");
             this.imgListState.Images.SetKeyName(5, "OnlineStateNotConnectedDisturbed");
-            this.imgListState.Images.SetKeyName(6, "OnlineStateInactive");
+            this.imgListState.Images.SetKeyName(6, "OnlineStateNotConnectedInactive");
             this.imgListState.Images.SetKeyName(7, "DataSourceInstanceDataSet");
             this.imgListState.Images.SetKeyName(8, "DataSourceInstanceDatasetLocked");
             this.imgListState.Images.SetKeyName(9, "DataSourceDevice");

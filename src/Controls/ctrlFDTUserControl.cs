@@ -14,7 +14,6 @@ using OEMFDTContainer.Runtime.Enums;
 using OEMFDTContainer.Runtime.Callbacks;
 using OEMFDTContainer.Runtime.Exceptions;
 using System.Collections.Generic;
-using PWID.Enumerations.Enums;
 
 #endregion
 

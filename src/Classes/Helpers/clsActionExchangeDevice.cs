@@ -278,7 +278,7 @@ namespace PWDO_FDT.Classes.Helpers
             //restore tagname
             //---------------------
             IAsyncResult result = null;
-            result = m_NewProjectNode.BeginSetTagname(clsGuid.GetGuid(), m_NodeTag);
+            result = m_NewProjectNode.BeginSetTagname(clsGuid.GetGuid(), m_NodeTag, null, null);
             if (result != null)
             {
                 try

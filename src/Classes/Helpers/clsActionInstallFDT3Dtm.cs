@@ -381,6 +381,7 @@ namespace PWDO_FDT.Classes.Helpers
             }
             catch (PWID.Exceptions.PACTwareExceptionUserMessage ex)
             {
+                m_InstallException = ex;
                 AsyncActionHelper.ShowMessageBox(UIKernel, UIKernel,
                     ex.Message,
                     m_PWDO.GetLabel("InstallFdt3DtmProgressTitle"),
@@ -388,6 +389,7 @@ namespace PWDO_FDT.Classes.Helpers
             }
             catch (Exception ex)
             {
+                m_InstallException = ex;
                 PWDebug.ShowException(ex);
             }
 
