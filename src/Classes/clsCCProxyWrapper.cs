@@ -101,14 +101,14 @@ namespace PWDO_FDT.Classes
                             catch (DTMNotInstalledException)
                             {
                                  
-                                msg = modMessage.GetMessage(m_ProjectNode.PWDO.PWMainLanguage, enumMessage.DtmNotInstalled, m_ProjectNode.CatalogueObject.Name);
+                                msg = modMessage.GetMessage(m_ProjectNode.PWDO.PWMainLanguage, enumMessage.DtmNotInstalled, ((PWID.Interfaces.IPACTwareProjectNode)m_ProjectNode).CatalogueObject.Name);
                                 m_Exception = new PACTwareExceptionUserMessage(msg);
                             }
                             catch (Exception exc)
                             {
                                 m_Exception = exc;
 
-                                msg = "Unable to load DTM <" + m_ProjectNode.Caption + ">\n\nError: " + exc.Message;
+                                msg = "Unable to load DTM <" + ((PWID.Interfaces.IPACTwareProjectNode)m_ProjectNode).Caption + ">\n\nError: " + exc.Message;
                                 if (exc.InnerException != null)
                                 {
                                     msg += "\n        " + exc.InnerException.Message;

@@ -25,6 +25,7 @@ using PWDO_FDT.Classes.Helpers;
 using CCView.FDT2.Helpers;
 using PWDO_FDT.Interfaces;
 
+using ApplicationId = Fdt.ApplicationId;
 namespace PWDO_FDT.Classes
 {
    public partial class clsProjectNode :

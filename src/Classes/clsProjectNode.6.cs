@@ -22,6 +22,7 @@ using Fdt;
 using Fdt.Dtm;
 using Fdt.Dtm.Functions;
 
+using ApplicationId = Fdt.ApplicationId;
 namespace PWDO_FDT.Classes
 {
     /// <summary>

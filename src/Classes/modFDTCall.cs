@@ -193,6 +193,28 @@ namespace PWDO_FDT.Classes
             return col;
         }
 
+        /// <summary>
+        /// Gibt den Kommunikationskanal mit dem (1-basierten) Index aus der Kanalliste zurück.
+        /// </summary>
+        public static IFdtChannel get_Item(IPACTwareProjectNode node, IFdtChannelCollection col, int index)
+        {
+            IFdtChannel retval = null;
+            PWDebug.TraceFdtIn("IFdtChannelCollection->Item", node);
+            try
+            {
+                retval = col.Item(index);
+                m_LastError = "";
+            }
+            catch (Exception ex)
+            {
+                m_LastError = "Error in IFdtChannelCollection->Item(" + ex.Message + ")";
+                PWDebug.ShowData(null, node, 1, m_LastError);
+                retval = null;
+            }
+            PWDebug.TraceFdtOut("IFdtChannelCollection->Item RETURN: " + (retval == null ? "NULL" : retval.ToString()), node);
+            return retval;
+        }
+
         public static string GetChannelPath(IPACTwareProjectNode node, IFdtChannel chobj)
         {
             string retval = "";

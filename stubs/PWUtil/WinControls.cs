@@ -49,8 +49,9 @@ namespace PWUtil5.ButtonLibrary
         }
     }
 
-    // Panel of buttons placed at fixed positions; the group is moved to the right edge when the
-    // bar is wider than its default width (UseMaxLeftOffset keeps it on the left).
+    // Panel of buttons placed by the caller within the default width; when the bar is wider, that
+    // group moves to the right edge (UseMaxLeftOffset keeps it left). Fixed controls and controls
+    // placed beyond the default width stay where they are.
     public class ButtonBar : Panel
     {
         private readonly Dictionary<Control, int> m_Left = new Dictionary<Control, int>();
@@ -89,7 +90,7 @@ namespace PWUtil5.ButtonLibrary
             base.OnLayout(levent);
             int offset = UseMaxLeftOffset || m_DefaultWidth <= 0 ? 0 : Math.Max(0, ClientSize.Width - m_DefaultWidth);
             foreach (var kv in m_Left)
-                if (!m_Fixed.Contains(kv.Key) && (kv.Key.Anchor & AnchorStyles.Right) == 0) kv.Key.Left = kv.Value + offset;
+                if (!m_Fixed.Contains(kv.Key) && kv.Value + kv.Key.Width <= m_DefaultWidth) kv.Key.Left = kv.Value + offset;
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Runtime.Serialization;
 using System.Xml;
 using System.Globalization;
 using Fdt;
+using ApplicationId = Fdt.ApplicationId;
 
 using PWID.Enumerations;
 using PWUtil5;
