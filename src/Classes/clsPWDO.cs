@@ -70,18 +70,22 @@ namespace PWDO_FDT.Classes
         /// The frame hands over its kernel; the runtime, the catalogue and the FDT container are
         /// created here.
         /// </summary>
-        public void Initialize(IPACTwareUIKernel uikernel, clsLanguage language, IPACTwarePersistentDataItem persistentdata)
+        public void Initialize(IPACTwareKernel kernel)
         {
-            PWPOUiKernel = uikernel;
-            PWBO = uikernel.PACTwareKernel;
-            PWMainLanguage = language;
-            PWPersistentData = persistentdata;
+            PWBO = kernel;
+            PWPOUiKernel = kernel.UserInterface;
+            PWMainLanguage = new clsLanguage(Path.Combine(PWPOUiKernel.SystemInformation.Path, "Language"));
             AsyncResultFactory.Initialize(PWBO);
-            CCRuntimeFrame = RuntimeFrameFactory.CreateRuntimeFrame(uikernel.SystemInformation);
+            CCRuntimeFrame = RuntimeFrameFactory.CreateRuntimeFrame(PWPOUiKernel.SystemInformation);
             CCDtmCatalog = CCRuntimeFrame.DtmCatalog;
             m_FDTContainer = new clsFDTContainer(this, CCRuntimeFrame.FdtContainer);
             CCRuntimeFrame.SetFdtContainer(m_FDTContainer);
             XmlTransformer = new clsXmlTransformer(this);
+        }
+
+        public void SetPersistentData(IPACTwarePersistentDataItem item)
+        {
+            PWPersistentData = item;
         }
 
         public void Terminate()

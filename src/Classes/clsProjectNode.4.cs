@@ -17,7 +17,6 @@ using PWDO_FDT.Classes.Helpers;
 using System.IO.Ports;
 using OEMFDTContainer.Proxy;
 using System.Windows.Forms;
-using Fdt.Dtm.BasicData;
 using PWID.EventArgs;
 using RuntimeFrame.Fdt1;
 using OEMFDTContainer.PACTwareCoreException;

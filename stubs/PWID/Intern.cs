@@ -1,5 +1,7 @@
 // Stand-in for the frame's interface library (PWID): the frame-internal interfaces (PWID.Intern).
 using System;
+using System.Collections.ObjectModel;
+using System.Threading;
 using PWID.Classes;
 using PWID.Enumerations;
 using PWID.Interfaces;
@@ -10,6 +12,21 @@ namespace PWID.Intern.Interfaces
     // The device object (plug-in) as the frame sees it.
     public interface IPACTwareDeviceInt : IPACTwareDescriptor
     {
+        void Initialize(IPACTwareKernel kernel);
+        void Terminate();
+        // The device object's own database item (new project or loaded one); it holds the DTM table.
+        void SetPersistentData(IPACTwarePersistentDataItem item);
+        IAsyncResult BeginGetCatalogueNodes(string invokeid, CancellationToken canceltoken, AsyncCallback callback, object state);
+        ReadOnlyCollection<IPACTwareCatalogueNode> EndGetCatalogueNodes(IAsyncResult asyncResult);
+        ReadOnlyCollection<IPACTwareCatalogueNode> CatalogueNodes { get; }
+        IPACTwareProjectNode CreateProjectNode(IPACTwareCatalogueNode catnode, IPACTwareProjectNode parent);
+        IPACTwareProjectNode RestoreProjectNode(IPACTwarePersistentDataItem item, IPACTwareProjectNode parent);
+        bool DeleteProjectNode(IPACTwareProjectNode node);
+        IAsyncResult BeginExchangeDevice(IPACTwareProjectNode node, IPACTwareCatalogueNode catnode, AsyncCallback callback, object state);
+        IPACTwareProjectNode EndExchangeDevice(IAsyncResult asyncResult);
+        ReadOnlyCollection<PACTwareMenuItem> GetMenu();
+        IAsyncResult BeginExecuteMenu(string typinfo, AsyncCallback callback, object state);
+        string EndExecuteMenu(IAsyncResult asyncResult);
     }
 
     // Calls the frame makes on a project node.
