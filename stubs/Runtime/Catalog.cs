@@ -1,4 +1,4 @@
-// Stand-in for the FDT container runtime (OEMFDTContainer.Runtime): DTM catalogue, catalogue entries, type info providers, runtime frame.
+// Stand-in for the FDT container runtime (OEMFDTContainer.Runtime): DTM catalogue, catalogue entries, type info providers.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -29,14 +29,9 @@ namespace OEMFDTContainer.Runtime
         string SupportLevel { get; }
     }
 
-    public interface IIdentAttribute
-    {
-        string Value { get; }
-    }
-
     public interface IDeviceIdentificationEntry
     {
-        IIdentAttribute ProtocolID { get; }
+        Fdt.SimpleIdentAttribute ProtocolID { get; }
         string FDTXmlType { get; }
         string FdtXml { get; }
     }
@@ -213,11 +208,21 @@ namespace OEMFDTContainer.Runtime
         private List<IDeviceTypeInfoEntry> m_Entries = new List<IDeviceTypeInfoEntry>();
         private volatile bool m_StopRequested;
 
-        // source lists the installed DTM types; catalogFile (may be null) receives the list on Save.
+        // source lists the installed DTM types; catalogFile (may be null) keeps the ids of the
+        // catalogue as of the last Save, so a new instance starts with those types.
         public DtmCatalog(Func<IEnumerable<IDeviceTypeInfoEntry>> source, string catalogFile)
         {
             m_Source = source;
             m_CatalogFile = catalogFile;
+            if (!string.IsNullOrEmpty(catalogFile) && System.IO.File.Exists(catalogFile) && source != null)
+            {
+                HashSet<string> saved = new HashSet<string>();
+                foreach (string line in System.IO.File.ReadAllLines(catalogFile))
+                    saved.Add(line.Split('\t')[0]);
+                foreach (IDeviceTypeInfoEntry entry in source())
+                    if (saved.Contains(entry.Id))
+                        m_Entries.Add(entry);
+            }
         }
 
         public DtmCatalogEvents Events
@@ -263,56 +268,22 @@ namespace OEMFDTContainer.Runtime
             System.IO.File.WriteAllLines(m_CatalogFile, lines.ToArray());
         }
 
+        // One ident info per device identification the type declares for the protocol.
         public Fdt.Dtm.DeviceIdentInfo[] DeviceIdentInfoByProtocolQuery(string deviceTypeId, BusProtocol protocol)
         {
-            return new Fdt.Dtm.DeviceIdentInfo[0];
-        }
-    }
-
-    public interface IRuntimeFactory
-    {
-        ITypeInfoProvider CreateTypeInfoProvider(IDeviceTypeInfoEntry entry);
-    }
-
-    public interface IRuntimeFrame
-    {
-        IRuntimeFactory RuntimeFactory { get; }
-    }
-
-    public class RuntimeFactory : IRuntimeFactory
-    {
-        public ITypeInfoProvider CreateTypeInfoProvider(IDeviceTypeInfoEntry entry)
-        {
-            return new TypeInfoProvider(entry);
-        }
-    }
-
-    // The container runtime the plug-in works with.
-    public class DtmRuntimeFrame : IRuntimeFrame
-    {
-        private readonly IRuntimeFactory m_Factory = new RuntimeFactory();
-
-        public IRuntimeFactory RuntimeFactory
-        {
-            get { return m_Factory; }
-        }
-    }
-
-    // Start-up of the FDT 3 part of the runtime; done once per process.
-    public static class RuntimeFrameFdt3Initializer
-    {
-        private static readonly object s_Lock = new object();
-
-        public static bool Initialized { get; private set; }
-
-        public static void Initialize(bool reinitialize)
-        {
-            lock (s_Lock)
+            List<Fdt.Dtm.DeviceIdentInfo> result = new List<Fdt.Dtm.DeviceIdentInfo>();
+            foreach (IDeviceTypeInfoEntry entry in DeviceTypes)
             {
-                if (Initialized && !reinitialize)
-                    return;
-                Initialized = true;
+                if (entry.Id != deviceTypeId || entry.DeviceIdentifications == null)
+                    continue;
+                foreach (IDeviceIdentificationEntry ident in entry.DeviceIdentifications)
+                {
+                    Guid id;
+                    if (ident.ProtocolID != null && Guid.TryParse(ident.ProtocolID.Value, out id) && id == protocol.ProtocolId)
+                        result.Add(new Fdt.Dtm.DeviceIdentInfo { ProtocolId = id });
+                }
             }
+            return result.ToArray();
         }
     }
 }

@@ -56,6 +56,7 @@ namespace OEMFDTContainer.Runtime
         void GoOnline(ConnectMode mode);
         void GoOffline(bool force);
         void DownloadParameters();
+        void UploadParameters();
         bool CancelOperation();
     }
 
@@ -86,34 +87,42 @@ namespace OEMFDTContainer.Runtime
         string DTMID { get; }
         Icon DeviceIcon { get; }
         IDTMProxy OpenDTM();
+        string SaveData();
     }
 
-    // One DTM instance known to the runtime; OpenDTM hands out a proxy to it.
+    // One DTM instance (system tag, type and data set); OpenDTM hands out a proxy to it.
     public class DtmListItem : IDTMListItem
     {
-        private readonly IDeviceTypeInfoEntry m_Entry;
-        private readonly Func<IDTMProxy> m_Open;
+        private readonly Func<DtmListItem, IDTMProxy> m_Open;
 
-        public DtmListItem(string dtmId, IDeviceTypeInfoEntry entry, Func<IDTMProxy> open)
+        public DtmListItem(string systemTag, IDeviceTypeInfoEntry entry, string data, Func<DtmListItem, IDTMProxy> open)
         {
-            DTMID = dtmId;
-            m_Entry = entry;
+            DTMID = systemTag;
+            Entry = entry;
+            Data = data;
             m_Open = open;
         }
 
         public string DTMID { get; private set; }
+        public IDeviceTypeInfoEntry Entry { get; private set; }
+        public string Data { get; set; }
 
         public Icon DeviceIcon
         {
-            get { return m_Entry == null ? null : m_Entry.DeviceIcon; }
+            get { return Entry == null ? null : Entry.DeviceIcon; }
         }
 
         public IDTMProxy OpenDTM()
         {
-            IDTMProxy proxy = m_Open == null ? null : m_Open();
+            IDTMProxy proxy = m_Open == null ? null : m_Open(this);
             if (proxy == null)
-                throw new DTMNotInstalledException("DTM <" + (m_Entry == null ? DTMID : m_Entry.Name) + "> is not installed.");
+                throw new DTMNotInstalledException("DTM <" + (Entry == null ? DTMID : Entry.Name) + "> is not installed.");
             return proxy;
+        }
+
+        public string SaveData()
+        {
+            return Data;
         }
     }
 }
