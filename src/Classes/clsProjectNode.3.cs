@@ -17,12 +17,10 @@ using PWID.Intern.Enumerations;
 using PWID.Intern;
 using PWID.Classes;
 using PWUtil5;
-using DbAdapter;
 
 using PWDO_FDT.DiagnosisScan;
 using PWDO_FDT.Classes.Helpers;
 
-using CCView.FDT2.Helpers;
 using PWDO_FDT.Interfaces;
 
 using ApplicationId = Fdt.ApplicationId;

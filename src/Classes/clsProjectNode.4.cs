@@ -9,8 +9,6 @@ using OEMFDTContainer.Runtime;
 using PWID.Intern.Interfaces;
 using PWDO_FDT.Interfaces;
 using Jigfdt.Fdt100;
-using RuntimeFrame.Interfaces.Fdt2;
-using RuntimeFrame.Interfaces;
 using RuntimeFrame.Interfaces.Fdt3;
 using PWID.Intern;
 using PWDO_FDT.Classes.Helpers;
@@ -18,8 +16,6 @@ using System.IO.Ports;
 using OEMFDTContainer.Proxy;
 using System.Windows.Forms;
 using PWID.EventArgs;
-using RuntimeFrame.Fdt1;
-using OEMFDTContainer.PACTwareCoreException;
 
 namespace PWDO_FDT.Classes
 {

@@ -12,7 +12,6 @@ using PWID.Intern.Enumerations;
 using PWID.Intern.Interfaces;
 using PWID.Classes;
 using PWID.EventArgs;
-using PACTware.Print;
 using PWUtil5;
 using PWUtil5.Resources;
 using PWUtil5.WinControls;

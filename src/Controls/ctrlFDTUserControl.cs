@@ -10,7 +10,6 @@ using PWID.EventArgs;
 using PWDO_FDT.Classes;
 using PWDO_FDT.Classes.Helpers;
 using OEMFDTContainer.Runtime;
-using OEMFDTContainer.Runtime.Enums;
 using OEMFDTContainer.Runtime.Callbacks;
 using OEMFDTContainer.Runtime.Exceptions;
 using System.Collections.Generic;
