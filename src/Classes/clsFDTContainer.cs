@@ -621,13 +621,18 @@ namespace PWDO_FDT.Classes
 		{
 			try
 			{
-				clsProjectNode clsProjectNode = null;
+				// The runtime starts transfers with the DTM's system tag as invoke id.
+				clsProjectNode clsProjectNode = this.GetProjectNodeBySystemtag(invokeId);
 				this.TraceCallbackFDTIn("IDtmEvents->OnDownloadFinished", clsProjectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					((Jigfdt.Fdt100.IDtmEvents)fdtContainer).OnDownloadFinished(invokeId, success);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmEvents, clsFDTContainer.EnumObserverCallback.IDtmEvents_OnDownloadFinished, "", invokeId, success, null, null);
+				}
+				if (clsProjectNode != null)
+				{
+					clsProjectNode.TransferFinished(true, success);
 				}
 				this.TraceCallbackFDTOut("IDtmEvents->OnDownloadFinished", clsProjectNode);
 			}
@@ -732,6 +737,10 @@ namespace PWDO_FDT.Classes
 				{
 					((Jigfdt.Fdt100.IDtmEvents)fdtContainer).OnOnlineStateChanged(systemTag, onlineState);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmEvents, clsFDTContainer.EnumObserverCallback.IDtmEvents_OnOnlineStateChanged, systemTag, systemTag, onlineState, null, null);
+				}
+				if (clsProjectNode != null)
+				{
+					clsProjectNode.SetOnlineState(onlineState ? PWID.Enumerations.PACTwareEnumNodeOnlineState.Online : PWID.Enumerations.PACTwareEnumNodeOnlineState.Offline);
 				}
 				this.TraceCallbackFDTOut("IDtmEvents->OnOnlineStateChanged", clsProjectNode);
 			}
@@ -870,13 +879,18 @@ namespace PWDO_FDT.Classes
 		{
 			try
 			{
-				clsProjectNode clsProjectNode = null;
+				// The runtime starts transfers with the DTM's system tag as invoke id.
+				clsProjectNode clsProjectNode = this.GetProjectNodeBySystemtag(invokeId);
 				this.TraceCallbackFDTIn("IDtmEvents->OnUploadFinished", clsProjectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					((Jigfdt.Fdt100.IDtmEvents)fdtContainer).OnUploadFinished(invokeId, success);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmEvents, clsFDTContainer.EnumObserverCallback.IDtmEvents_OnUploadFinished, "", invokeId, success, null, null);
+				}
+				if (clsProjectNode != null)
+				{
+					clsProjectNode.TransferFinished(false, success);
 				}
 				this.TraceCallbackFDTOut("IDtmEvents->OnUploadFinished", clsProjectNode);
 			}
