@@ -1,6 +1,7 @@
-// Stand-in for a diagnosis scan component named in the registry: reads a device's state through its FDT 1.2 DTM.
+// Stand-in for a diagnosis scan component named in the registry: reads a device's state through its FDT 1.2 DTM (stand-in DTMs, stubs/Dtms).
 using System;
 using System.Threading;
+using DtmStandIn;
 using PWDO_FDT.DiagnosisScan;
 using PWID.Classes;
 using PWID.Enumerations;
@@ -92,8 +93,18 @@ namespace StandInDiagnosisScan
             }
         }
 
+        // The stand-in device DTM asks its simulated device for its status (e.g. OK, MaintenanceRequired, Failure);
+        // it becomes the diagnosis state of the same name (also with the ebdpnds prefix), else Unknown.
         private static PACTwareEnumProjectNodeDiagnosisState StateOf(object dtm)
         {
+            DeviceDtm device = dtm as DeviceDtm;
+            if (device == null)
+                throw new PACTwareExceptionInternalError("The DTM offers no device status: " + dtm.GetType().Name);
+            string status = (device.ReadDeviceStatus() ?? "").Trim();
+            PACTwareEnumProjectNodeDiagnosisState state;
+            if (status.Length > 0 && !char.IsDigit(status[0]) &&
+                (Enum.TryParse(status, true, out state) || Enum.TryParse("ebdpnds" + status, true, out state)))
+                return state;
             return PACTwareEnumProjectNodeDiagnosisState.Unknown;
         }
     }

@@ -9,8 +9,9 @@ using System.Xml.Linq;
 namespace DtmInstallerStandIn
 {
     // Usage: PACTwareDtmInstaller <file.dtmpkg | folder> [-y] [-nugetsrc:<fdt3 folder>]
-    // A package is a zip holding a manifest (manifest.xml at its root) with Vendor, Name and Version;
-    // it is unpacked into <nugetsrc>\DTMs\<Vendor>.<Name>.<Version>\. Exit codes as the plug-in reads them.
+    // A package is a zip holding a manifest: a DtmType description (format: stubs/Dtms/README-format.md), manifest.xml
+    // or another .xml at its root. It is unpacked into <nugetsrc>\DTMs\<vendor>.<name>.<version>\, where the runtime
+    // catalogue lists it as an FDT 3 DTM. Exit codes as the plug-in reads them.
     public static class Program
     {
         public const int Ok = 0, NoArgs = -1, NoPackage = -2, PathNotFound = -3, NoPackageInFolder = -4,
@@ -68,20 +69,14 @@ namespace DtmInstallerStandIn
             catch (Exception ex) { return Fail(InstallFailed, "Not a DTM package: " + file + ": " + ex.Message); }
             using (zip)
             {
-                ZipArchiveEntry manifestEntry = zip.Entries.FirstOrDefault(e => string.Equals(EntryPath(e), ManifestName, StringComparison.OrdinalIgnoreCase));
-                if (manifestEntry == null)
-                    return Fail(NoManifest, "No " + ManifestName + " in " + file);
-                XElement manifest;
-                try
-                {
-                    using (Stream s = manifestEntry.Open())
-                        manifest = XDocument.Load(s).Root;
-                }
-                catch (Exception ex) { return Fail(NoManifest, "Manifest unreadable: " + ex.Message); }
+                XElement manifest = FindManifest(zip);
+                if (manifest == null)
+                    return Fail(NoManifest, "No DTM manifest (a DtmType description) in " + file);
 
-                string folderName = string.Join(".", new[] { "Vendor", "Name", "Version" }.Select(n => Value(manifest, n)));
-                if (folderName.Split('.').Any(string.IsNullOrEmpty) || folderName.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
-                    return Fail(NoDeployPath, "Manifest lacks a valid Vendor, Name or Version: " + folderName);
+                string[] parts = { Attr(manifest, "vendor", ""), Attr(manifest, "name", Attr(manifest, "id", "")), Attr(manifest, "version", "1.0.0") };
+                string folderName = string.Join(".", parts);
+                if (parts.Any(string.IsNullOrEmpty) || folderName.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || folderName.IndexOf('\\') >= 0)
+                    return Fail(NoDeployPath, "Manifest lacks a valid vendor, name or version: " + folderName);
                 string target = Path.Combine(dtmsDir, folderName);
                 if (Directory.Exists(target))
                     return Fail(AlreadyInstalled, "Already installed: " + target);
@@ -118,14 +113,33 @@ namespace DtmInstallerStandIn
             }
         }
 
-        // Attribute or child element of the manifest root, the name matched without case.
-        private static string Value(XElement root, string name)
+        // The manifest: manifest.xml at the package root, else the first root-level .xml whose root is a DtmType with an id.
+        private static XElement FindManifest(ZipArchive zip)
         {
-            XAttribute a = root.Attributes().FirstOrDefault(x => string.Equals(x.Name.LocalName, name, StringComparison.OrdinalIgnoreCase));
-            if (a != null)
-                return a.Value.Trim();
-            XElement e = root.Elements().FirstOrDefault(x => string.Equals(x.Name.LocalName, name, StringComparison.OrdinalIgnoreCase));
-            return e == null ? null : e.Value.Trim();
+            IEnumerable<ZipArchiveEntry> xmls = zip.Entries
+                .Where(e => EntryPath(e).IndexOf('/') < 0 && EntryPath(e).EndsWith(".xml", StringComparison.OrdinalIgnoreCase))
+                .OrderBy(e => string.Equals(EntryPath(e), ManifestName, StringComparison.OrdinalIgnoreCase) ? 0 : 1)
+                .ThenBy(e => EntryPath(e), StringComparer.OrdinalIgnoreCase);
+            foreach (ZipArchiveEntry entry in xmls)
+            {
+                try
+                {
+                    using (Stream s = entry.Open())
+                    {
+                        XElement root = XDocument.Load(s).Root;
+                        if (root != null && root.Name.LocalName == "DtmType" && Attr(root, "id", "").Length > 0)
+                            return root;
+                    }
+                }
+                catch (System.Xml.XmlException) { }
+            }
+            return null;
+        }
+
+        private static string Attr(XElement element, string name, string defaultValue)
+        {
+            XAttribute a = element.Attribute(name);
+            return a == null ? defaultValue : a.Value.Trim();
         }
 
         private static string EntryPath(ZipArchiveEntry e)

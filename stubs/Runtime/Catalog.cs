@@ -128,10 +128,11 @@ namespace OEMFDTContainer.Runtime
     {
     }
 
-    // Type information of one catalogue entry; the texts come from the entry itself.
+    // Type information of one catalogue entry; the texts come from the entry itself (FDT 1.x entries
+    // also give a device bitmap, FDT 3 entries only the descriptor).
     public class TypeInfoProvider : ITypeInfoProviderFdt3
     {
-        private readonly IDeviceTypeInfoEntry m_Entry;
+        protected readonly IDeviceTypeInfoEntry m_Entry;
 
         public TypeInfoProvider(IDeviceTypeInfoEntry entry)
         {
@@ -140,12 +141,43 @@ namespace OEMFDTContainer.Runtime
 
         public string Descriptor
         {
-            get { return m_Entry == null ? null : m_Entry.Name; }
+            get
+            {
+                DescriptionEntry d = m_Entry as DescriptionEntry;
+                return d != null && d.Description.Length > 0 ? d.Description : (m_Entry == null ? null : m_Entry.Name);
+            }
         }
 
         public IHelpInfo[] HelpInfos
         {
             get { return new IHelpInfo[0]; }
+        }
+    }
+
+    public class TypeInfoProviderFdt1 : TypeInfoProvider, ITypeInfoProviderFdt1, IDeviceBitmaps
+    {
+        public TypeInfoProviderFdt1(IDeviceTypeInfoEntry entry) : base(entry) { }
+
+        public IDeviceBitmaps DeviceBitmaps
+        {
+            get { return this; }
+        }
+
+        public IDeviceTypeVariantFdt1[] Fdt12XDeviceTypeVariants
+        {
+            get { return new IDeviceTypeVariantFdt1[0]; }
+        }
+
+        // A plain 16x16 picture: grey offline, green online.
+        public Bitmap GetBitmap(DTMDeviceState state)
+        {
+            Bitmap bmp = new Bitmap(16, 16);
+            using (Graphics g = Graphics.FromImage(bmp))
+            {
+                g.Clear(Color.Transparent);
+                g.FillRectangle(state == DTMDeviceState.Online ? Brushes.ForestGreen : Brushes.Gray, 2, 2, 12, 12);
+            }
+            return bmp;
         }
     }
 

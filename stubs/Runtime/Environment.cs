@@ -4,6 +4,16 @@ using Fdt.Dtm.Ui;
 
 namespace OEMFDTContainer.Runtime.Callbacks
 {
+    // The frame side of DTM user interfaces (the plug-in implements it and hands it over with IRuntimeFrame.SetEnvironment).
+    public interface IEnvironment
+    {
+        // gives a DTM user interface a window: the plug-in creates its window control for the node with that system tag;
+        // the returned window is also the host the DTM adds its control to (IEnvironmentDtmUiHostFdt1UserControl).
+        IEnvironmentWindow OpenWindow(string dtmsystemtag, string functionid, bool sizeable, IEnvironmentWindowCallback callback);
+        // the DTM refused to close a UI after CloseRequest(false): the plug-in tells the waiting window (returns its answer)
+        bool NotifyUiFunctionFailedToClose(string dtmsystemtag, string functionid, bool unexpectederror);
+    }
+
     public interface IEnvironmentWindow
     {
         void RequestFocus();

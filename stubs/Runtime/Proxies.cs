@@ -90,31 +90,56 @@ namespace OEMFDTContainer.Runtime
         string SaveData();
     }
 
-    // One DTM instance (system tag, type and data set); OpenDTM hands out a proxy to it.
+    // A DTM implementation the stand-in runtime hosts. The runtime creates it by the type name the
+    // catalogue entry gives (DescriptionEntry.ImplementationType), attaches it once, then opens proxies on it.
+    public interface IHostedDtm
+    {
+        void Attach(DtmRuntimeFrame frame, IDeviceTypeInfoEntry entry, string systemTag, string data);
+        IDTMProxy OpenProxy();
+        string SaveData();
+    }
+
+    // One DTM instance (system tag, type and data set). The DTM object is created on first use and
+    // lives as long as the item; proxies opened on it may be disposed at any time.
     public class DtmListItem : IDTMListItem
     {
-        private readonly Func<DtmListItem, IDTMProxy> m_Open;
+        private readonly Func<DtmListItem, IHostedDtm> m_Create;
+        private IHostedDtm m_Instance;
 
-        public DtmListItem(string systemTag, IDeviceTypeInfoEntry entry, string data, Func<DtmListItem, IDTMProxy> open)
+        public DtmListItem(string systemTag, IDeviceTypeInfoEntry entry, string data, Func<DtmListItem, IHostedDtm> create)
         {
             DTMID = systemTag;
             Entry = entry;
             Data = data;
-            m_Open = open;
+            m_Create = create;
         }
 
         public string DTMID { get; private set; }
         public IDeviceTypeInfoEntry Entry { get; private set; }
-        public string Data { get; set; }
+        public string Data { get; private set; }
 
         public Icon DeviceIcon
         {
             get { return Entry == null ? null : Entry.DeviceIcon; }
         }
 
+        public IHostedDtm Instance
+        {
+            get
+            {
+                lock (this)
+                {
+                    if (m_Instance == null && m_Create != null)
+                        m_Instance = m_Create(this);
+                    return m_Instance;
+                }
+            }
+        }
+
         public IDTMProxy OpenDTM()
         {
-            IDTMProxy proxy = m_Open == null ? null : m_Open(this);
+            IHostedDtm dtm = Instance;
+            IDTMProxy proxy = dtm == null ? null : dtm.OpenProxy();
             if (proxy == null)
                 throw new DTMNotInstalledException("DTM <" + (Entry == null ? DTMID : Entry.Name) + "> is not installed.");
             return proxy;
@@ -122,7 +147,9 @@ namespace OEMFDTContainer.Runtime
 
         public string SaveData()
         {
-            return Data;
+            IHostedDtm dtm;
+            lock (this) { dtm = m_Instance; }
+            return dtm == null ? Data : dtm.SaveData();
         }
     }
 }
