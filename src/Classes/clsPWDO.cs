@@ -6,6 +6,9 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using OEMFDTContainer.Runtime;
+using OEMFDTContainer.Runtime.Callbacks;
+using OEMFDTContainer.Runtime.Exceptions;
+using PWDO_FDT.Controls;
 using PWDO_FDT.Classes.Helpers;
 using PWID.Classes;
 using PWID.Enumerations;
@@ -21,7 +24,7 @@ namespace PWDO_FDT.Classes
     /// FDT container runtime and its DTM catalogue, and creates the catalogue entries, the project
     /// nodes and the actions the frame asks for.
     /// </summary>
-    public class clsPWDO : clsPWBase, IPACTwareDescriptor, IPACTwareDeviceInt
+    public class clsPWDO : clsPWBase, IPACTwareDescriptor, IPACTwareDeviceInt, IEnvironment
     {
         private const string CSECTION_LABELS = "Labels";
         private const string CMENU_INSTALLFDT3DTM = "INSTALLFDT3DTM";
@@ -80,6 +83,7 @@ namespace PWDO_FDT.Classes
             CCDtmCatalog = CCRuntimeFrame.DtmCatalog;
             m_FDTContainer = new clsFDTContainer(this, CCRuntimeFrame.FdtContainer);
             CCRuntimeFrame.SetFdtContainer(m_FDTContainer);
+            CCRuntimeFrame.SetEnvironment(this);
             XmlTransformer = new clsXmlTransformer(this);
         }
 
@@ -156,6 +160,30 @@ namespace PWDO_FDT.Classes
         /// <summary>
         /// A DTM reports that one of its UIs refused to close: the window that asked is told.
         /// </summary>
+        bool IEnvironment.NotifyUiFunctionFailedToClose(string dtmsystemtag, string functionid, bool unexpectederror)
+        {
+            return OnUICloseFailed(dtmsystemtag, functionid, unexpectederror);
+        }
+
+        /// <summary>
+        /// A DTM opens one of its user interfaces: the node's window control hosts it and goes to
+        /// the frame, which is waiting for it in the node's GetWindowControl.
+        /// </summary>
+        IEnvironmentWindow IEnvironment.OpenWindow(string dtmsystemtag, string functionid, bool sizeable, IEnvironmentWindowCallback callback)
+        {
+            var node = PWBO.Project.GetProjectNode(dtmsystemtag) as clsProjectNode;
+            if (node == null)
+                throw new RuntimeFrameException(null, "No project node for DTM " + dtmsystemtag);
+            Func<ctrlFDTUserControl> create = () => new ctrlFDTUserControl(node, callback, sizeable, functionid);
+            var ctrl = (ctrlFDTUserControl)PWPOUiKernel.GUIThreadInvoker.Invoke(create);
+            if (!node.SetGetWindowControlUserControl(ctrl))
+            {
+                ctrl.Dispose();
+                throw new RuntimeFrameException(null, "The frame did not ask for a window of " + dtmsystemtag);
+            }
+            return ctrl;
+        }
+
         internal bool OnUICloseFailed(string systemtag, string functionid, bool unexpectederror)
         {
             Func<bool, bool> callback;
