@@ -39,9 +39,7 @@ namespace FrameStandIn
 
         public object Invoke(Delegate method, params object[] args)
         {
-            if (InvokeRequired)
-                return m_Marshal.Invoke(method, args);
-            try { return method.DynamicInvoke(args); }
+            try { return InvokeRequired ? m_Marshal.Invoke(method, args) : method.DynamicInvoke(args); }
             catch (TargetInvocationException ex) when (ex.InnerException != null)
             {
                 ExceptionDispatchInfo.Capture(ex.InnerException).Throw();

@@ -234,7 +234,7 @@ namespace FrameStandIn
         // Closes the current project and restores the saved one; a node that fails is reported and skipped.
         public void Load(string file)
         {
-            foreach (IPACTwareProjectNode node in m_Project.Collection.Where(n => n.Parents.Count == 0))
+            foreach (IPACTwareProjectNode node in m_Project.Collection.Where(n => n.Parents.Count == 0).ToList())
                 m_Project.Remove(node);
             m_Database.Load(file);
             FrameDataItem item = m_Database.GetDeviceItem(DeviceItemName);

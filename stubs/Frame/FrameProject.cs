@@ -94,6 +94,8 @@ namespace FrameStandIn
         // Devices below the node go first; a node whose device object refuses stays (and so do its parents).
         internal bool Remove(IPACTwareProjectNode node)
         {
+            lock (m_Nodes)
+                if (!m_Nodes.Contains(node)) return true;
             foreach (IPACTwareProjectNode child in node.Children.ToList())
             {
                 if (child.NodeTyp == PACTwareEnumProjectNodeTyp.Channel)

@@ -132,6 +132,12 @@ namespace PWID.Enumerations
         UndefinedState = Unknown,
         ebdpndsErrorDuringReadout,
         ebdpndsScanNotSupported,
+        // The device's own state (NE 107), as a diagnosis scan component reads it.
+        ebdpndsOK,
+        ebdpndsMaintenanceRequired,
+        ebdpndsOffSpecification,
+        ebdpndsCheckFunction,
+        ebdpndsFailure,
     }
 
     public enum PACTwareEnumDeviceUseCase

@@ -1,0 +1,244 @@
+// Example host: does the frame's part with the frame stand-in (FrameKernel) and takes each job of the plug-in one
+// short step, printing what it returns. Windows are shown in frame windows and saved as PNG beside the program.
+//   mono Host.exe                 all jobs; the project is saved to project.xml
+//   mono Host.exe --load FILE     loads a saved project and prints its tree
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using DtmStandIn;
+using FrameStandIn;
+using PWID.Classes;
+using PWID.Enumerations;
+using PWID.Interfaces;
+using PWID.Intern.Interfaces;
+using PWUtil5;
+
+static class Program
+{
+    static FrameKernel Kernel;
+    static IPACTwareDeviceInt Device;
+    static string Dir = AppDomain.CurrentDomain.BaseDirectory;
+
+    static int Main(string[] args)
+    {
+        Setup.Install(Dir);
+        StandInDiagnosisScan.Registration.Register(@"SOFTWARE\PACTware\PACTware 6.0\", Path.Combine(Dir, "StandInDiagnosisScan.dll"));
+        using (Kernel = new FrameKernel(Dir))
+        {
+            Device = Kernel.LoadDeviceObject(Path.Combine(Dir, "PWDO_FDT.dll"));
+            Console.WriteLine("Loaded device object: " + Device.GetType().FullName + " (" + Device.Id + ")");
+            if (args.Length == 2 && args[0] == "--load")
+                return Load(args[1]);
+            Step("Catalogue", Catalogue);
+            Step("Project", Project);
+            Step("Messages", () => Kernel.Messages.ToList().ForEach(m => Console.WriteLine("  " + m)));
+        }
+        return 0;
+    }
+
+    static void Step(string name, Action step)
+    {
+        Console.WriteLine("== " + name);
+        try { step(); }
+        catch (Exception ex) { Console.WriteLine("  FAILED: " + ex); }
+    }
+
+    static IPACTwareCatalogueNode Entry(string name) => Device.CatalogueNodes.First(c => c.Name == name);
+    static IPACTwareProjectNode Node(string id) => Kernel.Project.GetProjectNode(id);
+
+    static void Catalogue()
+    {
+        foreach (IPACTwareCatalogueNode c in Kernel.UpdateCatalogue())
+            Console.WriteLine("  " + c.Name + " | " + c.Vendor + " | DTM " + c.DTMVersion + " | protocols " +
+                string.Join(", ", c.SupportedProtocols.Concat(c.RequiredProtocols).Select(p => p.Name)));
+        Show(Entry("StandIn Pressure Transmitter"), PACTwareEnumUserinterfaceType.StatusDlg, "", "catalogue-entry.png", true);
+        var cancel = new Thread(() => Kernel.CancelProgress());
+        cancel.Start();
+        var result = Kernel.UpdateCatalogue();
+        cancel.Join();
+        Console.WriteLine("  cancelled update: " + (result == null ? "null" : result.Count + " entries") + ", list kept: " + Device.CatalogueNodes.Count + " entries");
+    }
+
+    static void Project()
+    {
+        string comm = Kernel.AddNode("", Entry("StandIn Communication DTM").Id);
+        string dev = Kernel.AddNode(comm, Entry("StandIn Pressure Transmitter").Id);
+        Tree("added a communication DTM and a device");
+        try { Kernel.AddNode(dev, Entry("StandIn Temperature Transmitter").Id); }
+        catch (Exception ex) { Console.WriteLine("  add under the device: " + ex.Message); }
+
+        IPACTwareProjectNode node = Node(dev);
+        Console.WriteLine("  menu: " + string.Join(" | ", Menu(node, PACTwareEnumMenuTyp.Device).Select(m => m.Caption)));
+        Console.WriteLine("  extended menu: " + string.Join(" | ", Menu(node, PACTwareEnumMenuTyp.DeviceExtended).Select(m => m.Caption)));
+        PACTwareMenuItem parameter = Menu(node, PACTwareEnumMenuTyp.Device).First(m => m.HasUserInterface && m.Enabled);
+        IPACTwareWindow window = Show(node, parameter.UiTyp, parameter.UiTypInfo, "parameter-window.png", false);
+        Console.WriteLine("  closed the parameter window through the DTM: " + Kernel.CloseWindow(window));
+        IPACTwareWindow props = Show(node, PACTwareEnumUserinterfaceType.UserTyp, "", "properties-window.png", false);
+        Kernel.Gui.Invoke(() => { ((Control)((FrameWindow)props).Control).Controls.Find("txtDesc", true)[0].Text = "installed 2026"; });
+        Kernel.CloseWindow(props);
+        Console.WriteLine("  comment kept on the node: " + node.Comment);
+
+        Online(node);
+        Print(node, "printout.html");
+        Scan(Node(comm));
+        Diagnosis(node);
+
+        string file = Path.Combine(Dir, "project.xml");
+        Kernel.Save(file);
+        Console.WriteLine("  saved the project to " + file);
+
+        var exchange = (IPACTwareProjectNodeInt)node;
+        IPACTwareProjectNode exchanged = Device.EndExchangeDevice(Device.BeginExchangeDevice(node, Entry("StandIn Temperature Transmitter"), null, null));
+        Tree("exchanged the device for " + exchanged.CatalogueObject.Name);
+        Console.WriteLine("  deleted the device: " + Kernel.RemoveNode(exchanged.Id));
+        Tree("after deleting");
+        Install();
+    }
+
+    static void Online(IPACTwareProjectNode node)
+    {
+        var pn = (IPACTwareProjectNodeInt)node;
+        var dtm = StandInDtm.Find(node.Id);
+        try { pn.EndDownload(pn.BeginDownload(null, null)); }
+        catch (Exception ex) { Console.WriteLine("  download while offline: " + ex.Message); }
+        Kernel.FrameProject.EndConnectNode(Kernel.FrameProject.BeginConnectNode(clsGuid.GetGuid(), node.Id, false, true, null, null));
+        Console.WriteLine("  connected: " + node.OnlineState);
+        dtm.SetValue("Damping", "2.5");
+        Console.WriteLine("  download Damping=2.5: " + pn.EndDownload(pn.BeginDownload(null, null)) + ", device value " + Bus(node)["Damping"]);
+        dtm.SetValue("Damping", "9");
+        Console.WriteLine("  upload: " + pn.EndUpload(pn.BeginUpload(null, null)) + ", data set value back to " + dtm.GetValue("Damping"));
+        node.EndSetTagname(node.BeginSetTagname(clsGuid.GetGuid(), "PT-4711", null, null));
+        Console.WriteLine("  tag set, caption now: " + node.Caption);
+        pn.EndDisconnect(pn.BeginDisconnect(clsGuid.GetGuid(), false, true, null, null));
+        Console.WriteLine("  disconnected: " + node.OnlineState);
+    }
+
+    static System.Collections.Generic.Dictionary<string, string> Bus(IPACTwareProjectNode node) =>
+        ((DeviceDtm)StandInDtm.Find(node.Id)).FindDevice().Parameters;
+
+    static void Print(IPACTwareProjectNode node, string name)
+    {
+        PACTwareMenuItem report = Menu(node, PACTwareEnumMenuTyp.Print).First(m => m.UiTypInfo.StartsWith("REPORTID="));
+        string doc = node.EndGetPrintStream(node.BeginGetPrintStream(clsGuid.GetGuid(), PACTwareEnumUserinterfaceType.XML, report.UiTypInfo, null, null));
+        File.WriteAllText(Path.Combine(Dir, name), doc);
+        Console.WriteLine("  printout (" + report.Caption + ") written to " + name + ", " + doc.Length + " characters");
+    }
+
+    static void Scan(IPACTwareProjectNode comm)
+    {
+        Kernel.FrameProject.EndConnectNode(Kernel.FrameProject.BeginConnectNode(clsGuid.GetGuid(), comm.Id, false, true, null, null));
+        IPACTwareWindow window = Show(comm, PACTwareEnumUserinterfaceType.Rtf, "##SCANLIST##", null, false);
+        Thread.Sleep(3000);
+        Kernel.Gui.Invoke(() =>
+        {
+            foreach (ListView list in Controls((Control)((FrameWindow)window).Control).OfType<ListView>())
+                foreach (ListViewItem item in list.Items)
+                    Console.WriteLine("  found: " + string.Join(" | ", item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text)));
+            foreach (TreeView tree in Controls((Control)((FrameWindow)window).Control).OfType<TreeView>())
+                foreach (TreeNode n in tree.Nodes) Console.WriteLine("  tree: " + n.Text + " (" + n.Nodes.Count + " devices)");
+        });
+        Kernel.SaveScreenshot(window, Path.Combine(Dir, "scan-list.png"));
+        Kernel.CloseWindow(window);
+    }
+
+    static void Diagnosis(IPACTwareProjectNode node)
+    {
+        try { Kernel.UpdateDiagnosis(node.Id); }
+        catch (Exception ex) { Console.WriteLine("  diagnosis while offline: " + ex.Message); }
+        Kernel.FrameProject.EndConnectNode(Kernel.FrameProject.BeginConnectNode(clsGuid.GetGuid(), node.Id, false, true, null, null));
+        PACTwareDiagnosisDataItem item = Kernel.UpdateDiagnosis(node.Id);
+        var diag = (IPACTwareProjectNodeDiagnosis2)node;
+        Console.WriteLine("  diagnosis: " + item.State + ", history " + string.Join(", ", diag.HistoryList.Select(h => h.State)));
+        ((IPACTwareProjectNodeInt)node).EndDisconnect(((IPACTwareProjectNodeInt)node).BeginDisconnect(clsGuid.GetGuid(), false, true, null, null));
+    }
+
+    static void Install()
+    {
+        string good = Package("Flow", true), broken = Package("Broken", false);
+        foreach (string file in new[] { good, broken })
+        {
+            var picker = new Thread(() => PickFile(file));
+            picker.Start();
+            try { Console.WriteLine("  install " + Path.GetFileName(file) + ": '" + Device.EndExecuteMenu(Device.BeginExecuteMenu(Device.GetMenu()[0].UiTypInfo, null, null)) + "'"); }
+            catch (Exception ex) { Console.WriteLine("  install " + Path.GetFileName(file) + " failed: " + ex.Message); }
+            picker.Join();
+        }
+        Console.WriteLine("  catalogue now: " + string.Join(", ", Device.CatalogueNodes.Select(c => c.Name)));
+    }
+
+    // A package made for the purpose: a zip holding the DTM's manifest (the broken one holds none).
+    static string Package(string name, bool manifest)
+    {
+        string file = Path.Combine(Dir, name + ".dtmpkg");
+        File.Delete(file);
+        using (ZipArchive zip = ZipFile.Open(file, ZipArchiveMode.Create))
+        using (var w = new StreamWriter(zip.CreateEntry(manifest ? "manifest.xml" : "readme.txt").Open()))
+            w.Write("<DtmType id=\"{8a3e0f51-7c2b-4d0e-9f61-3b1c5d7e9a20}\" name=\"StandIn " + name + " Meter\" vendor=\"StandIn Devices\" version=\"3.0.0\" fdtVersion=\"3.0\" deviceType=\"FM-300\"><Protocol use=\"required\" id=\"6f2b3a10-4c1d-4e8a-9b7e-2d5c8a1f0e31\" name=\"HART\"/></DtmType>");
+        return file;
+    }
+
+    // The user picks the package in the open-file dialog the action shows.
+    static void PickFile(string file)
+    {
+        for (int i = 0; i < 200; i++)
+        {
+            Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm");
+            if (dialog != null)
+            {
+                dialog.Invoke((Action)(() =>
+                {
+                    Controls(dialog).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown && !(c.GetType().Name == "DirComboBox")).Text = file;
+                    Controls(dialog).OfType<Button>().First(b => b.Text == "Open").PerformClick();
+                }));
+                return;
+            }
+            Thread.Sleep(50);
+        }
+    }
+
+    static System.Collections.Generic.IEnumerable<Control> Controls(Control c) =>
+        c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(Controls(x)));
+
+    static System.Collections.ObjectModel.ReadOnlyCollection<PACTwareMenuItem> Menu(IPACTwareProjectNode node, PACTwareEnumMenuTyp typ) =>
+        node.EndGetMenu(node.BeginGetMenu(typ, null, null));
+
+    static IPACTwareWindow Show(IPACTwareDescriptor source, PACTwareEnumUserinterfaceType uityp, string typinfo, string png, bool close)
+    {
+        IPACTwareWindow window = Kernel.OpenWindow(source, uityp, typinfo);
+        Console.WriteLine("  window '" + ((FrameWindow)window).Caption + "': " + ((FrameWindow)window).Control.GetType().Name);
+        if (png != null)
+            Kernel.SaveScreenshot(window, Path.Combine(Dir, png));
+        if (close)
+            Kernel.CloseWindow(window);
+        return window;
+    }
+
+    static void Tree(string title)
+    {
+        Console.WriteLine("  project tree, " + title + ":");
+        foreach (IPACTwareProjectNode n in Kernel.Project.Collection.Where(n => n.Parents.Count == 0))
+            PrintNode(n, "    ");
+    }
+
+    static void PrintNode(IPACTwareProjectNode n, string indent)
+    {
+        Console.WriteLine(indent + n.Caption + " [tag " + n.Tagname + ", address " + n.Address + (n.Comment != "" ? ", comment " + n.Comment : "") + "]");
+        foreach (IPACTwareProjectNode c in n.Children)
+            PrintNode(c, indent + "  ");
+    }
+
+    static int Load(string file)
+    {
+        Kernel.UpdateCatalogue();
+        Kernel.Load(file);
+        Tree("loaded from " + file);
+        foreach (IPACTwareProjectNode n in Kernel.Project.Collection.Where(n => StandInDtm.Find(n.Id) is DeviceDtm))
+            Console.WriteLine("  " + n.Caption + ": Damping " + StandInDtm.Find(n.Id).GetValue("Damping"));
+        Kernel.ErrorMessages.ToList().ForEach(m => Console.WriteLine("  error: " + m));
+        Kernel.Messages.ToList().ForEach(m => Console.WriteLine("  message: " + m));
+        return 0;
+    }
+}
