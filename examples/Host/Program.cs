@@ -149,7 +149,13 @@ static class Program
         try { Kernel.UpdateDiagnosis(node.Id); }
         catch (Exception ex) { Console.WriteLine("  diagnosis while offline: " + ex.Message); }
         Kernel.FrameProject.EndConnectNode(Kernel.FrameProject.BeginConnectNode(clsGuid.GetGuid(), node.Id, false, true, null, null));
-        PACTwareDiagnosisDataItem item = Kernel.UpdateDiagnosis(node.Id);
+        var update = (IPACTwareProjectNodeDiagnosisInt)node;
+        PACTwareDiagnosisDataItem item = null;
+        foreach (string status in new[] { "OK", "MaintenanceRequired" })
+        {
+            ((DeviceDtm)StandInDtm.Find(node.Id)).FindDevice().Status = status;
+            item = update.EndUpdateDiagnosisData(update.BeginUpdateDiagnosisData(true, null, null));
+        }
         var diag = (IPACTwareProjectNodeDiagnosis2)node;
         Console.WriteLine("  diagnosis: " + item.State + ", history " + string.Join(", ", diag.HistoryList.Select(h => h.State)));
         ((IPACTwareProjectNodeInt)node).EndDisconnect(((IPACTwareProjectNodeInt)node).BeginDisconnect(clsGuid.GetGuid(), false, true, null, null));
@@ -162,7 +168,7 @@ static class Program
         {
             var picker = new Thread(() => PickFile(file));
             picker.Start();
-            try { Console.WriteLine("  install " + Path.GetFileName(file) + ": '" + Device.EndExecuteMenu(Device.BeginExecuteMenu(Device.GetMenu()[0].UiTypInfo, null, null)) + "'"); }
+            try { Console.WriteLine("  install " + Path.GetFileName(file) + ": " + (Device.EndExecuteMenu(Device.BeginExecuteMenu(Device.GetMenu()[0].UiTypInfo, null, null)) == null ? "failed" : "done")); }
             catch (Exception ex) { Console.WriteLine("  install " + Path.GetFileName(file) + " failed: " + ex.Message); }
             picker.Join();
         }

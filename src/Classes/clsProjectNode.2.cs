@@ -806,6 +806,7 @@ namespace PWDO_FDT.Classes
                     }
                 }
 
+                this.UpdateCaption(true);
                 this.OnTagnameEvent();
             }
         }

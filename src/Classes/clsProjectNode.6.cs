@@ -649,7 +649,7 @@ namespace PWDO_FDT.Classes
                 {
                     if (m_PWDOInt.PWPOUiKernel.WPFUiSupported == true)
                     {
-                        item = new ctrlWPFProperties();
+                        item = CreateWpfPropertiesControl();
                     }
                     else
                         item = new ctrlProperties();
@@ -713,7 +713,7 @@ namespace PWDO_FDT.Classes
                         {
                             if (m_PWDOInt.PWPOUiKernel.WPFUiSupported == true)
                             {
-                                return new ctrlWPFProperties();
+                                return CreateWpfPropertiesControl();
                             }
                             else
                                 return new ctrlProperties();
@@ -1262,6 +1262,15 @@ namespace PWDO_FDT.Classes
         Boolean IPACTwareProjectNodeInt.EndUpload(IAsyncResult asyncResult)
         {
             return AsyncResultFactory.EndActionBool(asyncResult);
+        }
+
+        /// <summary>
+        /// Kept apart so the WPF assemblies load only where the frame supports WPF.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static IPACTwareControl CreateWpfPropertiesControl()
+        {
+            return new ctrlWPFProperties();
         }
 
         /// <summary>

@@ -125,7 +125,7 @@ namespace OEMFDTContainer.Runtime
             e.ImplementationType = Attr(root, "class", "DtmStandIn.DeviceDtm");
             e.DeviceType = Attr(root, "deviceType", e.Id);
             e.Description = Attr(root, "description", "");
-            e.FDTXml = "<deviceTypeInformation>" + Escape(e.Description.Length > 0 ? e.Description : e.Name) + "</deviceTypeInformation>";
+            e.FDTXml = "<fdt:DtmDeviceType xmlns:fdt=\"x-schema:FDTDataTypesSchema.xml\"><deviceTypeInformation>" + Escape(e.Description.Length > 0 ? e.Description : e.Name) + "</deviceTypeInformation></fdt:DtmDeviceType>";
             string folder = Path.GetDirectoryName(file) + Path.DirectorySeparatorChar;
             if (e.FdtVersion.Major == 1)
                 e.DTM = new DtmInfoEntry
