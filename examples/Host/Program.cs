@@ -241,10 +241,17 @@ static class Program
         Kernel.UpdateCatalogue();
         Kernel.Load(file);
         Tree("loaded from " + file);
-        foreach (IPACTwareProjectNode n in Kernel.Project.Collection.Where(n => StandInDtm.Find(n.Id) is DeviceDtm))
-            Console.WriteLine("  " + n.Caption + ": Damping " + StandInDtm.Find(n.Id).GetValue("Damping"));
+        foreach (IPACTwareProjectNode n in Kernel.Project.Collection.Where(n => n.CatalogueObject.Name == "StandIn Pressure Transmitter"))
+        {
+            var dtm = (StandInDtm)n.EndGetObjectPointer(n.BeginGetObjectPointer(clsGuid.GetGuid(), null, null));
+            Console.WriteLine("  " + n.Caption + ": Damping " + dtm.GetValue("Damping"));
+        }
+        Console.WriteLine("  the pressure transmitter DTM is uninstalled, then the project loaded again:");
+        File.Delete(Path.Combine(Dir, "Dtms", "StandInPressureTransmitter.xml"));
+        Kernel.UpdateCatalogue();
+        Kernel.Load(file);
+        Tree("loaded without that DTM");
         Kernel.ErrorMessages.ToList().ForEach(m => Console.WriteLine("  error: " + m));
-        Kernel.Messages.ToList().ForEach(m => Console.WriteLine("  message: " + m));
         return 0;
     }
 }

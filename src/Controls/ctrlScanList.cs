@@ -1535,6 +1535,7 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
         this.cmbChannel.RightToLeft = System.Windows.Forms.RightToLeft.No;
         this.cmbChannel.Size = new System.Drawing.Size(161, 21);
         this.cmbChannel.TabIndex = 5;
+        this.cmbChannel.SelectedIndexChanged += new System.EventHandler(this.cmbChannel_SelectedIndexChanged);
         this.cmbChannel.Tag = "NOLANG";
         // 
         // lblChannel
