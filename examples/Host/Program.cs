@@ -55,10 +55,7 @@ static class Program
             Console.WriteLine("  " + c.Name + " | " + c.Vendor + " | DTM " + c.DTMVersion + " | protocols " +
                 string.Join(", ", c.SupportedProtocols.Concat(c.RequiredProtocols).Select(p => p.Name)));
         Show(Entry("StandIn Pressure Transmitter"), PACTwareEnumUserinterfaceType.StatusDlg, "", "catalogue-entry.png", true);
-        var cancel = new Thread(() => Kernel.CancelProgress());
-        cancel.Start();
-        var result = Kernel.UpdateCatalogue();
-        cancel.Join();
+        var result = Device.EndGetCatalogueNodes(Device.BeginGetCatalogueNodes(clsGuid.GetGuid(), new CancellationToken(true), null, null));
         Console.WriteLine("  cancelled update: " + (result == null ? "null" : result.Count + " entries") + ", list kept: " + Device.CatalogueNodes.Count + " entries");
     }
 

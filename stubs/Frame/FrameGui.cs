@@ -12,12 +12,24 @@ using PWUtil5;
 namespace FrameStandIn
 {
     // One dedicated STA thread running a WinForms message loop; calls are marshalled to it.
-    public sealed class FrameGuiThread : IPACTwareGUIThreadInvoker, IDisposable
+    public sealed class FrameGuiThread : IPACTwareGUIThreadInvoker
     {
         private readonly Thread m_Thread;
         private Control m_Marshal;
 
-        public FrameGuiThread()
+        private static FrameGuiThread s_Shared;
+
+        // One GUI thread a process, as a frame has one; every kernel of the process uses it.
+        public static FrameGuiThread Shared
+        {
+            get
+            {
+                lock (typeof(FrameGuiThread))
+                    return s_Shared ?? (s_Shared = new FrameGuiThread());
+            }
+        }
+
+        private FrameGuiThread()
         {
             var ready = new ManualResetEvent(false);
             m_Thread = new Thread(() =>
@@ -63,13 +75,6 @@ namespace FrameStandIn
             }
             while (!handle.WaitOne(10))
                 Application.DoEvents();
-        }
-
-        public void Dispose()
-        {
-            if (!m_Thread.IsAlive) return;
-            m_Marshal.BeginInvoke(new MethodInvoker(Application.ExitThread));
-            m_Thread.Join(5000);
         }
     }
 

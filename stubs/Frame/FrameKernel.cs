@@ -70,7 +70,7 @@ namespace FrameStandIn
         public FrameKernel(string systemPath)
         {
             m_SystemInformation = new FrameSystemInformation(systemPath);
-            m_Gui = new FrameGuiThread();
+            m_Gui = FrameGuiThread.Shared;
             m_Project = new FrameProject(this);
             m_Database = new FrameDatabase(this);
         }
@@ -279,7 +279,6 @@ namespace FrameStandIn
             }
             try { DeviceObject?.Terminate(); }
             catch (Exception ex) { PWDebug.ShowException(ex); }
-            m_Gui.Dispose();
         }
         #endregion
 

@@ -13,5 +13,17 @@ namespace PWDO_FDT.Tests
             var factory = (IPACTwareFactory)Activator.CreateInstance(factoryType, true);
             Assert.IsType<PWDO_FDT.Classes.clsPWDO>(factory.FactoryLoadObject());
         }
+
+        [Fact]
+        public void DeviceObjectInitialisesWithTheFrameKernel()
+        {
+            using (var frame = new TestFrame(false))
+            {
+                var pwdo = Assert.IsType<PWDO_FDT.Classes.clsPWDO>(frame.Device);
+                Assert.Same(frame.Kernel, pwdo.PWBO);
+                Assert.NotNull(pwdo.CCDtmCatalog);
+                Assert.Empty(frame.Device.CatalogueNodes);
+            }
+        }
     }
 }

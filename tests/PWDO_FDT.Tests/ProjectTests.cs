@@ -1,0 +1,75 @@
+using System;
+using System.Linq;
+using PWDO_FDT.Classes;
+using PWDO_FDT.Classes.Helpers;
+using PWID.Enumerations;
+using PWID.Interfaces;
+using PWUtil5;
+using Xunit;
+
+namespace PWDO_FDT.Tests
+{
+    public class ProjectTests
+    {
+        [Fact]
+        public void DeviceGoesUnderTheCommunicationDtmsChannel()
+        {
+            using (var frame = new TestFrame())
+            {
+                IPACTwareProjectNode device = frame.AddDevice();
+                IPACTwareProjectNode channel = device.Parents.Single();
+                Assert.Equal(PACTwareEnumProjectNodeTyp.Channel, channel.NodeTyp);
+                Assert.Equal("Channel 1", channel.Caption);
+                Assert.Equal("StandIn Pressure Transmitter", device.Caption);
+                Assert.Equal("1", device.Address);
+                Assert.Contains(device, channel.Children);
+                Assert.NotNull(clsCatalogueNodeLastAccess.GetLastCatalogueNodeAddDate((clsPWDO)frame.Device, device.CatalogueObject.DTMId, device.CatalogueObject.Name));
+            }
+        }
+
+        [Fact]
+        public void DeviceWithoutFittingChannelIsRefused()
+        {
+            using (var frame = new TestFrame())
+            {
+                IPACTwareProjectNode device = frame.AddDevice();
+                Exception ex = Assert.ThrowsAny<Exception>(() => frame.Add(device, "Temperature Transmitter"));
+                Assert.Equal(modMessage.GetMessage(((clsPWDO)frame.Device).PWMainLanguage, enumMessage.AddNodeNoCommunicationChannel, "StandIn Temperature Transmitter"), ex.Message);
+                Assert.Empty(device.Children);
+            }
+        }
+
+        [Fact]
+        public void DeletedDeviceLeavesParentAndDatabase()
+        {
+            using (var frame = new TestFrame())
+            {
+                IPACTwareProjectNode device = frame.AddDevice();
+                IPACTwareProjectNode channel = device.Parents.Single();
+                Assert.True(frame.Kernel.RemoveNode(device.Id));
+                Assert.Empty(channel.Children);
+                Assert.Null(frame.Kernel.Project.GetProjectNode(device.Id));
+                Assert.DoesNotContain(frame.Kernel.FrameDatabase.Root.Items.SelectMany(Flatten), i => i.Name == device.Id);
+            }
+        }
+
+        [Fact]
+        public void ExchangedDeviceKeepsParentTagAndAddress()
+        {
+            using (var frame = new TestFrame())
+            {
+                IPACTwareProjectNode device = frame.AddDevice();
+                device.EndSetTagname(device.BeginSetTagname(clsGuid.GetGuid(), "PT-1", null, null));
+                IPACTwareProjectNode channel = device.Parents.Single();
+                IPACTwareProjectNode exchanged = frame.Device.EndExchangeDevice(frame.Device.BeginExchangeDevice(device, frame.Entry("Temperature Transmitter"), null, null));
+                Assert.Equal("StandIn Temperature Transmitter", exchanged.CatalogueObject.Name);
+                Assert.Equal("PT-1", exchanged.Tagname);
+                Assert.Equal("1", TestFrame.Dtm(exchanged).Address);
+                Assert.Equal(new[] { exchanged }, channel.Children);
+            }
+        }
+
+        static System.Collections.Generic.IEnumerable<IPACTwarePersistentDataItem> Flatten(IPACTwarePersistentDataItem i) =>
+            new[] { i }.Concat(i.Items.SelectMany(Flatten));
+    }
+}

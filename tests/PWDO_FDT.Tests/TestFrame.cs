@@ -1,0 +1,91 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using DtmStandIn;
+using FrameStandIn;
+using PWID.Classes;
+using PWID.Enumerations;
+using PWID.Interfaces;
+using PWID.Intern.Interfaces;
+using PWUtil5;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace PWDO_FDT.Tests
+{
+    /// <summary>
+    /// A frame in a fresh folder of its own: the stand-in DTMs installed, the plug-in loaded through its factory and the
+    /// catalogue updated, as the frame and its installation do it.
+    /// </summary>
+    public sealed class TestFrame : IDisposable
+    {
+        public static readonly string Bin = Path.GetDirectoryName(new Uri(typeof(TestFrame).Assembly.CodeBase).LocalPath);
+        // One folder a process, as a frame has one installation; each frame installs the DTMs anew.
+        public static readonly string Dir = Path.Combine(Path.GetTempPath(), "pwdo-" + Guid.NewGuid().ToString("N"));
+        public readonly FrameKernel Kernel;
+        public readonly IPACTwareDeviceInt Device;
+
+        public TestFrame(bool updateCatalogue = true)
+        {
+            Setup.Install(Dir);
+            Directory.CreateDirectory(Path.Combine(Dir, "XSL"));
+            File.Copy(Path.Combine(Bin, "XSL", "DTMSTYLE.XSL"), Path.Combine(Dir, "XSL", "DTMSTYLE.XSL"), true);
+            Directory.CreateDirectory(Path.Combine(Dir, "Fdt3", "DtmInstaller"));
+            File.Copy(Path.Combine(Bin, "PACTwareDtmInstaller.exe"), Path.Combine(Dir, "Fdt3", "DtmInstaller", "PACTwareDtmInstaller.exe"), true);
+            StandInDiagnosisScan.Registration.Register(@"SOFTWARE\PACTware\PACTware 6.0\", Path.Combine(Bin, "StandInDiagnosisScan.dll"));
+            Kernel = new FrameKernel(Dir);
+            Device = Kernel.LoadDeviceObject(typeof(PWDO_FDT.Classes.clsPWDO).Assembly.Location);
+            if (updateCatalogue)
+                Kernel.UpdateCatalogue();
+        }
+
+        public IPACTwareCatalogueNode Entry(string name) => Device.CatalogueNodes.First(c => c.Name == "StandIn " + name);
+
+        public IPACTwareProjectNode Add(IPACTwareProjectNode parent, string name) =>
+            Kernel.Project.GetProjectNode(Kernel.AddNode(parent == null ? "" : parent.Id, Entry(name).Id));
+
+        /// <summary>A communication DTM with a pressure transmitter under its channel.</summary>
+        public IPACTwareProjectNode AddDevice() => Add(Add(null, "Communication DTM"), "Pressure Transmitter");
+
+        public void Connect(IPACTwareProjectNode node) =>
+            Kernel.FrameProject.EndConnectNode(Kernel.FrameProject.BeginConnectNode(clsGuid.GetGuid(), node.Id, false, true, null, null));
+
+        public static DeviceDtm Dtm(IPACTwareProjectNode node) =>
+            (DeviceDtm)node.EndGetObjectPointer(node.BeginGetObjectPointer(clsGuid.GetGuid(), null, null));
+
+        public static PACTwareMenuItem[] Menu(IPACTwareProjectNode node, PACTwareEnumMenuTyp typ) =>
+            node.EndGetMenu(node.BeginGetMenu(typ, null, null)).ToArray();
+
+        /// <summary>The user picks a file in the open-file dialog that appears next.</summary>
+        public static Thread PickFile(string file)
+        {
+            var t = new Thread(() =>
+            {
+                for (int i = 0; i < 400; i++, Thread.Sleep(50))
+                {
+                    Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm");
+                    if (dialog == null) continue;
+                    dialog.Invoke((Action)(() =>
+                    {
+                        All(dialog).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown && c.GetType() == typeof(ComboBox)).Text = file;
+                        All(dialog).OfType<Button>().First(b => b.Text == "Open").PerformClick();
+                    }));
+                    return;
+                }
+            });
+            t.Start();
+            return t;
+        }
+
+        public static System.Collections.Generic.IEnumerable<Control> All(Control c) =>
+            c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+
+        public void Dispose()
+        {
+            Kernel.Dispose();
+        }
+    }
+}
