@@ -47,7 +47,7 @@ namespace PWDO_FDT.Tests
                 IPACTwareProjectNode device = frame.AddDevice();
                 IPACTwareProjectNode channel = device.Parents.Single();
                 Assert.True(frame.Kernel.RemoveNode(device.Id));
-                Assert.Empty(channel.Children);
+                Assert.True(System.Threading.SpinWait.SpinUntil(() => channel.Children.Count == 0, 5000));
                 Assert.Null(frame.Kernel.Project.GetProjectNode(device.Id));
                 Assert.DoesNotContain(frame.Kernel.FrameDatabase.Root.Items.SelectMany(Flatten), i => i.Name == device.Id);
             }

@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Generic;
+using PWID.Enumerations;
+using PWID.Interfaces;
+using PWID.Intern.Interfaces;
+using PWUtil5;
+using Xunit;
+
+namespace PWDO_FDT.Tests
+{
+    public class OnlineTests
+    {
+        [Fact]
+        public void ConnectAndDisconnectFollowTheDtm()
+        {
+            using (var frame = new TestFrame())
+            {
+                IPACTwareProjectNode node = frame.AddDevice();
+                var events = new List<PACTwareEnumNodeOnlineState>();
+                node.OnlineStateEvent += (s, e) => events.Add(node.OnlineState);
+                var pn = (IPACTwareProjectNodeInt)node;
+                pn.EndConnect(pn.BeginConnect(clsGuid.GetGuid(), true, null, null));
+                Assert.True(TestFrame.Dtm(node).IsOnline);
+                pn.EndDisconnect(pn.BeginDisconnect(clsGuid.GetGuid(), false, true, null, null));
+                Assert.Equal(new[] { PACTwareEnumNodeOnlineState.Online, PACTwareEnumNodeOnlineState.Offline }, events.ToArray());
+            }
+        }
+
+        [Fact]
+        public void DownloadAndUploadMoveTheDataSet()
+        {
+            using (var frame = new TestFrame())
+            {
+                IPACTwareProjectNode node = frame.AddDevice();
+                var pn = (IPACTwareProjectNodeInt)node;
+                frame.Connect(node);
+                var dtm = TestFrame.Dtm(node);
+                dtm.SetValue("Damping", "2.5");
+                Assert.True(pn.EndDownload(pn.BeginDownload(null, null)));
+                Assert.Equal("2.5", dtm.FindDevice().Parameters["Damping"]);
+                dtm.SetValue("Damping", "9");
+                Assert.True(pn.EndUpload(pn.BeginUpload(null, null)));
+                Assert.Equal("2.5", dtm.GetValue("Damping"));
+            }
+        }
+
+        [Fact]
+        public void DownloadWhileOfflineFails()
+        {
+            using (var frame = new TestFrame())
+            {
+                var pn = (IPACTwareProjectNodeInt)frame.AddDevice();
+                Assert.False(pn.EndDownload(pn.BeginDownload(null, null)));
+            }
+        }
+
+        [Fact]
+        public void TagGoesToTheDtmAndTheCaption()
+        {
+            using (var frame = new TestFrame())
+            {
+                IPACTwareProjectNode node = frame.AddDevice();
+                Assert.True(node.EndSetTagname(node.BeginSetTagname(clsGuid.GetGuid(), "PT-4711", null, null)));
+                Assert.Equal("PT-4711", TestFrame.Dtm(node).Tag);
+                Assert.Equal("<PT-4711>StandIn Pressure Transmitter", node.Caption);
+            }
+        }
+    }
+}
