@@ -179,7 +179,7 @@ static class Program
         File.Delete(file);
         using (ZipArchive zip = ZipFile.Open(file, ZipArchiveMode.Create))
         using (var w = new StreamWriter(zip.CreateEntry(manifest ? "manifest.xml" : "readme.txt").Open()))
-            w.Write("<DtmType id=\"{8a3e0f51-7c2b-4d0e-9f61-3b1c5d7e9a20}\" name=\"StandIn " + name + " Meter\" vendor=\"StandIn Devices\" version=\"3.0.0\" fdtVersion=\"3.0\" deviceType=\"FM-300\"><Protocol use=\"required\" id=\"6f2b3a10-4c1d-4e8a-9b7e-2d5c8a1f0e31\" name=\"HART\"/></DtmType>");
+            w.Write("<DtmType id=\"StandIn." + name + "\" name=\"StandIn " + name + " Meter\" vendor=\"StandIn Devices\" version=\"3.0.0\" fdtVersion=\"3.0\" deviceType=\"FM-300\"><Protocol use=\"required\" id=\"6f2b3a10-4c1d-4e8a-9b7e-2d5c8a1f0e31\" name=\"HART\"/></DtmType>");
         return file;
     }
 

@@ -279,7 +279,7 @@ namespace PWDO_FDT.Classes
                     using (var selector = new clsDTMChannelSelector(this, channels.AsReadOnly()))
                     {
                         string id = selector.SelectChannel();
-                        parent = channels.FirstOrDefault(c => c.Id == id);
+                        parent = channels.FirstOrDefault(c => c.DeviceName == id);
                     }
                     if (parent == null)
                         throw new PACTwareExceptionUserCancel();

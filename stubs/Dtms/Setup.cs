@@ -15,9 +15,10 @@ namespace DtmStandIn
         private const string Communication =
             "<DtmType id=\"StandIn.CommunicationDtm\" name=\"StandIn Communication DTM\" vendor=\"StandIn Devices\" version=\"1.0.0\" date=\"2026-01-15\"\n" +
             "         fdtVersion=\"1.2\" progId=\"StandIn.CommDTM.1\" class=\"DtmStandIn.CommunicationDtm\" deviceType=\"HART-MUX\"\n" +
-            "         classification=\"Gateway\" domain=\"Communication\" tag=\"HART-Interface\" description=\"HART communication interface with one channel\">\n" +
+            "         classification=\"Gateway\" domain=\"Communication\" tag=\"HART-Interface\" description=\"HART communication interface with two channels\">\n" +
             "  <Protocol use=\"supported\" id=\"" + HartProtocolId + "\" name=\"HART\"/>\n" +
             "  <Channel name=\"Channel 1\" protocol=\"" + HartProtocolId + "\"/>\n" +
+            "  <Channel name=\"Channel 2\" protocol=\"" + HartProtocolId + "\"/>\n" +
             "  <Parameter name=\"Port\" value=\"COM1\"/>\n" +
             "  <Parameter name=\"Retries\" value=\"3\" type=\"number\"/>\n" +
             "</DtmType>\n";
