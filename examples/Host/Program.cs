@@ -161,6 +161,7 @@ static class Program
     static void Install()
     {
         string good = Package("Flow", true), broken = Package("Broken", false);
+        Environment.CurrentDirectory = Dir;
         foreach (string file in new[] { good, broken })
         {
             var picker = new Thread(() => PickFile(file));
@@ -188,12 +189,15 @@ static class Program
     {
         for (int i = 0; i < 200; i++)
         {
-            Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm");
+            Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && !Picked.Contains(f));
             if (dialog != null)
             {
+                Picked.Add(dialog);
+                // The dialog may still be setting itself up: the user reads it first.
+                Thread.Sleep(500);
                 dialog.Invoke((Action)(() =>
                 {
-                    Controls(dialog).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown && !(c.GetType().Name == "DirComboBox")).Text = file;
+                    Controls(dialog).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown && !(c.GetType().Name == "DirComboBox")).Text = Path.GetFileName(file);
                     Controls(dialog).OfType<Button>().First(b => b.Text == "Open").PerformClick();
                 }));
                 return;
@@ -201,6 +205,8 @@ static class Program
             Thread.Sleep(50);
         }
     }
+
+    static readonly System.Collections.Generic.List<Form> Picked = new System.Collections.Generic.List<Form>();
 
     static System.Collections.Generic.IEnumerable<Control> Controls(Control c) =>
         c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(Controls(x)));

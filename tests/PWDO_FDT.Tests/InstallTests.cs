@@ -13,6 +13,7 @@ namespace PWDO_FDT.Tests
         {
             using (var frame = new TestFrame())
             {
+                System.Environment.CurrentDirectory = TestFrame.Dir;
                 PACTwareMenuItem install = frame.Device.GetMenu().Single();
                 Assert.Equal("", Install(frame, install, Package("Flow", true)));
                 Assert.Contains(frame.Device.CatalogueNodes, c => c.Name == "StandIn Flow Meter" && c.SpecVersion.StartsWith("3"));
@@ -26,7 +27,9 @@ namespace PWDO_FDT.Tests
         static string Install(TestFrame frame, PACTwareMenuItem install, string file)
         {
             var picker = TestFrame.PickFile(file);
-            string result = frame.Device.EndExecuteMenu(frame.Device.BeginExecuteMenu(install.UiTypInfo, null, null));
+            System.IAsyncResult r = frame.Device.BeginExecuteMenu(install.UiTypInfo, null, null);
+            Assert.True(r.AsyncWaitHandle.WaitOne(60000));
+            string result = frame.Device.EndExecuteMenu(r);
             picker.Join();
             return result;
         }

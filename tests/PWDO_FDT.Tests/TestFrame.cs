@@ -59,18 +59,21 @@ namespace PWDO_FDT.Tests
         public static PACTwareMenuItem[] Menu(IPACTwareProjectNode node, PACTwareEnumMenuTyp typ) =>
             node.EndGetMenu(node.BeginGetMenu(typ, null, null)).ToArray();
 
-        /// <summary>The user picks a file in the open-file dialog that appears next.</summary>
+        /// <summary>The user picks a file of the current folder in the open-file dialog that appears next.</summary>
         public static Thread PickFile(string file)
         {
             var t = new Thread(() =>
             {
                 for (int i = 0; i < 400; i++, Thread.Sleep(50))
                 {
-                    Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm");
+                    Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && !Picked.Contains(f));
                     if (dialog == null) continue;
+                    Picked.Add(dialog);
+                    // The dialog may still be setting itself up: the user reads it first.
+                    Thread.Sleep(500);
                     dialog.Invoke((Action)(() =>
                     {
-                        All(dialog).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown && c.GetType() == typeof(ComboBox)).Text = file;
+                        All(dialog).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown && c.GetType() == typeof(ComboBox)).Text = Path.GetFileName(file);
                         All(dialog).OfType<Button>().First(b => b.Text == "Open").PerformClick();
                     }));
                     return;
@@ -79,6 +82,8 @@ namespace PWDO_FDT.Tests
             t.Start();
             return t;
         }
+
+        private static readonly System.Collections.Generic.List<Form> Picked = new System.Collections.Generic.List<Form>();
 
         public static System.Collections.Generic.IEnumerable<Control> All(Control c) =>
             c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
