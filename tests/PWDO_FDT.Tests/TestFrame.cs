@@ -31,6 +31,9 @@ namespace PWDO_FDT.Tests
         public TestFrame(bool updateCatalogue = true)
         {
             Setup.Install(Dir);
+            string fdt3 = Path.Combine(Dir, "Fdt3", "DTMs");
+            if (Directory.Exists(fdt3))
+                Directory.Delete(fdt3, true);
             Directory.CreateDirectory(Path.Combine(Dir, "XSL"));
             File.Copy(Path.Combine(Bin, "XSL", "DTMSTYLE.XSL"), Path.Combine(Dir, "XSL", "DTMSTYLE.XSL"), true);
             Directory.CreateDirectory(Path.Combine(Dir, "Fdt3", "DtmInstaller"));
