@@ -67,6 +67,11 @@ static class Program
         try { Kernel.AddNode(dev, Entry("StandIn Temperature Transmitter").Id); }
         catch (Exception ex) { Console.WriteLine("  add under the device: " + ex.Message); }
 
+        PACTwareMenuItem channels = Menu(Node(comm), PACTwareEnumMenuTyp.Device).Single(m => m.UiTypInfo != null && m.UiTypInfo.EndsWith("CHANNEL####"));
+        var commint = (IPACTwareProjectNodeInt)Node(comm);
+        commint.EndStartApplication(commint.BeginStartApplication(channels.UiTyp, channels.UiTypInfo, null, null));
+        Console.WriteLine("  menu entry " + channels.Caption + ": channels visible " + string.Join(", ", Node(comm).Children.Select(c => c.Visible)));
+
         IPACTwareProjectNode node = Node(dev);
         Console.WriteLine("  menu: " + string.Join(" | ", Menu(node, PACTwareEnumMenuTyp.Device).Select(m => m.Caption)));
         Console.WriteLine("  extended menu: " + string.Join(" | ", Menu(node, PACTwareEnumMenuTyp.DeviceExtended).Select(m => m.Caption)));
@@ -85,7 +90,7 @@ static class Program
 
         string file = Path.Combine(Dir, "project.xml");
         Kernel.Save(file);
-        Console.WriteLine("  saved the project to " + file);
+        Console.WriteLine("  saved the project to " + file + ", device now " + node.ChangeState);
 
         var exchange = (IPACTwareProjectNodeInt)node;
         IPACTwareProjectNode exchanged = Device.EndExchangeDevice(Device.BeginExchangeDevice(node, Entry("StandIn Temperature Transmitter"), null, null));

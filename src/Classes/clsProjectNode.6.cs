@@ -1145,14 +1145,44 @@ namespace PWDO_FDT.Classes
         }
 
         /// <summary>
-        /// The DTM runs inside the frame; there is no separate application to start or end, so
-        /// both complete at once without a reference id.
+        /// Runs a menu entry without a window: the hide/show channel entries change the channels'
+        /// visibility. The DTM runs inside the frame, so there is no application to start or end
+        /// and no reference id.
         /// </summary>
+        private void ActionStartApplication(Object state)
+        {
+            try
+            {
+                PWDebug.TraceIn();
+                ActionParameterResult2<PACTwareEnumUserinterfaceType, String> parameter = (ActionParameterResult2<PACTwareEnumUserinterfaceType, String>)state;
+                AsyncResult<String> result = (AsyncResult<String>)parameter.AsyncResult;
+                Exception lerror = null;
+                try
+                {
+                    if (parameter.Result2 == CCHANNEL_HIDE || parameter.Result2 == CCHANNEL_SHOW)
+                    {
+                        foreach (IPACTwareProjectNode child in ((IPACTwareProjectNode)this).Children)
+                            child.EndSetVisible(child.BeginSetVisible(PWUtil5.clsGuid.GetGuid(false), parameter.Result2 == CCHANNEL_SHOW, null, null));
+                    }
+                }
+                catch (Exception e)
+                {
+                    lerror = e;
+                }
+                if (lerror != null)
+                    result.SetAsCompleted(lerror, false);
+                else
+                    result.SetAsCompleted(String.Empty, false);
+                PWDebug.TraceOut();
+            }
+            catch (Exception e)
+            {
+                PWDebug.ShowException(e);
+            }
+        }
         IAsyncResult IPACTwareProjectNodeInt.BeginStartApplication(PACTwareEnumUserinterfaceType typ, String typinfo, AsyncCallback callback, Object state)
         {
-            AsyncResult<String> result = new AsyncResult<String>(callback, state);
-            result.SetAsCompleted(String.Empty, true);
-            return result;
+            return AsyncResultFactory.StartAction(new ActionParameterResult2<PACTwareEnumUserinterfaceType, String>(new AsyncResult<String>(callback, state), String.Empty, typ, typinfo), new WaitCallback(ActionStartApplication));
         }
         String IPACTwareProjectNodeInt.EndStartApplication(IAsyncResult asyncResult)
         {

@@ -21,7 +21,9 @@ namespace PWDO_FDT.Tests
                 TestFrame.Dtm(node).SetValue("Damping", "4");
                 var data = (IPACTwareNodePersistentData)node;
                 data.EndSetPersistentData(data.BeginSetPersistentData(clsGuid.GetGuid(), frame.Entry("Communication DTM"), "plant 1", null, null));
+                Assert.Equal(PWID.Enumerations.PACTwareEnumNodeChangeState.Modified, node.ChangeState);
                 frame.Kernel.Save(file);
+                Assert.Equal(PWID.Enumerations.PACTwareEnumNodeChangeState.OK, node.ChangeState);
             }
             using (var frame = new TestFrame())
             {

@@ -26,6 +26,23 @@ namespace PWDO_FDT.Tests
         }
 
         [Fact]
+        public void ChannelEntryShowsAndHidesTheChannels()
+        {
+            using (var frame = new TestFrame())
+            {
+                IPACTwareProjectNode comm = frame.Add(null, "Communication DTM");
+                var pn = (PWID.Intern.Interfaces.IPACTwareProjectNodeInt)comm;
+                Assert.All(comm.Children, c => Assert.False(c.Visible));
+                foreach (bool visible in new[] { true, false })
+                {
+                    PACTwareMenuItem entry = TestFrame.Menu(comm, PACTwareEnumMenuTyp.Device).Single(m => m.UiTypInfo != null && m.UiTypInfo.EndsWith("CHANNEL####"));
+                    pn.EndStartApplication(pn.BeginStartApplication(entry.UiTyp, entry.UiTypInfo, null, null));
+                    Assert.All(comm.Children, c => Assert.Equal(visible, c.Visible));
+                }
+            }
+        }
+
+        [Fact]
         public void DtmWindowHostsTheDtmUiAndClosesThroughTheDtm()
         {
             using (var frame = new TestFrame())
