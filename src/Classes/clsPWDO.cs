@@ -295,7 +295,7 @@ namespace PWDO_FDT.Classes
             {
                 IDTMListItem dtmitem = CCRuntimeFrame.CreateDtm(((clsCatalogueNode)catnode).DeviceInfoEntry);
                 var node = new clsProjectNode(catnode, parent, this, dtmitem, null);
-                AddChannels(node, catnode, null);
+                AddChannels(node, catnode);
                 clsCatalogueNodeLastAccess.SetLastCatalogueNodeAddDate(this, catnode.DTMId, catnode.Name, DateTime.Now);
                 clsCatalogueNodeLastAccess.SaveNodeList();
                 return node;
@@ -307,10 +307,9 @@ namespace PWDO_FDT.Classes
         }
 
         /// <summary>
-        /// A channel node for each communication channel of the node's DTM, or those restored from
-        /// the database items.
+        /// A channel node for each communication channel of the node's DTM.
         /// </summary>
-        private void AddChannels(clsProjectNode node, IPACTwareCatalogueNode catnode, ReadOnlyCollection<IPACTwarePersistentDataItem> items)
+        private void AddChannels(clsProjectNode node, IPACTwareCatalogueNode catnode)
         {
             var names = new List<string>();
             using (clsCCProxyWrapper wrapper = node.GetProxyWrapper())
@@ -326,10 +325,7 @@ namespace PWDO_FDT.Classes
             }
             foreach (string name in names)
             {
-                IPACTwarePersistentDataItem item = null;
-                if (items != null)
-                    item = items.FirstOrDefault(i => (i.Value as string) == "CHANNEL");
-                var channel = new clsProjectNodeChannel(node, this, name, catnode.SupportedProtocols, names.Count == 1, false, item);
+                var channel = new clsProjectNodeChannel(node, this, name, catnode.SupportedProtocols, names.Count == 1, false, null);
                 ((IPACTwareProjectNodeInt)node).EndOnAddChild(((IPACTwareProjectNodeInt)node).BeginOnAddChild(channel, null, null));
             }
         }
