@@ -104,8 +104,7 @@ static class Program
     {
         var pn = (IPACTwareProjectNodeInt)node;
         var dtm = StandInDtm.Find(node.Id);
-        try { pn.EndDownload(pn.BeginDownload(null, null)); }
-        catch (Exception ex) { Console.WriteLine("  download while offline: " + ex.Message); }
+        Console.WriteLine("  download while offline: " + pn.EndDownload(pn.BeginDownload(null, null)));
         Kernel.FrameProject.EndConnectNode(Kernel.FrameProject.BeginConnectNode(clsGuid.GetGuid(), node.Id, false, true, null, null));
         Console.WriteLine("  connected: " + node.OnlineState);
         dtm.SetValue("Damping", "2.5");
