@@ -21,7 +21,7 @@
         <xsl:if test="$parDeviceDescr = '1'">
           <h2>$(DeviceDescription)</h2>
           <table border="{$parGridLines}">
-            <xsl:for-each select="/*/*[not(*)] | /*/*/@*">
+            <xsl:for-each select="/*/*[not(*) and normalize-space()] | /*/*/@*">
               <tr><td><xsl:value-of select="local-name()"/></td><td><xsl:value-of select="."/></td></tr>
             </xsl:for-each>
           </table>
