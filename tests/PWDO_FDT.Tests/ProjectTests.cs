@@ -28,6 +28,28 @@ namespace PWDO_FDT.Tests
         }
 
         [Fact]
+        public void ChannelsStartVisibleOnlyWhenTheDtmBehaviourSaysSo()
+        {
+            using (var frame = new TestFrame())
+            {
+                Assert.All(frame.Add(null, "Communication DTM").Children, c => Assert.False(c.Visible));
+                string progid = frame.Entry("Communication DTM").ProgId;
+                var keys = new[] { @"SOFTWARE\PACTware\PACTware 6.0\Core\DtmBehavior\", @"SOFTWARE\PACTware\PACTware 6.0\DtmBehavior\" }
+                    .Select(k => Microsoft.Win32.Registry.LocalMachine.CreateSubKey(k + progid)).ToList();
+                keys.ForEach(k => k.SetValue("ChannelInitialVisible", "yes"));
+                try
+                {
+                    frame.Kernel.UpdateCatalogue();
+                    Assert.All(frame.Add(null, "Communication DTM").Children, c => Assert.True(c.Visible));
+                }
+                finally
+                {
+                    keys.ForEach(k => { k.DeleteValue("ChannelInitialVisible"); k.Dispose(); });
+                }
+            }
+        }
+
+        [Fact]
         public void DeviceWithoutFittingChannelIsRefused()
         {
             using (var frame = new TestFrame())
