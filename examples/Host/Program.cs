@@ -25,6 +25,8 @@ static class Program
     static int Main(string[] args)
     {
         Setup.Install(Dir);
+        if (Directory.Exists(Path.Combine(Dir, "Fdt3", "DTMs")))
+            Directory.Delete(Path.Combine(Dir, "Fdt3", "DTMs"), true);
         StandInDiagnosisScan.Registration.Register(@"SOFTWARE\PACTware\PACTware 6.0\", Path.Combine(Dir, "StandInDiagnosisScan.dll"));
         using (Kernel = new FrameKernel(Dir))
         {
