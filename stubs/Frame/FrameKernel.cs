@@ -65,7 +65,6 @@ namespace FrameStandIn
         private readonly FrameDatabase m_Database;
         private readonly FrameSystemInformation m_SystemInformation;
         private readonly FrameGuiThread m_Gui;
-        private CancellationTokenSource m_CatalogueCancel;
 
         public FrameKernel(string systemPath)
         {
@@ -83,7 +82,6 @@ namespace FrameStandIn
         public FrameDatabase FrameDatabase => m_Database;
         public PACTwareEnumMessageReturn MessageBoxAnswer { get; set; } = PACTwareEnumMessageReturn.Yes;
         public int Language { get; set; } = 1033;
-        public bool AutoAcceptModalWindows { get; set; } = true;
 
         public ReadOnlyCollection<FrameMessage> Messages
         {
@@ -94,9 +92,6 @@ namespace FrameStandIn
         {
             get { lock (m_Errors) return m_Errors.ToList().AsReadOnly(); }
         }
-
-        // Raised (on the GUI thread) when a modal window is shown; the handler may press its buttons.
-        public event EventHandler<PACTwareEventWindowArgs> ModalWindowShown;
 
         // The frame's loading: the factory of the plug-in assembly creates the device object.
         public IPACTwareDeviceInt LoadDeviceObject(string pluginAssemblyPath)
@@ -122,9 +117,7 @@ namespace FrameStandIn
         // Updates the catalogue under the device object's progress window; null when cancelled.
         public ReadOnlyCollection<IPACTwareCatalogueNode> UpdateCatalogue()
         {
-            var cancel = new CancellationTokenSource();
-            m_CatalogueCancel = cancel;
-            IAsyncResult r = DeviceObject.BeginGetCatalogueNodes(clsGuid.GetGuid(), cancel.Token, null, null);
+            IAsyncResult r = DeviceObject.BeginGetCatalogueNodes(clsGuid.GetGuid(), CancellationToken.None, null, null);
             return DeviceObject.EndGetCatalogueNodes(r);
         }
 
@@ -190,30 +183,6 @@ namespace FrameStandIn
             control.DrawToBitmap(bmp, new Rectangle(offset, control.Size));
             foreach (Control child in control.Controls.Cast<Control>().Reverse())
                 Draw(child, bmp, new Point(offset.X + child.Left, offset.Y + child.Top));
-        }
-
-        // Cancels the running progress window (waits up to timeout for one): its owner may veto
-        // (UnloadValidEvent), else the token is cancelled and the owner unloads it when it stops.
-        public bool CancelProgress(int timeoutMs = 10000)
-        {
-            DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
-            FrameWindow window;
-            while ((window = ProgressWindows.LastOrDefault()) == null)
-            {
-                if (DateTime.Now > end) return false;
-                Thread.Sleep(20);
-            }
-            if (!window.RaiseUnloadValid()) return false;
-            window.Cancel();
-            m_CatalogueCancel?.Cancel();
-            if (!window.UnloadedHandle.WaitOne(Math.Max(0, (int)(end - DateTime.Now).TotalMilliseconds)))
-                window.Close();
-            return true;
-        }
-
-        public ReadOnlyCollection<FrameWindow> ProgressWindows
-        {
-            get { lock (m_Windows) return m_Windows.Where(w => w.IsProgressWindow).ToList().AsReadOnly(); }
         }
 
         // Saves the project: the nodes hand over their data (the DTM data sets go into the DTM table), then the item tree is written.
@@ -373,15 +342,9 @@ namespace FrameStandIn
             return window;
         }
 
-        // Without a handler the modal window is accepted: the first list entry is selected and an OK button pressed.
+        // The user accepts the modal window: the first list entry is selected and an OK button pressed.
         private void AcceptModal(FrameWindow window)
         {
-            if (ModalWindowShown != null)
-            {
-                ModalWindowShown(this, new PACTwareEventWindowArgs(window));
-                return;
-            }
-            if (!AutoAcceptModalWindows) return;
             var controls = new List<Control>();
             var todo = new Queue<Control>(window.Form.Controls.Cast<Control>());
             while (todo.Count > 0)
