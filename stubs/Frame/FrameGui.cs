@@ -139,7 +139,6 @@ namespace FrameStandIn
 
         internal event Action Unloaded;
 
-        internal void Cancel() => m_Cancel.Cancel();
 
         // Asks the window's owner whether it may close; false when a handler cancels.
         internal bool RaiseUnloadValid()
