@@ -113,6 +113,9 @@ static class Program
         Console.WriteLine("  download Damping=2.5: " + pn.EndDownload(pn.BeginDownload(null, null)) + ", device value " + Bus(node)["Damping"]);
         dtm.SetValue("Damping", "9");
         Console.WriteLine("  upload: " + pn.EndUpload(pn.BeginUpload(null, null)) + ", data set value back to " + dtm.GetValue("Damping"));
+        PACTwareMenuItem command = Menu(node, PACTwareEnumMenuTyp.DeviceExtended).Single(m => !m.HasUserInterface && m.UiTypInfo.StartsWith("FUNCTIONID="));
+        pn.EndStartApplication(pn.BeginStartApplication(command.UiTyp, command.UiTypInfo, null, null));
+        Console.WriteLine("  menu entry " + command.Caption + ": device value Damping " + Bus(node)["Damping"]);
         node.EndSetTagname(node.BeginSetTagname(clsGuid.GetGuid(), "PT-4711", null, null));
         Console.WriteLine("  tag set, caption now: " + node.Caption);
         pn.EndDisconnect(pn.BeginDisconnect(clsGuid.GetGuid(), false, true, null, null));

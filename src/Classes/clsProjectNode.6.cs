@@ -1146,8 +1146,9 @@ namespace PWDO_FDT.Classes
 
         /// <summary>
         /// Runs a menu entry without a window: the hide/show channel entries change the channels'
-        /// visibility. The DTM runs inside the frame, so there is no application to start or end
-        /// and no reference id.
+        /// visibility, a command entry ("FUNCTIONID=" plus the id, or the id as text) runs the
+        /// DTM's command function. The DTM runs inside the frame, so there is no application to
+        /// start or end and no reference id.
         /// </summary>
         private void ActionStartApplication(Object state)
         {
@@ -1163,6 +1164,20 @@ namespace PWDO_FDT.Classes
                     {
                         foreach (IPACTwareProjectNode child in ((IPACTwareProjectNode)this).Children)
                             child.EndSetVisible(child.BeginSetVisible(PWUtil5.clsGuid.GetGuid(false), parameter.Result2 == CCHANNEL_SHOW, null, null));
+                    }
+                    else
+                    {
+                        int functionid;
+                        FunctionItem funcitem = Int32.TryParse(parameter.Result2, out functionid) ? this.GetFunctionItem(functionid) : this.GetFunctionItem(parameter.Result2);
+                        if (funcitem is CommandFunction)
+                        {
+                            using (clsCCProxyWrapper wrapper = this.GetProxyWrapper())
+                            {
+                                IDTMProxy proxy = wrapper.GetProxy();
+                                if (proxy != null)
+                                    ((IProxyBaseFunctions)proxy).ExecuteFunction(funcitem);
+                            }
+                        }
                     }
                 }
                 catch (Exception e)
@@ -1447,8 +1462,8 @@ namespace PWDO_FDT.Classes
         }
 
         /// <summary>
-        /// The function the node opens when the DTM names no default: the first visible UI
-        /// function of the parameter group (as the Parameter menu orders it), else the first
+        /// The function the node opens when the DTM names no default: the first visible command
+        /// or UI function of the parameter group (as the Parameter menu orders it), else the first
         /// visible UI function.
         /// </summary>
         private FunctionItem GetStandardFunction(FunctionInfo functions)
@@ -1460,8 +1475,13 @@ namespace PWDO_FDT.Classes
                 {
                     foreach (FunctionItem item in functions.FunctionItems)
                     {
+                        if (item.Hidden)
+                            continue;
+                        CommandFunction command = item as CommandFunction;
+                        if (command != null && command.ApplicationId == appid)
+                            return command;
                         UiFunction ui = item as UiFunction;
-                        if (ui == null || ui.Hidden)
+                        if (ui == null)
                             continue;
                         if (ui.ApplicationId == appid)
                             return ui;

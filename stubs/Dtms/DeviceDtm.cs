@@ -12,6 +12,7 @@ namespace DtmStandIn
 {
     public class DeviceDtm : StandInDtm, IDtmOnlineParameter, IDtmSingleDeviceDataAccess
     {
+        public const int FunctionFactoryReset = 4;
         private readonly object m_TransferLock = new object();
         private string m_TransferId;
         private bool m_TransferCancelled;
@@ -29,6 +30,7 @@ namespace DtmStandIn
             {
                 FunctionInfo info = base.Functions;
                 info.FunctionItems.Add(new UiFunction { FunctionId = FunctionDiagnosis, Label = "Diagnosis", ApplicationId = OEMFDTContainer.Proxy.Provider.Diagnosis });
+                info.FunctionItems.Add(new CommandFunction { FunctionId = FunctionFactoryReset, Label = "Factory reset" });
                 return info;
             }
         }
@@ -73,6 +75,25 @@ namespace DtmStandIn
         {
             LastStatus = FindDevice().Status;
             return LastStatus;
+        }
+
+        // Factory reset: the connected device takes the type's default values of the description file.
+        public override void ExecuteCommand(int functionId)
+        {
+            if (functionId != FunctionFactoryReset)
+                base.ExecuteCommand(functionId);
+            else if (!IsOnline)
+                throw new DTMException(Entry.Name + " <" + Tag + "> is not connected.");
+            else
+            {
+                SimulatedDevice device = FindDevice();
+                lock (device.Parameters)
+                {
+                    foreach (System.Xml.XmlElement p in Entry.Document.SelectNodes("Parameter"))
+                        device.Parameters[p.GetAttribute("name")] = p.GetAttribute("value");
+                }
+                FindParent().Bus.Save();
+            }
         }
 
         protected override void Connect()

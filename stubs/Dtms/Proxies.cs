@@ -49,7 +49,10 @@ namespace DtmStandIn
             ExecutableFunction f = function as ExecutableFunction;
             if (f == null)
                 throw new DTMFunctionNotSupportedException("Only executable functions can be started.");
-            m_Dtm.OpenUserInterface(f.FunctionId);
+            if (f is CommandFunction)
+                m_Dtm.ExecuteCommand(f.FunctionId);
+            else
+                m_Dtm.OpenUserInterface(f.FunctionId);
         }
 
         public string GetReport(int reportId, Uri targetFolder)

@@ -268,6 +268,12 @@ namespace DtmStandIn
             });
         }
 
+        // Runs a command function (no window) on the device.
+        public virtual void ExecuteCommand(int functionId)
+        {
+            throw new DTMFunctionNotSupportedException("Command " + functionId + " is not offered by " + Entry.Name + ".");
+        }
+
         internal void SessionClosed(int functionId)
         {
             lock (m_Sessions) { m_Sessions.Remove(functionId); }

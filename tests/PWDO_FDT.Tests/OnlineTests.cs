@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using PWID.Classes;
 using PWID.Enumerations;
 using PWID.Interfaces;
 using PWID.Intern.Interfaces;
@@ -51,6 +53,23 @@ namespace PWDO_FDT.Tests
             {
                 var pn = (IPACTwareProjectNodeInt)frame.AddDevice();
                 Assert.False(pn.EndDownload(pn.BeginDownload(null, null)));
+            }
+        }
+
+        [Fact]
+        public void CommandEntryRunsOnTheConnectedDeviceOnly()
+        {
+            using (var frame = new TestFrame())
+            {
+                IPACTwareProjectNode node = frame.AddDevice();
+                var pn = (IPACTwareProjectNodeInt)node;
+                PACTwareMenuItem reset = TestFrame.Menu(node, PACTwareEnumMenuTyp.DeviceExtended).Single(m => m.Caption == "Factory reset");
+                Exception ex = Assert.ThrowsAny<Exception>(() => pn.EndStartApplication(pn.BeginStartApplication(reset.UiTyp, reset.UiTypInfo, null, null)));
+                Assert.Contains("not connected", ex.Message);
+                frame.Connect(node);
+                Assert.Equal("2", TestFrame.Dtm(node).FindDevice().Parameters["Damping"]);
+                pn.EndStartApplication(pn.BeginStartApplication(reset.UiTyp, reset.UiTypInfo, null, null));
+                Assert.Equal("1", TestFrame.Dtm(node).FindDevice().Parameters["Damping"]);
             }
         }
 
