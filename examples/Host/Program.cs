@@ -79,6 +79,13 @@ static class Program
         Console.WriteLine("  extended menu: " + string.Join(" | ", Menu(node, PACTwareEnumMenuTyp.DeviceExtended).Select(m => m.Caption)));
         PACTwareMenuItem parameter = Menu(node, PACTwareEnumMenuTyp.Device).First(m => m.HasUserInterface && m.Enabled);
         IPACTwareWindow window = Show(node, parameter.UiTyp, parameter.UiTypInfo, "parameter-window.png", false);
+        Kernel.Gui.Invoke(() =>
+        {
+            Control dtmui = (Control)((FrameWindow)window).Control;
+            dtmui.Controls.Find("txtTag", true)[0].Text = "PT-100A";
+            Controls(dtmui).OfType<Button>().First(b => b.Text == "Apply").PerformClick();
+        });
+        Console.WriteLine("  tag applied in the DTM window: node tag " + node.Tagname + ", caption " + node.Caption + ", " + node.ChangeState);
         Console.WriteLine("  closed the parameter window through the DTM: " + Kernel.CloseWindow(window));
         IPACTwareWindow props = Show(node, PACTwareEnumUserinterfaceType.UserTyp, "", "properties-window.png", false);
         Kernel.Gui.Invoke(() => { ((Control)((FrameWindow)props).Control).Controls.Find("txtDesc", true)[0].Text = "installed 2026"; });
@@ -136,6 +143,7 @@ static class Program
     static void Scan(IPACTwareProjectNode comm)
     {
         Kernel.FrameProject.EndConnectNode(Kernel.FrameProject.BeginConnectNode(clsGuid.GetGuid(), comm.Id, false, true, null, null));
+        Console.WriteLine("  communication DTM connected, channels " + string.Join(", ", comm.Children.Select(c => c.OnlineState)));
         IPACTwareWindow window = Show(comm, PACTwareEnumUserinterfaceType.Rtf, "##SCANLIST##", null, false);
         Thread.Sleep(3000);
         Kernel.Gui.Invoke(() =>

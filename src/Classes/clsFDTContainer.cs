@@ -92,8 +92,8 @@ namespace PWDO_FDT.Classes
 
 		/// <summary>
 		/// Returns null when the tag is unknown, when no PWDO or project is set, when the node is
-		/// not a clsProjectNode, or when the lookup throws. The node is used only to attribute
-		/// trace entries, so a null is acceptable.
+		/// not a clsProjectNode, or when the lookup throws. The node attributes trace entries and
+		/// takes the DTM's online state, transfer ends and parameter changes; a null skips those.
 		/// </summary>
 		private clsProjectNode GetProjectNodeBySystemtag(string systemtag)
 		{
@@ -762,6 +762,10 @@ namespace PWDO_FDT.Classes
 				{
 					((Jigfdt.Fdt100.IDtmEvents)fdtContainer).OnParameterChanged(systemTag, parameter);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmEvents, clsFDTContainer.EnumObserverCallback.IDtmEvents_OnParameterChanged, systemTag, systemTag, parameter, null, null);
+				}
+				if (clsProjectNode != null)
+				{
+					clsProjectNode.DtmParameterChanged();
 				}
 				this.TraceCallbackFDTOut("IDtmEvents->OnParameterChanged", clsProjectNode);
 			}

@@ -1343,7 +1343,8 @@ namespace PWDO_FDT.Classes
         }
 
         /// <summary>
-        /// The DTM reports its online state; the event is raised on every call.
+        /// The DTM reports its online state; the event is raised on every call, and the channel
+        /// nodes follow their device.
         /// </summary>
         internal void SetOnlineState(PACTwareEnumNodeOnlineState onlinestate)
         {
@@ -1351,6 +1352,50 @@ namespace PWDO_FDT.Classes
             EventHandler<PACTwareEventBaseArgs> d = m_OnlineStateEvent;
             if (d != null)
                 d(this, new PACTwareEventBaseArgs());
+            foreach (IPACTwareProjectNode child in ((IPACTwareProjectNode)this).Children)
+            {
+                clsProjectNodeChannel channel = child as clsProjectNodeChannel;
+                if (channel != null)
+                    channel.SetOnlineState(onlinestate);
+            }
+        }
+
+        /// <summary>
+        /// The DTM reports changed parameters (IDtmEvents OnParameterChanged through
+        /// clsFDTContainer): the node takes the DTM's tag and address, unless the change is the
+        /// node's own write of its tag. A changed tag or address marks the node modified.
+        /// </summary>
+        internal void DtmParameterChanged()
+        {
+            lock (m_ChangeEventBlockedLockObject)
+            {
+                if (m_ChangeEventBlocked)
+                    return;
+            }
+            String tagname = null;
+            using (clsCCProxyWrapper proxywrapper = this.GetProxyWrapper())
+            {
+                IDTMProxy gdtm = proxywrapper.GetProxy();
+                if (gdtm != null)
+                    tagname = gdtm.TAG;
+            }
+            String address = this.GetAddress();
+            Boolean changed = false;
+            if (tagname != null && tagname != m_Tagname)
+            {
+                SetTagname(tagname, false);
+                changed = true;
+            }
+            if (address != m_Address)
+            {
+                m_Address = address;
+                EventHandler<PACTwareEventBaseArgs> d = m_AddressEvent;
+                if (d != null)
+                    d(this, new PACTwareEventBaseArgs());
+                changed = true;
+            }
+            if (changed)
+                SetChangeState(PACTwareEnumNodeChangeState.Modified);
         }
 
         String IPropertySupport.Comment

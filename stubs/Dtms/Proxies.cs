@@ -81,9 +81,9 @@ namespace DtmStandIn
 
         public void SetBusAddress(bool notify, Fdt.Dtm.Network.BusAddress address)
         {
+            // The DTM reports the change of its data set as after any other edit.
             m_Dtm.Address = address == null ? "" : address.BusAddressString;
-            if (notify)
-                m_Dtm.NotifyParametersChanged();
+            m_Dtm.NotifyParametersChanged();
         }
     }
 

@@ -29,6 +29,20 @@ namespace PWDO_FDT.Tests
         }
 
         [Fact]
+        public void ChannelsFollowTheirCommunicationDtm()
+        {
+            using (var frame = new TestFrame())
+            {
+                IPACTwareProjectNode comm = frame.Add(null, "Communication DTM");
+                frame.Connect(comm);
+                Assert.All(comm.Children, c => Assert.Equal(PACTwareEnumNodeOnlineState.Online, c.OnlineState));
+                var pn = (IPACTwareProjectNodeInt)comm;
+                pn.EndDisconnect(pn.BeginDisconnect(clsGuid.GetGuid(), false, true, null, null));
+                Assert.All(comm.Children, c => Assert.Equal(PACTwareEnumNodeOnlineState.Offline, c.OnlineState));
+            }
+        }
+
+        [Fact]
         public void DownloadAndUploadMoveTheDataSet()
         {
             using (var frame = new TestFrame())

@@ -87,6 +87,7 @@ namespace PWDO_FDT.Tests
                 Assert.Equal("StandIn Temperature Transmitter", exchanged.CatalogueObject.Name);
                 Assert.Equal("PT-1", exchanged.Tagname);
                 Assert.Equal("1", TestFrame.Dtm(exchanged).Address);
+                Assert.Equal("1", exchanged.Address);
                 Assert.Equal(new[] { exchanged }, channel.Children);
             }
         }

@@ -54,11 +54,13 @@ namespace PWDO_FDT.Tests
                 DtmUserControl dtmui = frame.Kernel.Gui.Invoke(() => TestFrame.All(host).OfType<DtmUserControl>().Single());
                 Assert.True(TestFrame.Menu(node, PACTwareEnumMenuTyp.Device)[0].Checked);
 
-                frame.Kernel.Gui.Invoke(() => { TestFrame.All(dtmui).OfType<TextBox>().Last().Text = "7"; });
+                frame.Kernel.Gui.Invoke(() => { TestFrame.All(dtmui).OfType<TextBox>().Last().Text = "7"; dtmui.Controls.Find("txtTag", true)[0].Text = "PT-7"; });
                 Assert.False(frame.Kernel.CloseWindow(window));
                 frame.Kernel.Gui.Invoke(() => dtmui.Apply());
                 Assert.True(frame.Kernel.CloseWindow(window));
                 Assert.Equal("7", TestFrame.Dtm(node).GetValue("Damping"));
+                Assert.Equal("<PT-7>StandIn Pressure Transmitter", node.Caption);
+                Assert.Equal(PACTwareEnumNodeChangeState.Modified, node.ChangeState);
             }
         }
 
