@@ -66,7 +66,7 @@ namespace PWDO_FDT.Classes
 
         private bool GetSetting(string name, string defvalue)
         {
-            return clsRegistry.GetRegValueString(Microsoft.Win32.Registry.LocalMachine, PWPOUiKernel.SystemInformation.LocalMachineRegistryPath, clsConsts.CCOMPONENT_NAME, name, defvalue).ToUpper() == "YES";
+            return clsRegistry.GetRegValueString(PWPOUiKernel.SystemInformation.KeyMain, "PWDO", "{D9E8F758-745C-4729-B2A4-27BB838FA48D}", name, defvalue).ToUpper() == "YES";
         }
 
         /// <summary>

@@ -31,8 +31,20 @@ namespace PWDO_FDT.Tests
         public void ChannelsStartVisibleOnlyWhenTheDtmBehaviourSaysSo()
         {
             using (var frame = new TestFrame())
+            using (var dokey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\PACTware\PACTware 6.0\PWDO\{D9E8F758-745C-4729-B2A4-27BB838FA48D}"))
             {
-                Assert.All(frame.Add(null, "Communication DTM").Children, c => Assert.False(c.Visible));
+                // The device object's own default is read from its key, yet for the channels of a device the DTM
+                // behaviour decides (clsProjectNodeChannel's visibility rules).
+                dokey.SetValue("ChannelVisibleOnCreation", "YES");
+                try
+                {
+                    Assert.True(((clsPWDO)frame.Device).ChannelVisibleOnCreation);
+                    Assert.All(frame.Add(null, "Communication DTM").Children, c => Assert.False(c.Visible));
+                }
+                finally
+                {
+                    dokey.DeleteValue("ChannelVisibleOnCreation");
+                }
                 string progid = frame.Entry("Communication DTM").ProgId;
                 var keys = new[] { @"SOFTWARE\PACTware\PACTware 6.0\Core\DtmBehavior\", @"SOFTWARE\PACTware\PACTware 6.0\DtmBehavior\" }
                     .Select(k => Microsoft.Win32.Registry.LocalMachine.CreateSubKey(k + progid)).ToList();
