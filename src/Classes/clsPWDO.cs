@@ -338,7 +338,7 @@ namespace PWDO_FDT.Classes
         {
             IPACTwareCatalogueNode catnode = FindCatalogueNode(item.Value as string);
             if (catnode == null)
-                throw new PACTwareExceptionUserMessage(modMessage.GetMessage(PWMainLanguage, enumMessage.DtmNotInstalled, item.Value as string));
+                throw new PACTwareExceptionUserMessage(modMessage.GetMessage(PWMainLanguage, enumMessage.CatalogueEntryNotFound, item.Value as string));
             string data = null;
             IPACTwarePersistentDataItem table = PWPersistentData.GetItem("DTMTable");
             IPACTwarePersistentDataItem dtmdata = table != null ? table.GetItem("DTM_" + item.Name) : null;

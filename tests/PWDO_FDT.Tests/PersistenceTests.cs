@@ -41,7 +41,7 @@ namespace PWDO_FDT.Tests
                 frame.Kernel.UpdateCatalogue();
                 frame.Kernel.Load(file);
                 Assert.DoesNotContain(frame.Kernel.Project.Collection, n => n.CatalogueObject.Name == "StandIn Pressure Transmitter");
-                Assert.Contains(frame.Kernel.ErrorMessages, m => m.EndsWith(modMessage.GetMessage(((clsPWDO)frame.Device).PWMainLanguage, enumMessage.DtmNotInstalled, id)));
+                Assert.Contains(frame.Kernel.ErrorMessages, m => m.EndsWith(modMessage.GetMessage(((clsPWDO)frame.Device).PWMainLanguage, enumMessage.CatalogueEntryNotFound, id)));
             }
         }
     }
