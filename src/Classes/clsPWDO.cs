@@ -319,8 +319,10 @@ namespace PWDO_FDT.Classes
                 var col = dtmchannel != null ? modFdtCall.GetChannels(node, dtmchannel) : null;
                 for (int i = 1; col != null && i <= col.Count; i++)
                 {
-                    string path = modFdtCall.get_Item(node, col, i).GetChannelPath();
-                    names.Add(path.Split('/')[0]);
+                    Jigfdt.Fdt100.IFdtChannel chobj = modFdtCall.get_Item(node, col, i);
+                    string path = chobj != null ? modFdtCall.GetChannelPath(node, chobj) : null;
+                    if (path != null)
+                        names.Add(path.Split('/')[0]);
                 }
             }
             foreach (string name in names)
