@@ -1104,16 +1104,31 @@ namespace PWDO_FDT.Classes
                 PWDebug.TraceIn();
                 ActionParameterResult1<IPACTwareProjectNode> parameter = (ActionParameterResult1<IPACTwareProjectNode>)state;
                 AsyncResult<Boolean> result = (AsyncResult<Boolean>)parameter.AsyncResult;
+                Exception lerror = null;
                 Boolean lres = false;
-                if (IsDisposed == false)
+                try
                 {
-                    lock (m_ChildrenCol)
+                    if (IsDisposed == false)
                     {
-                        m_ChildrenCol.Remove(parameter.Result1);
+                        lock (m_ChildrenCol)
+                        {
+                            m_ChildrenCol.Remove(parameter.Result1);
+                        }
+                        lres = true;
                     }
-                    lres = true;
                 }
-                result.SetAsCompleted(lres, false);
+                catch (Exception e)
+                {
+                    lerror = e;
+                }
+
+                if (lerror != null)
+                {
+                    result.SetAsCompleted(lerror, false);
+                }
+                else
+                    result.SetAsCompleted(lres, false);
+
                 PWDebug.TraceOut();
             }
             catch (Exception e)
