@@ -1,5 +1,5 @@
 <?xml version="1.0" encoding="utf-8"?>
-<!-- Print template for a DTM's documentation: the frame fills the $(...) texts and the print settings (xsl:param). -->
+<!-- Print template for a DTM's documentation: clsXmlTransformer fills the $(...) texts and the print settings (xsl:param). -->
 <xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
   <xsl:output method="html" encoding="utf-8" indent="yes"/>
   <xsl:param name="parParsView">table</xsl:param>
