@@ -9,6 +9,7 @@ using OEMFDTContainer.Runtime;
 using PWID.Intern.Interfaces;
 using PWDO_FDT.Interfaces;
 using Jigfdt.Fdt100;
+using RuntimeFrame.Interfaces;
 using RuntimeFrame.Interfaces.Fdt3;
 using PWID.Intern;
 using PWDO_FDT.Classes.Helpers;
