@@ -24,7 +24,7 @@ namespace PWDO_FDT.Classes
     /// FDT container runtime and its DTM catalogue, and creates the catalogue entries, the project
     /// nodes and the actions the frame asks for.
     /// </summary>
-    public class clsPWDO : clsPWBase, IPACTwareDescriptor, IPACTwareDeviceInt, IEnvironment
+    public class clsPWDO : clsPWBase, IPACTwareDeviceInt, IEnvironment
     {
         private const string CSECTION_LABELS = "Labels";
         private const string CMENU_INSTALLFDT3DTM = "INSTALLFDT3DTM";
@@ -33,10 +33,6 @@ namespace PWDO_FDT.Classes
         private List<IPACTwareCatalogueNode> m_CatalogueNodes = new List<IPACTwareCatalogueNode>();
         private Dictionary<string, Func<bool, bool>> m_UICloseFailCallbacks = new Dictionary<string, Func<bool, bool>>();
         private Dictionary<string, clsLabel> m_Labels = new Dictionary<string, clsLabel>();
-
-        public clsPWDO()
-        {
-        }
 
         #region Frame kernel
         internal IPACTwareKernel PWBO { get; private set; }
@@ -162,7 +158,10 @@ namespace PWDO_FDT.Classes
         /// </summary>
         bool IEnvironment.NotifyUiFunctionFailedToClose(string dtmsystemtag, string functionid, bool unexpectederror)
         {
-            return OnUICloseFailed(dtmsystemtag, functionid, unexpectederror);
+            Func<bool, bool> callback;
+            lock (m_UICloseFailCallbacks)
+                m_UICloseFailCallbacks.TryGetValue(dtmsystemtag + "/" + functionid, out callback);
+            return callback != null && callback(unexpectederror);
         }
 
         /// <summary>
@@ -182,14 +181,6 @@ namespace PWDO_FDT.Classes
                 throw new RuntimeFrameException(null, "The frame did not ask for a window of " + dtmsystemtag);
             }
             return ctrl;
-        }
-
-        internal bool OnUICloseFailed(string systemtag, string functionid, bool unexpectederror)
-        {
-            Func<bool, bool> callback;
-            lock (m_UICloseFailCallbacks)
-                m_UICloseFailCallbacks.TryGetValue(systemtag + "/" + functionid, out callback);
-            return callback != null && callback(unexpectederror);
         }
         #endregion
 
@@ -297,7 +288,6 @@ namespace PWDO_FDT.Classes
                 var node = new clsProjectNode(catnode, parent, this, dtmitem, null);
                 AddChannels(node, catnode);
                 clsCatalogueNodeLastAccess.SetLastCatalogueNodeAddDate(this, catnode.DTMId, catnode.Name, DateTime.Now);
-                clsCatalogueNodeLastAccess.SaveNodeList();
                 return node;
             }
             finally
