@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
-using System.Linq;
 using System.Text;
 using System.Threading;
 using OEMFDTContainer.Runtime;
@@ -33,22 +32,64 @@ namespace PWDO_FDT.Classes
         private List<IPACTwareCatalogueNode> m_CatalogueNodes = new List<IPACTwareCatalogueNode>();
         private Dictionary<string, Func<bool, bool>> m_UICloseFailCallbacks = new Dictionary<string, Func<bool, bool>>();
         private Dictionary<string, clsLabel> m_Labels = new Dictionary<string, clsLabel>();
+        private IPACTwareKernel m_PWBO;
+        private IPACTwareUIKernel m_PWPOUiKernel;
+        private clsLanguage m_PWMainLanguage;
+        private IPACTwarePersistentDataItem m_PWPersistentData;
+        private IRuntimeFrame m_CCRuntimeFrame;
+        private IDtmCatalog m_CCDtmCatalog;
+        private clsXmlTransformer m_XmlTransformer;
+        private string m_CurrentCreationParent;
 
         #region Frame kernel
-        internal IPACTwareKernel PWBO { get; private set; }
-        internal IPACTwareUIKernel PWPOUiKernel { get; private set; }
-        internal clsLanguage PWMainLanguage { get; private set; }
-        internal clsLanguage PWLanguage { get { return PWMainLanguage; } }
-        internal IPACTwarePersistentDataItem PWPersistentData { get; private set; }
-        internal IRuntimeFrame CCRuntimeFrame { get; private set; }
-        internal IDtmCatalog CCDtmCatalog { get; private set; }
-        internal clsXmlTransformer XmlTransformer { get; private set; }
+        internal IPACTwareKernel PWBO
+        {
+            get { return m_PWBO; }
+        }
+
+        internal IPACTwareUIKernel PWPOUiKernel
+        {
+            get { return m_PWPOUiKernel; }
+        }
+
+        internal clsLanguage PWMainLanguage
+        {
+            get { return m_PWMainLanguage; }
+        }
+
+        internal clsLanguage PWLanguage
+        {
+            get { return m_PWMainLanguage; }
+        }
+
+        internal IPACTwarePersistentDataItem PWPersistentData
+        {
+            get { return m_PWPersistentData; }
+        }
+
+        internal IRuntimeFrame CCRuntimeFrame
+        {
+            get { return m_CCRuntimeFrame; }
+        }
+
+        internal IDtmCatalog CCDtmCatalog
+        {
+            get { return m_CCDtmCatalog; }
+        }
+
+        internal clsXmlTransformer XmlTransformer
+        {
+            get { return m_XmlTransformer; }
+        }
 
         /// <summary>
         /// Id of the device under which a node is being created, for DTM topology calls made
         /// before the new node is in the project.
         /// </summary>
-        internal string CurrentCreationParent { get; private set; }
+        internal string CurrentCreationParent
+        {
+            get { return m_CurrentCreationParent; }
+        }
 
         internal bool ChannelVisibleOnCreation
         {
@@ -60,9 +101,12 @@ namespace PWDO_FDT.Classes
             get { return GetSetting("DisplaySingleChannel", "NO"); }
         }
 
+        /// <summary>
+        /// A YES/NO setting under the device object's own key.
+        /// </summary>
         private bool GetSetting(string name, string defvalue)
         {
-            return clsRegistry.GetRegValueString(PWPOUiKernel.SystemInformation.KeyMain, "PWDO", "{D9E8F758-745C-4729-B2A4-27BB838FA48D}", name, defvalue).ToUpper() == "YES";
+            return clsRegistry.GetRegValueString(m_PWPOUiKernel.SystemInformation.KeyMain, "PWDO", "{D9E8F758-745C-4729-B2A4-27BB838FA48D}", name, defvalue).ToUpper() == "YES";
         }
 
         /// <summary>
@@ -71,30 +115,50 @@ namespace PWDO_FDT.Classes
         /// </summary>
         public void Initialize(IPACTwareKernel kernel)
         {
-            PWBO = kernel;
-            PWPOUiKernel = kernel.UserInterface;
-            PWMainLanguage = new clsLanguage(Path.Combine(PWPOUiKernel.SystemInformation.Path, "Language"));
-            AsyncResultFactory.Initialize(PWBO);
-            CCRuntimeFrame = RuntimeFrameFactory.CreateRuntimeFrame(PWPOUiKernel.SystemInformation);
-            CCDtmCatalog = CCRuntimeFrame.DtmCatalog;
-            m_FDTContainer = new clsFDTContainer(this, CCRuntimeFrame.FdtContainer);
-            CCRuntimeFrame.SetFdtContainer(m_FDTContainer);
-            CCRuntimeFrame.SetEnvironment(this);
-            XmlTransformer = new clsXmlTransformer(this);
+            try
+            {
+                PWDebug.TraceIn();
+                m_PWBO = kernel;
+                m_PWPOUiKernel = kernel.UserInterface;
+                m_PWMainLanguage = new clsLanguage(Path.Combine(m_PWPOUiKernel.SystemInformation.Path, "Language"));
+                AsyncResultFactory.Initialize(m_PWBO);
+                m_CCRuntimeFrame = RuntimeFrameFactory.CreateRuntimeFrame(m_PWPOUiKernel.SystemInformation);
+                m_CCDtmCatalog = m_CCRuntimeFrame.DtmCatalog;
+                m_FDTContainer = new clsFDTContainer(this, m_CCRuntimeFrame.FdtContainer);
+                m_CCRuntimeFrame.SetFdtContainer(m_FDTContainer);
+                m_CCRuntimeFrame.SetEnvironment(this);
+                m_XmlTransformer = new clsXmlTransformer(this);
+                PWDebug.TraceOut();
+            }
+            catch (Exception e)
+            {
+                PWDebug.ShowException(e);
+                throw;
+            }
         }
 
         public void SetPersistentData(IPACTwarePersistentDataItem item)
         {
-            PWPersistentData = item;
+            m_PWPersistentData = item;
         }
 
         public void Terminate()
         {
-            clsCatalogueNodeLastAccess.SaveNodeList();
-            if (m_FDTContainer != null)
-                m_FDTContainer.Dispose();
-            m_FDTContainer = null;
-            AsyncResultFactory.Terminate();
+            try
+            {
+                PWDebug.TraceIn();
+                clsCatalogueNodeLastAccess.SaveNodeList();
+                if (m_FDTContainer != null)
+                    m_FDTContainer.Dispose();
+                m_FDTContainer = null;
+                AsyncResultFactory.Terminate();
+                PWDebug.TraceOut();
+            }
+            catch (Exception e)
+            {
+                PWDebug.ShowException(e);
+                throw;
+            }
         }
         #endregion
 
@@ -112,8 +176,8 @@ namespace PWDO_FDT.Classes
                 if (!m_Labels.TryGetValue(key, out label))
                 {
                     label = new clsLabel(key, translate ? id : key);
-                    if (PWMainLanguage != null)
-                        label.Label = PWMainLanguage.GetString(CSECTION_LABELS, key, label.DefaultLabel);
+                    if (m_PWMainLanguage != null)
+                        label.Label = m_PWMainLanguage.GetString(CSECTION_LABELS, key, label.DefaultLabel);
                     m_Labels.Add(key, label);
                 }
             }
@@ -128,7 +192,7 @@ namespace PWDO_FDT.Classes
         internal clsDtmBehavior GetDtmBehavior(clsCatalogueNode node)
         {
             IPACTwareCatalogueNode catnode = node;
-            return new clsDtmBehavior(catnode.ProgId, catnode.FDTDeviceType, PWPOUiKernel.SystemInformation);
+            return new clsDtmBehavior(catnode.ProgId, catnode.FDTDeviceType, m_PWPOUiKernel.SystemInformation);
         }
 
         internal bool AddObserver(string systemtag, object observer)
@@ -144,13 +208,17 @@ namespace PWDO_FDT.Classes
         internal void AddUICloseFailCallback(string systemtag, string functionid, Func<bool, bool> callback)
         {
             lock (m_UICloseFailCallbacks)
+            {
                 m_UICloseFailCallbacks[systemtag + "/" + functionid] = callback;
+            }
         }
 
         internal void RemoveUICloseFailCallback(string systemtag, string functionid)
         {
             lock (m_UICloseFailCallbacks)
+            {
                 m_UICloseFailCallbacks.Remove(systemtag + "/" + functionid);
+            }
         }
 
         /// <summary>
@@ -158,10 +226,24 @@ namespace PWDO_FDT.Classes
         /// </summary>
         bool IEnvironment.NotifyUiFunctionFailedToClose(string dtmsystemtag, string functionid, bool unexpectederror)
         {
-            Func<bool, bool> callback;
-            lock (m_UICloseFailCallbacks)
-                m_UICloseFailCallbacks.TryGetValue(dtmsystemtag + "/" + functionid, out callback);
-            return callback != null && callback(unexpectederror);
+            bool retval = false;
+            try
+            {
+                PWDebug.TraceIn();
+                Func<bool, bool> callback;
+                lock (m_UICloseFailCallbacks)
+                {
+                    m_UICloseFailCallbacks.TryGetValue(dtmsystemtag + "/" + functionid, out callback);
+                }
+                retval = callback != null && callback(unexpectederror);
+                PWDebug.TraceOut();
+            }
+            catch (Exception e)
+            {
+                PWDebug.ShowException(e);
+                throw;
+            }
+            return retval;
         }
 
         /// <summary>
@@ -170,15 +252,29 @@ namespace PWDO_FDT.Classes
         /// </summary>
         IEnvironmentWindow IEnvironment.OpenWindow(string dtmsystemtag, string functionid, bool sizeable, IEnvironmentWindowCallback callback)
         {
-            var node = PWBO.Project.GetProjectNode(dtmsystemtag) as clsProjectNode;
-            if (node == null)
-                throw new RuntimeFrameException(null, "No project node for DTM " + dtmsystemtag);
-            Func<ctrlFDTUserControl> create = () => new ctrlFDTUserControl(node, callback, sizeable, functionid);
-            var ctrl = (ctrlFDTUserControl)PWPOUiKernel.GUIThreadInvoker.Invoke(create);
-            if (!node.SetGetWindowControlUserControl(ctrl))
+            ctrlFDTUserControl ctrl = null;
+            try
             {
-                ctrl.Dispose();
-                throw new RuntimeFrameException(null, "The frame did not ask for a window of " + dtmsystemtag);
+                PWDebug.TraceIn();
+                clsProjectNode node = m_PWBO.Project.GetProjectNode(dtmsystemtag) as clsProjectNode;
+                if (node == null)
+                    throw new RuntimeFrameException(null, "No project node for DTM " + dtmsystemtag);
+                Func<ctrlFDTUserControl> inv = () =>
+                {
+                    return new ctrlFDTUserControl(node, callback, sizeable, functionid);
+                };
+                ctrl = (ctrlFDTUserControl)m_PWPOUiKernel.GUIThreadInvoker.Invoke(inv);
+                if (!node.SetGetWindowControlUserControl(ctrl))
+                {
+                    ctrl.Dispose();
+                    throw new RuntimeFrameException(null, "The frame did not ask for a window of " + dtmsystemtag);
+                }
+                PWDebug.TraceOut();
+            }
+            catch (Exception e)
+            {
+                PWDebug.ShowException(e);
+                throw;
             }
             return ctrl;
         }
@@ -191,8 +287,8 @@ namespace PWDO_FDT.Classes
         /// </summary>
         public IAsyncResult BeginGetCatalogueNodes(string invokeid, CancellationToken canceltoken, AsyncCallback callback, object state)
         {
-            var result = new AsyncResult<ReadOnlyCollection<IPACTwareCatalogueNode>>(callback, state);
-            var action = new clsActionGetCatalogNodes(this, result, canceltoken, GetLabel("UpdateCatalogue"));
+            AsyncResult<ReadOnlyCollection<IPACTwareCatalogueNode>> result = new AsyncResult<ReadOnlyCollection<IPACTwareCatalogueNode>>(callback, state);
+            clsActionGetCatalogNodes action = new clsActionGetCatalogNodes(this, result, canceltoken, GetLabel("UpdateCatalogue"));
             if (!action.StartAction())
             {
                 action.Dispose();
@@ -208,7 +304,13 @@ namespace PWDO_FDT.Classes
 
         public ReadOnlyCollection<IPACTwareCatalogueNode> CatalogueNodes
         {
-            get { lock (m_CatalogueNodes) return m_CatalogueNodes.AsReadOnly(); }
+            get
+            {
+                lock (m_CatalogueNodes)
+                {
+                    return m_CatalogueNodes.AsReadOnly();
+                }
+            }
         }
 
         /// <summary>
@@ -217,15 +319,15 @@ namespace PWDO_FDT.Classes
         /// </summary>
         internal ReadOnlyCollection<IPACTwareCatalogueNode> FillCatalogueEntries()
         {
-            var nodes = new List<IPACTwareCatalogueNode>();
-            foreach (IDeviceTypeInfoEntry entry in CCDtmCatalog.DeviceTypes)
+            List<IPACTwareCatalogueNode> nodes = new List<IPACTwareCatalogueNode>();
+            foreach (IDeviceTypeInfoEntry entry in m_CCDtmCatalog.DeviceTypes)
             {
                 clsCatalogueNode node = null;
                 IPACTwareCatalogueNodeInt old = FindCatalogueNode(entry.Id) as IPACTwareCatalogueNodeInt;
                 if (old != null)
                 {
                     string record = old.EndGetPersistentData(old.BeginGetPersistentData(null, null));
-                    using (var reader = new PWDataReader(new MemoryStream(Encoding.UTF8.GetBytes(record)), true))
+                    using (PWDataReader reader = new PWDataReader(new MemoryStream(Encoding.UTF8.GetBytes(record)), true))
                     {
                         if (reader.IsValid())
                             node = new clsCatalogueNode(this, entry, entry.Id, reader);
@@ -244,7 +346,12 @@ namespace PWDO_FDT.Classes
         internal IPACTwareCatalogueNode FindCatalogueNode(string id)
         {
             lock (m_CatalogueNodes)
-                return m_CatalogueNodes.FirstOrDefault(n => n.Id == id);
+            {
+                foreach (IPACTwareCatalogueNode node in m_CatalogueNodes)
+                    if (node.Id == id)
+                        return node;
+            }
+            return null;
         }
         #endregion
 
@@ -255,45 +362,76 @@ namespace PWDO_FDT.Classes
         /// </summary>
         public IPACTwareProjectNode CreateProjectNode(IPACTwareCatalogueNode catnode, IPACTwareProjectNode parent)
         {
-            IPACTwareProjectNode device = parent;
-            if (parent != null && parent.NodeTyp != PACTwareEnumProjectNodeTyp.Channel)
-            {
-                var channels = new List<IPACTwareProjectNode>();
-                foreach (IPACTwareProjectNode ch in parent.Children)
-                    if (ch.NodeTyp == PACTwareEnumProjectNodeTyp.Channel && ch.CatalogueObject.SupportedProtocols.Any(p => catnode.RequiredProtocols.Any(r => r.Id.ToUpper() == p.Id.ToUpper())))
-                        channels.Add(ch);
-                if (channels.Count == 0)
-                    throw new PACTwareExceptionUserMessage(modMessage.GetMessage(PWMainLanguage, enumMessage.AddNodeNoCommunicationChannel, catnode.Name));
-                parent = channels[0];
-                if (channels.Count > 1)
-                {
-                    using (var selector = new clsDTMChannelSelector(this, channels.AsReadOnly()))
-                    {
-                        string id = selector.SelectChannel();
-                        parent = channels.FirstOrDefault(c => c.DeviceName == id);
-                    }
-                    if (parent == null)
-                        throw new PACTwareExceptionUserCancel();
-                }
-            }
-            else if (parent != null && parent.Parents.Count > 0)
-            {
-                device = parent.Parents[0];
-            }
-
-            CurrentCreationParent = device != null ? device.Id : "";
+            clsProjectNode node = null;
             try
             {
-                IDTMListItem dtmitem = CCRuntimeFrame.CreateDtm(((clsCatalogueNode)catnode).DeviceInfoEntry);
-                var node = new clsProjectNode(catnode, parent, this, dtmitem, null);
-                AddChannels(node, catnode);
-                clsCatalogueNodeLastAccess.SetLastCatalogueNodeAddDate(this, catnode.DTMId, catnode.Name, DateTime.Now);
-                return node;
+                PWDebug.TraceIn();
+                IPACTwareProjectNode device = parent;
+                if (parent != null && parent.NodeTyp != PACTwareEnumProjectNodeTyp.Channel)
+                {
+                    List<IPACTwareProjectNode> channels = new List<IPACTwareProjectNode>();
+                    foreach (IPACTwareProjectNode ch in parent.Children)
+                        if (ch.NodeTyp == PACTwareEnumProjectNodeTyp.Channel && SupportsRequiredProtocol(ch, catnode))
+                            channels.Add(ch);
+                    if (channels.Count == 0)
+                        throw new PACTwareExceptionUserMessage(modMessage.GetMessage(m_PWMainLanguage, enumMessage.AddNodeNoCommunicationChannel, catnode.Name));
+                    parent = channels[0];
+                    if (channels.Count > 1)
+                    {
+                        using (clsDTMChannelSelector selector = new clsDTMChannelSelector(this, channels.AsReadOnly()))
+                        {
+                            string id = selector.SelectChannel();
+                            parent = null;
+                            foreach (IPACTwareProjectNode ch in channels)
+                            {
+                                if (ch.DeviceName == id)
+                                {
+                                    parent = ch;
+                                    break;
+                                }
+                            }
+                        }
+                        if (parent == null)
+                            throw new PACTwareExceptionUserCancel();
+                    }
+                }
+                else if (parent != null && parent.Parents.Count > 0)
+                {
+                    device = parent.Parents[0];
+                }
+
+                m_CurrentCreationParent = device != null ? device.Id : "";
+                try
+                {
+                    IDTMListItem dtmitem = m_CCRuntimeFrame.CreateDtm(((clsCatalogueNode)catnode).DeviceInfoEntry);
+                    node = new clsProjectNode(catnode, parent, this, dtmitem, null);
+                    AddChannels(node, catnode);
+                    clsCatalogueNodeLastAccess.SetLastCatalogueNodeAddDate(this, catnode.DTMId, catnode.Name, DateTime.Now);
+                }
+                finally
+                {
+                    m_CurrentCreationParent = "";
+                }
+                PWDebug.TraceOut();
             }
-            finally
+            catch (Exception e)
             {
-                CurrentCreationParent = "";
+                PWDebug.ShowException(e);
+                throw;
             }
+            return node;
+        }
+
+        /// <summary>
+        /// True when the channel supports one of the protocols the catalogue entry requires.
+        /// </summary>
+        private static bool SupportsRequiredProtocol(IPACTwareProjectNode channel, IPACTwareCatalogueNode catnode)
+        {
+            foreach (PACTwareProtocol supported in channel.CatalogueObject.SupportedProtocols)
+                foreach (PACTwareProtocol required in catnode.RequiredProtocols)
+                    if (required.Id.ToUpper() == supported.Id.ToUpper())
+                        return true;
+            return false;
         }
 
         /// <summary>
@@ -301,12 +439,12 @@ namespace PWDO_FDT.Classes
         /// </summary>
         private void AddChannels(clsProjectNode node, IPACTwareCatalogueNode catnode)
         {
-            var names = new List<string>();
+            List<string> names = new List<string>();
             using (clsCCProxyWrapper wrapper = node.GetProxyWrapper())
             {
-                var proxy = wrapper.GetProxy() as IFDT12xDTMProxy;
-                var dtmchannel = proxy != null ? proxy.FDTDTM as Jigfdt.Fdt100.IDtmChannel : null;
-                var col = dtmchannel != null ? modFdtCall.GetChannels(node, dtmchannel) : null;
+                IFDT12xDTMProxy proxy = wrapper.GetProxy() as IFDT12xDTMProxy;
+                Jigfdt.Fdt100.IDtmChannel dtmchannel = proxy != null ? proxy.FDTDTM as Jigfdt.Fdt100.IDtmChannel : null;
+                Jigfdt.Fdt100.IFdtChannelCollection col = dtmchannel != null ? modFdtCall.GetChannels(node, dtmchannel) : null;
                 for (int i = 1; col != null && i <= col.Count; i++)
                 {
                     Jigfdt.Fdt100.IFdtChannel chobj = modFdtCall.get_Item(node, col, i);
@@ -317,7 +455,7 @@ namespace PWDO_FDT.Classes
             }
             foreach (string name in names)
             {
-                var channel = new clsProjectNodeChannel(node, this, name, catnode.SupportedProtocols, names.Count == 1, false, null);
+                clsProjectNodeChannel channel = new clsProjectNodeChannel(node, this, name, catnode.SupportedProtocols, names.Count == 1, false, null);
                 ((IPACTwareProjectNodeInt)node).EndOnAddChild(((IPACTwareProjectNodeInt)node).BeginOnAddChild(channel, null, null));
             }
         }
@@ -328,21 +466,35 @@ namespace PWDO_FDT.Classes
         /// </summary>
         public IPACTwareProjectNode RestoreProjectNode(IPACTwarePersistentDataItem item, IPACTwareProjectNode parent)
         {
-            IPACTwareCatalogueNode catnode = FindCatalogueNode(item.Value as string);
-            if (catnode == null)
-                throw new PACTwareExceptionUserMessage(modMessage.GetMessage(PWMainLanguage, enumMessage.CatalogueEntryNotFound, item.Value as string));
-            string data = null;
-            IPACTwarePersistentDataItem table = PWPersistentData.GetItem("DTMTable");
-            IPACTwarePersistentDataItem dtmdata = table != null ? table.GetItem("DTM_" + item.Name) : null;
-            if (dtmdata != null)
-                data = dtmdata.Value as string;
-            IDTMListItem dtmitem = CCRuntimeFrame.LoadDtm(((clsCatalogueNode)catnode).DeviceInfoEntry, item.Name, data);
-            var node = new clsProjectNode(catnode, parent, this, dtmitem, item);
-            var channels = new List<IPACTwarePersistentDataItem>(item.Items.Where(i => (i.Value as string) == "CHANNEL"));
-            foreach (IPACTwarePersistentDataItem chitem in channels)
+            clsProjectNode node = null;
+            try
             {
-                var channel = new clsProjectNodeChannel(node, this, "", catnode.SupportedProtocols, channels.Count == 1, false, chitem);
-                ((IPACTwareProjectNodeInt)node).EndOnAddChild(((IPACTwareProjectNodeInt)node).BeginOnAddChild(channel, null, null));
+                PWDebug.TraceIn();
+                IPACTwareCatalogueNode catnode = FindCatalogueNode(item.Value as string);
+                if (catnode == null)
+                    throw new PACTwareExceptionUserMessage(modMessage.GetMessage(m_PWMainLanguage, enumMessage.CatalogueEntryNotFound, item.Value as string));
+                string data = null;
+                IPACTwarePersistentDataItem table = m_PWPersistentData.GetItem("DTMTable");
+                IPACTwarePersistentDataItem dtmdata = table != null ? table.GetItem("DTM_" + item.Name) : null;
+                if (dtmdata != null)
+                    data = dtmdata.Value as string;
+                IDTMListItem dtmitem = m_CCRuntimeFrame.LoadDtm(((clsCatalogueNode)catnode).DeviceInfoEntry, item.Name, data);
+                node = new clsProjectNode(catnode, parent, this, dtmitem, item);
+                List<IPACTwarePersistentDataItem> channels = new List<IPACTwarePersistentDataItem>();
+                foreach (IPACTwarePersistentDataItem chitem in item.Items)
+                    if ((chitem.Value as string) == "CHANNEL")
+                        channels.Add(chitem);
+                foreach (IPACTwarePersistentDataItem chitem in channels)
+                {
+                    clsProjectNodeChannel channel = new clsProjectNodeChannel(node, this, "", catnode.SupportedProtocols, channels.Count == 1, false, chitem);
+                    ((IPACTwareProjectNodeInt)node).EndOnAddChild(((IPACTwareProjectNodeInt)node).BeginOnAddChild(channel, null, null));
+                }
+                PWDebug.TraceOut();
+            }
+            catch (Exception e)
+            {
+                PWDebug.ShowException(e);
+                throw;
             }
             return node;
         }
@@ -352,21 +504,35 @@ namespace PWDO_FDT.Classes
         /// </summary>
         public bool DeleteProjectNode(IPACTwareProjectNode node)
         {
-            var pn = node as clsProjectNode;
-            if (pn == null)
+            bool retval = false;
+            try
             {
-                ((IDisposable)node).Dispose();
-                return true;
+                PWDebug.TraceIn();
+                clsProjectNode pn = node as clsProjectNode;
+                if (pn == null)
+                {
+                    ((IDisposable)node).Dispose();
+                    retval = true;
+                }
+                else if (!pn.PrepareDeleteNode())
+                {
+                    pn.CancelDeleteNode();
+                }
+                else
+                {
+                    foreach (IPACTwareProjectNode child in new List<IPACTwareProjectNode>(node.Children))
+                        ((IDisposable)child).Dispose();
+                    pn.Dispose();
+                    retval = true;
+                }
+                PWDebug.TraceOut();
             }
-            if (!pn.PrepareDeleteNode())
+            catch (Exception e)
             {
-                pn.CancelDeleteNode();
-                return false;
+                PWDebug.ShowException(e);
+                throw;
             }
-            foreach (IPACTwareProjectNode child in node.Children.ToList())
-                ((IDisposable)child).Dispose();
-            pn.Dispose();
-            return true;
+            return retval;
         }
 
         /// <summary>
@@ -374,10 +540,10 @@ namespace PWDO_FDT.Classes
         /// </summary>
         internal void SaveFrameProject()
         {
-            IPACTwarePersistentDataItem table = PWPersistentData.GetItem("DTMTable") ?? PWPersistentData.AddItem("DTMTable", null);
-            foreach (IPACTwareProjectNode node in PWBO.Project.Collection)
+            IPACTwarePersistentDataItem table = m_PWPersistentData.GetItem("DTMTable") ?? m_PWPersistentData.AddItem("DTMTable", null);
+            foreach (IPACTwareProjectNode node in m_PWBO.Project.Collection)
             {
-                var pn = node as clsProjectNode;
+                clsProjectNode pn = node as clsProjectNode;
                 if (pn == null || pn.DTMListItem == null)
                     continue;
                 string data = pn.DTMListItem.SaveData();
@@ -390,8 +556,8 @@ namespace PWDO_FDT.Classes
         #region Actions
         public IAsyncResult BeginExchangeDevice(IPACTwareProjectNode node, IPACTwareCatalogueNode catnode, AsyncCallback callback, object state)
         {
-            var result = new AsyncResult<IPACTwareProjectNode>(callback, state);
-            new clsActionExchangeDevice(PWPOUiKernel, this, node, catnode, result).StartAction();
+            AsyncResult<IPACTwareProjectNode> result = new AsyncResult<IPACTwareProjectNode>(callback, state);
+            new clsActionExchangeDevice(m_PWPOUiKernel, this, node, catnode, result).StartAction();
             return result;
         }
 
@@ -405,7 +571,7 @@ namespace PWDO_FDT.Classes
         /// </summary>
         public ReadOnlyCollection<PACTwareMenuItem> GetMenu()
         {
-            var items = new List<PACTwareMenuItem>();
+            List<PACTwareMenuItem> items = new List<PACTwareMenuItem>();
             if (clsPWDOFactory.FDT3Support)
                 items.Add(new clsFunctionMenuItem(false, GetLabel(clsConsts.CLABEL_INSTALLFDT3DTMMENU), false, true, null, null, PACTwareEnumUserinterfaceType.Standard, CMENU_INSTALLFDT3DTM, null));
             return items.AsReadOnly();
@@ -413,9 +579,9 @@ namespace PWDO_FDT.Classes
 
         public IAsyncResult BeginExecuteMenu(string typinfo, AsyncCallback callback, object state)
         {
-            var result = new AsyncResult<string>(callback, state);
+            AsyncResult<string> result = new AsyncResult<string>(callback, state);
             if (typinfo == CMENU_INSTALLFDT3DTM && clsPWDOFactory.FDT3Support)
-                new clsActionInstallFDT3Dtm(PWPOUiKernel, this, result).StartAction();
+                new clsActionInstallFDT3Dtm(m_PWPOUiKernel, this, result).StartAction();
             else
                 result.SetAsCompleted(new PACTwareExceptionInternalError("Unknown menu entry " + typinfo), true);
             return result;
