@@ -55,7 +55,7 @@ static class Program
     {
         foreach (IPACTwareCatalogueNode c in Kernel.UpdateCatalogue())
             Console.WriteLine("  " + c.Name + " | " + c.Vendor + " | DTM " + c.DTMVersion + " | protocols " +
-                string.Join(", ", c.SupportedProtocols.Concat(c.RequiredProtocols).Select(p => p.Name)));
+                string.Join(", ", c.SupportedProtocols.Concat(c.RequiredProtocols).Select(p => p.Name)) + " | " + c.Description);
         Show(Entry("StandIn Pressure Transmitter"), PACTwareEnumUserinterfaceType.StatusDlg, "", "catalogue-entry.png", true);
         var result = Device.EndGetCatalogueNodes(Device.BeginGetCatalogueNodes(clsGuid.GetGuid(), new CancellationToken(true), null, null));
         Console.WriteLine("  cancelled update: " + (result == null ? "null" : result.Count + " entries") + ", list kept: " + Device.CatalogueNodes.Count + " entries");

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Xml;
 
 namespace PWUtil5
@@ -64,10 +65,14 @@ namespace PWUtil5
             return (context ?? this).SelectSingleNode(xpath, NamespaceManager) as XmlElement;
         }
 
-        // The text of the element (or the value of the attribute) the path leads to.
+        // The text of the element (or the value of the attribute) the path leads to. Without a context the path may
+        // start with the root's name or below the root; a last step that names no element names an attribute.
         public string GetInformation(string xpath, XmlNode context = null, string defaultvalue = "")
         {
-            XmlNode node = (context ?? this).SelectSingleNode(xpath, NamespaceManager);
+            XmlNode node = null;
+            foreach (XmlNode from in context != null ? new[] { context } : new XmlNode[] { this, DocumentElement })
+                foreach (string path in new[] { xpath, Regex.Replace(xpath, @"(^|/)([\w.-]+(:[\w.-]+)?)$", "$1@$2") })
+                    node = node ?? from?.SelectSingleNode(path, NamespaceManager);
             if (node == null) return defaultvalue;
             return node is XmlElement ? node.InnerText : node.Value;
         }

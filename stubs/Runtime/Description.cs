@@ -134,7 +134,8 @@ namespace OEMFDTContainer.Runtime
                     Version = e.Version,
                     Date = e.Date,
                     ProgId = Attr(root, "progId", e.Id),
-                    DtmInfoXml = "<DtmDeviceType id=\"" + Escape(e.Id) + "\" name=\"" + Escape(e.Name) + "\"/>\n"
+                    DtmInfoXml = "<fdt:VersionInformation name=\"" + Escape(e.Name) + "\" vendor=\"" + Escape(e.Vendor.Name) + "\" version=\"" + Escape(e.Version) + "\" date=\"" + Escape(e.Date) + "\"/>\n"
+                        + "<DtmDeviceType id=\"" + Escape(e.Id) + "\" name=\"" + Escape(e.Name) + "\"/>\n"
                 };
             else
                 e.DTM = new DtmInfoEntryFdt3 { DtmRootPath = folder, Version = e.Version, Date = e.Date };

@@ -21,6 +21,7 @@ namespace PWDO_FDT.Tests
                 Assert.Equal(3, frame.Device.CatalogueNodes.Count);
                 Assert.Equal("StandIn Devices", entry.Vendor);
                 Assert.Equal("2.1.0", entry.DTMVersion);
+                Assert.Equal("HART pressure transmitter", entry.Description);
                 Assert.Equal("HART", entry.RequiredProtocols.Single().Name);
                 Assert.Equal("HART", frame.Entry("Communication DTM").SupportedProtocols.Single().Name);
 
