@@ -69,7 +69,7 @@ namespace FrameStandIn
                 }
                 catch (PACTwareExceptionUserMessage ex) when (verbose)
                 {
-                    AsyncActionHelper.ShowMessageBox(m_Kernel, null, ex.Message, "PACTware", PACTwareEnumMessageTypes.PACTware_MB_OK_Information);
+                    AsyncActionHelper.ShowMessageBox(m_Kernel, null, ex.Message, "Project", PACTwareEnumMessageTypes.PACTware_MB_OK_Information);
                     throw;
                 }
             }, callback, state);
