@@ -81,7 +81,12 @@ static class Program
         IPACTwareWindow window = Show(node, parameter.UiTyp, parameter.UiTypInfo, "parameter-window.png", false);
         Console.WriteLine("  closed the parameter window through the DTM: " + Kernel.CloseWindow(window));
         IPACTwareWindow props = Show(node, PACTwareEnumUserinterfaceType.UserTyp, "", "properties-window.png", false);
-        Kernel.Gui.Invoke(() => { ((Control)((FrameWindow)props).Control).Controls.Find("txtDesc", true)[0].Text = "installed 2026"; });
+        Kernel.Gui.Invoke(() =>
+        {
+            var box = (TextBox)((Control)((FrameWindow)props).Control).Controls.Find("txtDesc", true)[0];
+            box.Focus();
+            if (!box.ReadOnly) box.Text = "installed 2026";
+        });
         Kernel.CloseWindow(props);
         Console.WriteLine("  comment kept on the node: " + node.Comment);
 

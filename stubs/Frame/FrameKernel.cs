@@ -368,7 +368,7 @@ namespace FrameStandIn
         public IPACTwareErrorHandler ErrorHandler => this;
         public IPACTwareAction Action => this;
         public IPACTwareUIKernel UserInterface => this;
-        public emPWUserRole UserRole => emPWUserRole.allRights;
+        public emPWUserRole UserRole => emPWUserRole.administrator;
         #endregion
 
         #region IPACTwareUIKernel

@@ -12,6 +12,7 @@ namespace PWID.Interfaces
     public enum emPWUserRole
     {
         allRights = 0,
+        administrator = 1,
     }
 
     public interface IPACTwareKernel

@@ -70,7 +70,13 @@ namespace PWDO_FDT.Tests
                 IPACTwareProjectNode node = frame.AddDevice();
                 var window = (FrameWindow)frame.Kernel.OpenWindow(node, PACTwareEnumUserinterfaceType.UserTyp, "");
                 Assert.IsType<ctrlProperties>(window.Control);
-                frame.Kernel.Gui.Invoke(() => { ((Control)window.Control).Controls.Find("txtDesc", true)[0].Text = "installed 2026"; });
+                frame.Kernel.Gui.Invoke(() =>
+                {
+                    var box = (TextBox)((Control)window.Control).Controls.Find("txtDesc", true)[0];
+                    Assert.False(box.ReadOnly);
+                    box.Focus();
+                    box.Text = "installed 2026";
+                });
                 Assert.Equal(PACTwareEnumNodeChangeState.Modified, node.ChangeState);
                 Assert.True(frame.Kernel.CloseWindow(window));
                 Assert.Equal("installed 2026", node.Comment);
