@@ -56,7 +56,9 @@ static class Program
         foreach (IPACTwareCatalogueNode c in Kernel.UpdateCatalogue())
             Console.WriteLine("  " + c.Name + " | " + c.Vendor + " | DTM " + c.DTMVersion + " | protocols " +
                 string.Join(", ", c.SupportedProtocols.Concat(c.RequiredProtocols).Select(p => p.Name)) + " | " + c.Description);
-        Show(Entry("StandIn Pressure Transmitter"), PACTwareEnumUserinterfaceType.StatusDlg, "", "catalogue-entry.png", true);
+        var info = (FrameWindow)Show(Entry("StandIn Pressure Transmitter"), PACTwareEnumUserinterfaceType.StatusDlg, "", "catalogue-entry.png", false);
+        Kernel.Gui.Invoke(() => Controls(info.Form).OfType<Button>().Single(b => b.DialogResult == DialogResult.OK).PerformClick());
+        Console.WriteLine("  closed the info screen with OK: " + info.UnloadedHandle.WaitOne(5000));
         var result = Device.EndGetCatalogueNodes(Device.BeginGetCatalogueNodes(clsGuid.GetGuid(), new CancellationToken(true), null, null));
         Console.WriteLine("  cancelled update: " + (result == null ? "null" : result.Count + " entries") + ", list kept: " + Device.CatalogueNodes.Count + " entries");
     }

@@ -326,6 +326,9 @@ namespace FrameStandIn
                 if (!ok) window.Close();
             }
             if (!ok) return null;
+            // A status dialog closes when a button of its control sets a dialog result, as a dialog does.
+            if (uityp == PACTwareEnumUserinterfaceType.StatusDlg)
+                m_Gui.Invoke(() => { foreach (Button b in All(window.Form).OfType<Button>().Where(b => b.DialogResult != DialogResult.None)) b.Click += (s, e) => window.BeginUnload(clsGuid.GetGuid()); });
             m_Gui.Invoke(() => window.Form.Show());
             return window;
         }
@@ -341,6 +344,8 @@ namespace FrameStandIn
             lock (m_Windows) m_Windows.Add(window);
             return window;
         }
+
+        private static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
 
         // The user accepts the modal window: the first list entry is selected and an OK button pressed.
         private void AcceptModal(FrameWindow window)

@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
 using PWID.Enumerations;
 using PWID.Interfaces;
 using PWID.Intern.Interfaces;
@@ -43,7 +44,8 @@ namespace PWDO_FDT.Tests
                 IPACTwareWindow window = frame.Kernel.OpenWindow(frame.Entry("Pressure Transmitter"), PACTwareEnumUserinterfaceType.StatusDlg, "");
                 var control = Assert.IsType<PWDO_FDT.Controls.ctrlAboutCatalogueNode>(((FrameStandIn.FrameWindow)window).Control);
                 Assert.Contains(TestFrame.All(control), c => c.Text == "StandIn Pressure Transmitter");
-                Assert.True(frame.Kernel.CloseWindow(window));
+                frame.Kernel.Gui.Invoke(() => TestFrame.All(control).OfType<Button>().Single(b => b.DialogResult == DialogResult.OK).PerformClick());
+                Assert.True(((FrameStandIn.FrameWindow)window).UnloadedHandle.WaitOne(5000));
             }
         }
 
