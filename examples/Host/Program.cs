@@ -174,7 +174,6 @@ static class Program
     static void Install()
     {
         string good = Package("Flow", true), broken = Package("Broken", false);
-        Environment.CurrentDirectory = Dir;
         foreach (string file in new[] { good, broken })
         {
             var picker = new Thread(() => PickFile(file));
@@ -208,11 +207,16 @@ static class Program
                 Picked.Add(dialog);
                 // The dialog may still be setting itself up: the user reads it first.
                 Thread.Sleep(500);
-                dialog.Invoke((Action)(() =>
-                {
-                    Controls(dialog).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown && !(c.GetType().Name == "DirComboBox")).Text = Path.GetFileName(file);
-                    Controls(dialog).OfType<Button>().First(b => b.Text == "Open").PerformClick();
-                }));
+                // It opens in the folder it remembers, which may hold another package of that name or be gone (it then
+                // refuses every path with a message box): the user goes to the package's folder, then types its full path.
+                // The frame's GUI thread waits meanwhile: a long path scrolls the box, and Mono's X11 driver then waits for
+                // an event that a second thread reading the display can take away for good.
+                foreach (string text in new[] { Path.GetDirectoryName(file), file })
+                    Kernel.Gui.Invoke(() => dialog.Invoke((Action)(() =>
+                    {
+                        Controls(dialog).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown && !(c.GetType().Name == "DirComboBox")).Text = text;
+                        Controls(dialog).OfType<Button>().First(b => b.Text == "Open").PerformClick();
+                    })));
                 return;
             }
             Thread.Sleep(50);

@@ -13,7 +13,6 @@ namespace PWDO_FDT.Tests
         {
             using (var frame = new TestFrame())
             {
-                System.Environment.CurrentDirectory = TestFrame.Dir;
                 PACTwareMenuItem install = frame.Device.GetMenu().Single();
                 Assert.Equal("", Install(frame, install, Package("Flow", true)));
                 Assert.Contains(frame.Device.CatalogueNodes, c => c.Name == "StandIn Flow Meter" && c.SpecVersion.StartsWith("3"));

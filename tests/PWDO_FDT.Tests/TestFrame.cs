@@ -62,7 +62,7 @@ namespace PWDO_FDT.Tests
         public static PACTwareMenuItem[] Menu(IPACTwareProjectNode node, PACTwareEnumMenuTyp typ) =>
             node.EndGetMenu(node.BeginGetMenu(typ, null, null)).ToArray();
 
-        /// <summary>The user picks a file of the current folder in the open-file dialog that appears next.</summary>
+        /// <summary>The user picks a file in the open-file dialog that appears next.</summary>
         public static Thread PickFile(string file)
         {
             var t = new Thread(() =>
@@ -74,11 +74,16 @@ namespace PWDO_FDT.Tests
                     Picked.Add(dialog);
                     // The dialog may still be setting itself up: the user reads it first.
                     Thread.Sleep(500);
-                    dialog.Invoke((Action)(() =>
-                    {
-                        All(dialog).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown && c.GetType() == typeof(ComboBox)).Text = Path.GetFileName(file);
-                        All(dialog).OfType<Button>().First(b => b.Text == "Open").PerformClick();
-                    }));
+                    // It opens in the folder it remembers, which may hold another package of that name or be gone (it then
+                    // refuses every path with a message box): the user goes to the package's folder, then types its full path.
+                    // The frame's GUI thread waits meanwhile: a long path scrolls the box, and Mono's X11 driver then waits for
+                    // an event that a second thread reading the display can take away for good.
+                    foreach (string text in new[] { Path.GetDirectoryName(file), file })
+                        FrameGuiThread.Shared.Invoke(() => dialog.Invoke((Action)(() =>
+                        {
+                            All(dialog).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown && c.GetType() == typeof(ComboBox)).Text = text;
+                            All(dialog).OfType<Button>().First(b => b.Text == "Open").PerformClick();
+                        })));
                     return;
                 }
             });
