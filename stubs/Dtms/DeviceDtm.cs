@@ -61,7 +61,7 @@ namespace DtmStandIn
             if (parent == null)
                 throw new DTMException("<" + Tag + "> has no communication DTM above it; the device cannot be reached.");
             string channel;
-            SimulatedDevice device = parent.FindDevice(Address, out channel);
+            SimulatedDevice device = parent.FindDevice(SystemTag, Address, out channel);
             if (device == null)
                 throw new DTMException("No device answers at address " + Address + " on " + channel + ".");
             if (!string.Equals(device.DeviceType, Entry.DeviceType, StringComparison.OrdinalIgnoreCase))

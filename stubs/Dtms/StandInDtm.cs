@@ -355,20 +355,13 @@ namespace DtmStandIn
             get { return Channels.ConvertAll(c => new CommChannelInfo(c.Name, new[] { c.Protocol })).ToArray(); }
         }
 
-        // The simulated device at address on one of the channels (null when none answers).
-        public SimulatedDevice FindDevice(string address, out string channel)
+        // The simulated device at address on the channel the frame lists the child DTM under (null when none answers).
+        public SimulatedDevice FindDevice(string systemTag, string address, out string channel)
         {
-            foreach (StandInChannel c in Channels)
-            {
-                SimulatedDevice d = Bus.Find(c.Name, address);
-                if (d != null)
-                {
-                    channel = c.Name;
-                    return d;
-                }
-            }
-            channel = Channels.Count > 0 ? Channels[0].Name : "";
-            return null;
+            string child = "\"" + DescriptionEntry.Escape(systemTag) + "\"", list = "";
+            StandInChannel own = Channels.Find(c => { Raise<IFdtTopology>(t => list = t.GetChildNodes(SystemTag, c.Name) ?? ""); return list.Contains(child); });
+            channel = own == null ? "" : own.Name;
+            return Bus.Find(channel, address);
         }
 
         internal void SendScanResponse(string invokeId, string response)

@@ -41,6 +41,8 @@ namespace FrameStandIn
         public string LocalMachineRegistryPath => "SOFTWARE\\PACTware\\PACTware 6.0\\";
         public string LocalMachineRegistryCorePath => "SOFTWARE\\PACTware\\PACTware 6.0\\Core\\";
         public RegistryKey KeyMain { get; }
+        // The project tree the runtime stand-in answers the DTMs' topology requests from.
+        internal IPACTwareProject Project { get; set; }
     }
 
     // A message box the frame was asked to show, and the answer it gave.
@@ -71,6 +73,7 @@ namespace FrameStandIn
             m_SystemInformation = new FrameSystemInformation(systemPath);
             m_Gui = FrameGuiThread.Shared;
             m_Project = new FrameProject(this);
+            m_SystemInformation.Project = m_Project;
             m_Database = new FrameDatabase(this);
         }
 

@@ -37,20 +37,23 @@ namespace OEMFDTContainer.Runtime
 
     // The runtime's own FDT container: the frame's container forwards every DTM callback here.
     // It keeps the data set locks and the last online state of each DTM, hands out the DTM objects
-    // it hosts by system tag, and leaves topology, dialogs and ActiveX to the frame.
+    // it hosts by system tag, lists a channel's children from the frame's project tree, and leaves the
+    // rest of the topology, dialogs and ActiveX to the frame.
     public class RuntimeFdtContainer : IFdtContainer, IDtmEvents, IDtmEvents2, IDtmScanEvents, IDtmAuditTrailEvents,
         IDtmRedundancyEvents, IDtmSingleDeviceDataAccessEvents, IDtmSingleInstanceDataAccessEvents, IFdtActiveX, IFdtActiveX2,
         IFdtDialog, IFdtTopology, IFdtBulkData, IFdtBtmTopology
     {
         private readonly string m_SchemaPath;
         private readonly string m_DataPath;
+        private readonly IPACTwareSystemInformation m_SystemInformation;
         private readonly HashSet<string> m_Locked = new HashSet<string>();
         private readonly Dictionary<string, bool> m_Online = new Dictionary<string, bool>();
 
-        public RuntimeFdtContainer(string schemaPath, string dataPath)
+        public RuntimeFdtContainer(string schemaPath, string dataPath, IPACTwareSystemInformation systemInformation)
         {
             m_SchemaPath = schemaPath;
             m_DataPath = dataPath;
+            m_SystemInformation = systemInformation;
         }
 
         internal DtmRuntimeFrame Frame { get; set; }
@@ -103,13 +106,25 @@ namespace OEMFDTContainer.Runtime
         // The project topology belongs to the frame; the runtime only knows its DTM instances.
         public string CreateChild(string deviceType, string channelPath) { return null; }
         public bool DeleteChild(string systemTag, string channelPath) { return false; }
-        public string GetChildNodes(string systemTag, string channelPath) { return ""; }
         public string GetParentNodes(string systemTag) { return ""; }
         public bool MoveChild(string systemTag, string destinationChannelPath) { return false; }
         public bool ReleaseDtmForSystemTag(string systemTag) { return true; }
         public IBtm GetBtmForSystemTag(string systemTag) { return null; }
         public string GetBtmInfoList() { return "<FDT/>"; }
         public bool ReleaseBtmForSystemTag(string systemTag) { return true; }
+
+        // The DTMs under a channel of a DTM, read from the frame's project tree.
+        public string GetChildNodes(string systemTag, string channelPath)
+        {
+            StringBuilder sb = new StringBuilder("<FDT xmlns=\"x-schema:DTMSystemTagListSchema.xml\"><DtmChildList>");
+            IPACTwareProjectNode node = (m_SystemInformation as FrameStandIn.FrameSystemInformation)?.Project?.GetProjectNode(systemTag);
+            if (node != null)
+                foreach (IPACTwareProjectNode channel in node.Children)
+                    if (channel.DeviceName == channelPath)
+                        foreach (IPACTwareProjectNode child in channel.Children)
+                            sb.Append("<DtmSystemTag systemTag=\"" + DescriptionEntry.Escape(child.Id) + "\"/>");
+            return sb.Append("</DtmChildList></FDT>").ToString();
+        }
 
         public IDtm GetDtmForSystemTag(string systemTag)
         {
@@ -228,7 +243,7 @@ namespace OEMFDTContainer.Runtime
                 return list;
             };
             IDtmCatalog catalog = new DtmCatalog(source, Path.Combine(settings, "DtmCatalog.txt"));
-            return new DtmRuntimeFrame(catalog, new RuntimeFdtContainer(systemInformation.XMLSchemaPath, Path.Combine(settings, "DtmData")), root);
+            return new DtmRuntimeFrame(catalog, new RuntimeFdtContainer(systemInformation.XMLSchemaPath, Path.Combine(settings, "DtmData"), systemInformation), root);
         }
     }
 
