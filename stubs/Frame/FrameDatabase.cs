@@ -162,7 +162,5 @@ namespace FrameStandIn
             doc.Load(file);
             Root = FrameDataItem.Read(doc.DocumentElement);
         }
-
-        internal void Clear() => Root = new FrameDataItem("Project", null);
     }
 }

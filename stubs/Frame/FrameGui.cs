@@ -127,9 +127,7 @@ namespace FrameStandIn
         public IPACTwareDescriptor Source { get; }
         public IPACTwareControl Control { get; }
         public Form Form { get; }
-        public bool IsProgressWindow => Control == null;
         public string Caption { get; private set; }
-        public double Progress { get; private set; }
         public string ProgressText { get; private set; } = "";
         public bool IsUnloaded { get; private set; }
         public WaitHandle UnloadedHandle => m_Unloaded;
@@ -169,7 +167,6 @@ namespace FrameStandIn
 
         public IAsyncResult BeginProgress(double progress, string text, AsyncCallback callback = null, object state = null)
         {
-            Progress = progress;
             ProgressText = text ?? "";
             Post(() =>
             {

@@ -474,8 +474,6 @@ namespace FrameStandIn
             AddError(source, message);
             return Done(true, callback, state);
         }
-
-        public bool EndAdd(IAsyncResult asyncResult) => End<bool>(asyncResult);
         #endregion
     }
 }

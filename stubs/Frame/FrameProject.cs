@@ -22,8 +22,6 @@ namespace FrameStandIn
             m_Kernel = kernel;
         }
 
-        public int ProjectChanges { get; private set; }
-
         public ReadOnlyCollection<IPACTwareProjectNode> Collection
         {
             get { lock (m_Nodes) return m_Nodes.ToList().AsReadOnly(); }
@@ -165,14 +163,6 @@ namespace FrameStandIn
             pint.EndDisconnect(pint.BeginDisconnect(clsGuid.GetGuid(), force, false, null, null));
         }
 
-        public bool EndDisconnectNode(IAsyncResult asyncResult) => m_Kernel.End<bool>(asyncResult);
-
-        public IAsyncResult BeginTriggerProjectChange(string invokeid, AsyncCallback callback, object state)
-        {
-            ProjectChanges++;
-            return m_Kernel.Done(true, callback, state);
-        }
-
-        public bool EndTriggerProjectChange(IAsyncResult asyncResult) => m_Kernel.End<bool>(asyncResult);
+        public IAsyncResult BeginTriggerProjectChange(string invokeid, AsyncCallback callback, object state) => m_Kernel.Done(true, callback, state);
     }
 }

@@ -65,7 +65,6 @@ namespace PWID.Enumerations
     public enum PACTwareEnumMessageReturn
     {
         OK = 1,
-        Cancel = 2,
         Yes = 6,
         IDYES = Yes,
         PACTware_IDYES = Yes,

@@ -7,7 +7,6 @@ namespace PWID.Exceptions
     public class PACTwareException : Exception
     {
         public PACTwareException(string message) : base(message) { }
-        public PACTwareException(string message, Exception inner) : base(message, inner) { }
     }
 
     public class PACTwareExceptionUserCancel : PACTwareException

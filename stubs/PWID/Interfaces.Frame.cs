@@ -38,9 +38,7 @@ namespace PWID.Interfaces
         IAsyncResult BeginConnectNode(string invokeid, string nodeid, bool withchildren, bool verbose, AsyncCallback callback, object state);
         bool EndConnectNode(IAsyncResult asyncResult);
         IAsyncResult BeginDisconnectNode(string invokeid, string nodeid, bool force, AsyncCallback callback, object state);
-        bool EndDisconnectNode(IAsyncResult asyncResult);
         IAsyncResult BeginTriggerProjectChange(string invokeid, AsyncCallback callback, object state);
-        bool EndTriggerProjectChange(IAsyncResult asyncResult);
     }
 
     public interface IPACTwareDatabase
@@ -72,7 +70,6 @@ namespace PWID.Interfaces
     public interface IPACTwareErrorHandler
     {
         IAsyncResult BeginAdd(string invokeid, IPACTwareDescriptor source, string message, AsyncCallback callback, object state);
-        bool EndAdd(IAsyncResult asyncResult);
     }
 
     // Frame actions; newer frames also offer IPACTwareAction2.

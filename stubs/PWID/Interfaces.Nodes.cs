@@ -8,11 +8,10 @@ using PWID.EventArgs;
 
 namespace PWID.Interfaces
 {
-    // Every object the frame knows has an id and an object type.
+    // Every object the frame knows has an id.
     public interface IPACTwareDescriptor
     {
         string Id { get; }
-        PACTwareEnumObjectTyp ObjectTyp { get; }
     }
 
     public interface IPACTwareFactory
