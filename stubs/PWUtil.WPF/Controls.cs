@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using PWID.Enumerations;
-using PWID.EventArgs;
 using PWID.Interfaces;
 using PWUtil.WPF.Interfaces;
 using PWUtil5;
@@ -68,12 +67,8 @@ namespace PWUtil.WPF.Controls
 
         public IPACTwareDescriptor SourceObject { get; private set; }
         public IPACTwareWindow Wnd { get; private set; }
-        public bool Initialized { get; private set; }
-        public System.Drawing.Size StandardSize { get; private set; }
 
         int IPACTwareControl.Language => m_Language;
-
-        public event EventHandler<PACTwareEventCancelBaseArgs> RequestUnloadEvent;
 
         public IAsyncResult BeginInitialize(string invokeid, IPACTwareWindow window, IPACTwareDescriptor source, int language, AsyncCallback callback, object state)
         {
@@ -83,8 +78,7 @@ namespace PWUtil.WPF.Controls
                 Wnd = window;
                 SourceObject = source;
                 if (language != 0) m_Language = language;
-                Initialized = OnControlInitialise();
-                result.SetAsCompleted(Initialized, true);
+                result.SetAsCompleted(OnControlInitialise(), true);
             }
             catch (Exception ex)
             {
@@ -95,20 +89,12 @@ namespace PWUtil.WPF.Controls
 
         public bool EndInitialize(IAsyncResult asyncResult) => AsyncResultFactory.EndActionBool(asyncResult);
 
-        public void ChangeLanguage(int language)
-        {
-            m_Language = language;
-            if (Initialized) OnLanguage();
-        }
-
         public IAsyncResult BeginUnload(string invokeid, AsyncCallback callback, object state)
         {
             var result = new AsyncResult<bool>(callback, state);
             try
             {
-                bool ok = OnControlUnload();
-                if (ok) Initialized = false;
-                result.SetAsCompleted(ok, true);
+                result.SetAsCompleted(OnControlUnload(), true);
             }
             catch (Exception ex)
             {
@@ -127,11 +113,8 @@ namespace PWUtil.WPF.Controls
 
         protected virtual void OnLoaded() { }
 
-        protected void OnRequestUnloadEvent(PACTwareEventCancelBaseArgs e) => RequestUnloadEvent?.Invoke(this, e);
-
         protected void SetStandardSize(System.Drawing.Size size)
         {
-            StandardSize = size;
             if (size.Width > 0 && size.Height > 0)
             {
                 Width = size.Width;

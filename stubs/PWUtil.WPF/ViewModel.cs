@@ -1,16 +1,10 @@
 // Stand-in for the maker's WPF utility library (PWUtil.WPF): view model bases and commands.
 using System;
-using System.ComponentModel;
 using System.Windows.Input;
 
 namespace PWUtil.WPF.Classes.AbstractBaseClasses.ViewModel
 {
-    public abstract class clsVMAbstractBase : INotifyPropertyChanged
-    {
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        protected void OnPropertyChanged(string propertyname) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyname));
-    }
+    public abstract class clsVMAbstractBase { }
 }
 
 namespace PWUtil.WPF.Classes.ViewModel

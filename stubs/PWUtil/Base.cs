@@ -35,8 +35,6 @@ namespace PWUtil5
         protected virtual string IPACTwareInfomation_Name => GetType().Name;
 
         public string Id => IPACTwareDescriptor_id;
-
-        public PACTwareEnumObjectTyp ObjectTyp => IPACTwareDescriptor_ObjectTyp;
     }
 
     public enum enumPWActionState
@@ -59,8 +57,6 @@ namespace PWUtil5
         }
 
         protected IPACTwareUIKernel UIKernel { get; private set; }
-
-        public enumPWActionState State => (enumPWActionState)m_State;
 
         public string ErrorText { get; private set; } = "";
 

@@ -7,16 +7,11 @@ namespace PWUtil5
     public enum enumPWDebugLevel
     {
         Error = 1,
-        Warning = 2,
-        Info = 3,
-        Trace = 4,
     }
 
     public enum enumPWIDDebugArea
     {
-        General = 0,
         GUID_Interface = 1,
-        GUID_Fdt = 2,
     }
 
     public class clsFdtBase

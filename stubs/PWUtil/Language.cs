@@ -7,12 +7,7 @@ using System.Text;
 
 namespace PWUtil.Language.Interfaces
 {
-    public interface ILanguage
-    {
-        int LCID { get; }
-        string GetString(string section, string key, string defaulttext, params string[] args);
-        void SetLanguageLCID(int lcid);
-    }
+    public interface ILanguage { }
 }
 
 namespace PWUtil.Language.Classes
@@ -25,8 +20,6 @@ namespace PWUtil.Language.Classes
     {
         private readonly string m_Folder;
         private readonly Dictionary<string, string> m_Texts = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-
-        public Language() : this(null) { }
 
         public Language(string folder)
         {
@@ -80,8 +73,6 @@ namespace PWUtil5
 {
     public class clsLanguage : PWUtil.Language.Classes.Language
     {
-        public clsLanguage() { }
-
         public clsLanguage(string folder) : base(folder) { }
 
         public void SetLanguageLcid(int lcid) => SetLanguageLcid(lcid, false);

@@ -8,8 +8,8 @@ using PWID.Interfaces;
 
 namespace PWUtil5
 {
-    // The frame initialises the control with its window, source object and language, changes the
-    // language and unloads it; each step calls the matching virtual of the derived control.
+    // The frame initialises the control with its window, source object and language and unloads it;
+    // each step calls the matching virtual of the derived control.
     public class ctrlPWBase : UserControl, IPACTwareControl
     {
         public ctrlPWBase() : this(null, PACTwareEnumUserinterfaceType.Unknown, "") { }
@@ -28,7 +28,6 @@ namespace PWUtil5
         public string UiTypInfo { get; }
         public int Language { get; private set; }
         public bool Initialized { get; private set; }
-        public Size StandardSize { get; private set; }
 
         public event EventHandler<PACTwareEventCancelBaseArgs> RequestUnloadEvent;
 
@@ -51,12 +50,6 @@ namespace PWUtil5
         }
 
         public bool EndInitialize(IAsyncResult asyncResult) => AsyncResultFactory.EndActionBool(asyncResult);
-
-        public void ChangeLanguage(int language)
-        {
-            Language = language;
-            if (Initialized) OnLanguage();
-        }
 
         // The result stays open until ActionUnload completes it (a derived control may wait for its content).
         public IAsyncResult BeginUnload(string invokeid, AsyncCallback callback, object state)
@@ -95,7 +88,6 @@ namespace PWUtil5
 
         protected void SetStandardSize(Size size)
         {
-            StandardSize = size;
             if (size.Width > 0 && size.Height > 0) Size = size;
         }
 
