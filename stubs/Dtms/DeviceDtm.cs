@@ -116,11 +116,6 @@ namespace DtmStandIn
         public bool DownloadRequest(string invokeId, string parameterPath) { return StartTransfer(invokeId, true); }
         public bool UploadRequest(string invokeId, string parameterPath) { return StartTransfer(invokeId, false); }
 
-        public bool CancelAction(string invokeId)
-        {
-            lock (m_TransferLock) { return m_TransferId == invokeId && CancelOperation(); }
-        }
-
         // Copies the data set to the device (download) or from it (upload) on a worker thread, then reports the end.
         private bool StartTransfer(string invokeId, bool download)
         {

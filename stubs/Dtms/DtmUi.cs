@@ -43,7 +43,6 @@ namespace DtmStandIn
     public class DtmUserControl : UserControl
     {
         private readonly StandInDtm m_Dtm;
-        private readonly int m_FunctionId;
         private readonly TableLayoutPanel m_Table = new TableLayoutPanel();
         private readonly Dictionary<string, TextBox> m_Boxes = new Dictionary<string, TextBox>();
         private readonly Label m_Message = new Label();
@@ -52,7 +51,6 @@ namespace DtmStandIn
         public DtmUserControl(StandInDtm dtm, int functionId)
         {
             m_Dtm = dtm;
-            m_FunctionId = functionId;
             m_Table.ColumnCount = 2;
             m_Table.Dock = DockStyle.Fill;
             m_Table.AutoScroll = true;

@@ -136,36 +136,12 @@ namespace DtmStandIn
             return true;
         }
 
-        public string GetInformation(string request)
-        {
-            return "<FDT><DtmInfo name=\"" + Esc(Entry.Name) + "\" vendor=\"" + Esc(Entry.Vendor.Name) + "\" version=\"" + Esc(Entry.Version)
-                + "\" deviceType=\"" + Esc(Entry.DeviceType) + "\" fdtVersion=\"" + Entry.FdtVersion + "\"/></FDT>";
-        }
-
         public string GetFunctions(string operationState)
         {
             StringBuilder sb = new StringBuilder("<FDT xmlns=\"x-schema:DTMFunctionsSchema.xml\" defaultFunctionId=\"" + FunctionParameter + "\"><Functions>");
             foreach (FunctionItem f in Functions.FunctionItems)
                 sb.Append("<Function functionId=\"" + ((ExecutableFunction)f).FunctionId + "\" name=\"" + Esc(f.Label) + "\"/>");
             return sb.Append("</Functions></FDT>").ToString();
-        }
-
-        public bool InvokeFunctionRequest(string invokeId, string functionCall)
-        {
-            Match m = Regex.Match(functionCall ?? "", "functionId\\s*=\\s*\"(\\d+)\"");
-            if (!m.Success)
-                return false;
-            OpenUserInterface(int.Parse(m.Groups[1].Value));
-            Raise<IDtmEvents>(c => c.OnInvokedFunctionFinished(invokeId, true));
-            return true;
-        }
-
-        public bool SetLanguage(int languageId) { return true; }
-
-        public bool PrepareToRelease()
-        {
-            Raise<IDtmEvents>(c => c.OnPreparedToRelease(SystemTag));
-            return true;
         }
         #endregion
 

@@ -4,17 +4,8 @@ using System;
 namespace Fdt.Communication
 {
     using Fdt.Datatypes;
-    using Fdt.Dtm.Network;
 
-    public class CommunicationError
-    {
-        public CommunicationError(string message)
-        {
-            Message = message;
-        }
-
-        public string Message { get; private set; }
-    }
+    public class CommunicationError { }
 
     public enum ScanMode
     {
@@ -50,17 +41,7 @@ namespace Fdt.Communication
         SetByDeviceInfo,
     }
 
-    public class DeviceAddressInfo
-    {
-        public DeviceAddressInfo(string systemTag, DeviceAddress address)
-        {
-            SystemTag = systemTag;
-            Address = address;
-        }
-
-        public string SystemTag { get; private set; }
-        public DeviceAddress Address { get; private set; }
-    }
+    public class DeviceAddressInfo { }
 }
 
 namespace Fdt.Datatypes
@@ -69,12 +50,6 @@ namespace Fdt.Datatypes
 
     public class DeviceScanValue
     {
-        public DeviceScanValue(string protocolSpecificName, string value)
-        {
-            ProtocolSpecificName = protocolSpecificName;
-            Value = value;
-        }
-
         public string ProtocolSpecificName { get; private set; }
         public string Value { get; private set; }
     }

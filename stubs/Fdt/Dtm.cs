@@ -27,7 +27,6 @@ namespace Fdt.Dtm
     public class DeviceIdentInfo
     {
         public Guid ProtocolId { get; set; }
-        public IGeneralDeviceIdentificationInfo DeviceIdentification { get; set; }
     }
 }
 
@@ -82,22 +81,11 @@ namespace Fdt.Dtm.Network
 
     public class DeviceAddress
     {
-        public DeviceAddress(string address)
-        {
-            Address = address;
-        }
-
         public string Address { get; private set; }
     }
 
     public class AddressInfo
     {
-        public AddressInfo(Guid protocolId, IEnumerable<DeviceAddress> deviceAddresses)
-        {
-            ProtocolId = protocolId;
-            DeviceAddresses = new FdtList<DeviceAddress>(deviceAddresses);
-        }
-
         public Guid ProtocolId { get; private set; }
         public FdtList<DeviceAddress> DeviceAddresses { get; private set; }
     }

@@ -4,11 +4,7 @@ using System.Collections.Generic;
 
 namespace Fdt
 {
-    public class FdtList<T> : List<T>
-    {
-        public FdtList() { }
-        public FdtList(IEnumerable<T> items) : base(items) { }
-    }
+    public class FdtList<T> : List<T> { }
 
     public enum ApplicationId
     {
@@ -35,12 +31,6 @@ namespace Fdt
 
     public class ProgressInfo
     {
-        public ProgressInfo(int percentComplete, string message)
-        {
-            PercentComplete = percentComplete;
-            Message = message;
-        }
-
         public int PercentComplete { get; private set; }
         public string Message { get; private set; }
     }
@@ -49,14 +39,7 @@ namespace Fdt
 
     public class BusCategory
     {
-        public BusCategory(Guid protocolId, string name)
-        {
-            ProtocolId = protocolId;
-            Name = name;
-        }
-
         public Guid ProtocolId { get; private set; }
-        public string Name { get; private set; }
     }
 
     public class SimpleIdentAttribute

@@ -1,27 +1,13 @@
 // Stand-in for the FDT 1.2 interface library (Jigfdt.Fdt100): plain .NET interfaces, XML documents passed as strings.
 namespace Jigfdt.Fdt100
 {
-    public interface IDtm
-    {
-        bool Environment(string systemTag, IFdtContainer container);
-        bool InitNew(string deviceType);
-        string GetInformation(string request);
-        string GetFunctions(string operationState);
-        bool InvokeFunctionRequest(string invokeId, string functionCall);
-        bool SetLanguage(int languageId);
-        bool PrepareToRelease();
-    }
+    public interface IDtm { }
 
     public interface IDtm2 { }
 
     public interface IBtm { }
 
-    public interface IDtmOnlineParameter
-    {
-        bool UploadRequest(string invokeId, string parameterPath);
-        bool DownloadRequest(string invokeId, string parameterPath);
-        bool CancelAction(string invokeId);
-    }
+    public interface IDtmOnlineParameter { }
 
     public interface IDtmSingleDeviceDataAccess { }
 

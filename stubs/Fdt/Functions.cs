@@ -47,25 +47,12 @@ namespace Fdt.Dtm.Functions
 
     public class StandardActionItem
     {
-        public StandardActionItem(StandardActionId actionId, bool enabled)
-        {
-            ActionId = actionId;
-            Enabled = enabled;
-        }
-
         public StandardActionId ActionId { get; private set; }
         public bool Enabled { get; set; }
     }
 
     public class ApplicationSpecificActionItem
     {
-        public ApplicationSpecificActionItem(int actionId, string label, bool enabled)
-        {
-            ActionId = actionId;
-            Label = label;
-            Enabled = enabled;
-        }
-
         public int ActionId { get; private set; }
         public string Label { get; set; }
         public bool Enabled { get; set; }

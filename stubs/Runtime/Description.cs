@@ -82,7 +82,6 @@ namespace OEMFDTContainer.Runtime
         public IDeviceClassificationEntry[] Classifications { get; private set; }
         public IDeviceIdentificationEntry[] DeviceIdentifications { get; private set; }
 
-        public string FileName { get; private set; }
         public string ImplementationType { get; private set; }
         public string DeviceType { get; private set; }
         public string Description { get; private set; }
@@ -114,7 +113,6 @@ namespace OEMFDTContainer.Runtime
             if (root == null || root.LocalName != "DtmType" || root.GetAttribute("id").Length == 0)
                 return null;
             DescriptionEntry e = new DescriptionEntry();
-            e.FileName = file;
             e.Document = root;
             e.Id = root.GetAttribute("id");
             e.Name = Attr(root, "name", e.Id);

@@ -36,9 +36,9 @@ namespace OEMFDTContainer.Runtime
     }
 
     // The runtime's own FDT container: the frame's container forwards every DTM callback here.
-    // It keeps the data set locks and the last online state of each DTM, hands out the DTM objects
-    // it hosts by system tag, lists a channel's children from the frame's project tree, and leaves the
-    // rest of the topology, dialogs and ActiveX to the frame.
+    // It keeps the data set locks of each DTM, hands out the DTM objects it hosts by system tag, lists a
+    // channel's children from the frame's project tree, and leaves the rest of the topology, dialogs and
+    // ActiveX to the frame.
     public class RuntimeFdtContainer : IFdtContainer, IDtmEvents, IDtmEvents2, IDtmScanEvents, IDtmAuditTrailEvents,
         IDtmRedundancyEvents, IDtmSingleDeviceDataAccessEvents, IDtmSingleInstanceDataAccessEvents, IFdtActiveX, IFdtActiveX2,
         IFdtDialog, IFdtTopology, IFdtBulkData, IFdtBtmTopology
@@ -47,7 +47,6 @@ namespace OEMFDTContainer.Runtime
         private readonly string m_DataPath;
         private readonly IPACTwareSystemInformation m_SystemInformation;
         private readonly HashSet<string> m_Locked = new HashSet<string>();
-        private readonly Dictionary<string, bool> m_Online = new Dictionary<string, bool>();
 
         public RuntimeFdtContainer(string schemaPath, string dataPath, IPACTwareSystemInformation systemInformation)
         {
@@ -58,17 +57,12 @@ namespace OEMFDTContainer.Runtime
 
         internal DtmRuntimeFrame Frame { get; set; }
 
-        public bool IsOnline(string systemTag)
-        {
-            lock (m_Online) { bool on; return m_Online.TryGetValue(systemTag ?? "", out on) && on; }
-        }
-
         public string GetXmlSchemaPath() { return m_SchemaPath; }
         public bool LockDataSet(string systemTag) { lock (m_Locked) { return m_Locked.Add(systemTag); } }
         public bool UnlockDataSet(string systemTag) { lock (m_Locked) { return m_Locked.Remove(systemTag); } }
         public bool SaveRequest(string systemTag) { lock (m_Locked) { return !m_Locked.Contains(systemTag); } }
 
-        public void OnOnlineStateChanged(string systemTag, bool onlineState) { lock (m_Online) { m_Online[systemTag ?? ""] = onlineState; } }
+        public void OnOnlineStateChanged(string systemTag, bool onlineState) { }
         public void OnApplicationClosed(string invokeId) { }
         public void OnChannelFunctionChanged(string systemTag, string channelPath) { }
         public void OnDownloadFinished(string invokeId, bool success) { }
@@ -111,6 +105,7 @@ namespace OEMFDTContainer.Runtime
         public bool ReleaseDtmForSystemTag(string systemTag) { return true; }
         public IBtm GetBtmForSystemTag(string systemTag) { return null; }
         public string GetBtmInfoList() { return "<FDT/>"; }
+        public string GetDtmInfoList() { return "<FDT/>"; }
         public bool ReleaseBtmForSystemTag(string systemTag) { return true; }
 
         // The DTMs under a channel of a DTM, read from the frame's project tree.
@@ -132,24 +127,8 @@ namespace OEMFDTContainer.Runtime
             return frame == null ? null : frame.FindDtm(systemTag) as IDtm;
         }
 
-        public string GetDtmInfoList()
-        {
-            StringBuilder sb = new StringBuilder("<FDT><DtmInfoList>");
-            DtmRuntimeFrame frame = Frame;
-            if (frame != null)
-                foreach (IDeviceTypeInfoEntry e in frame.DtmCatalog.DeviceTypes)
-                    sb.Append("<DtmInfo id=\"" + DescriptionEntry.Escape(e.Id) + "\" name=\"" + DescriptionEntry.Escape(e.Name) + "\"/>");
-            return sb.Append("</DtmInfoList></FDT>").ToString();
-        }
-
-        public string GetInstanceRelatedPath(string systemTag) { return EnsureFolder(Path.Combine(m_DataPath, "Instances", (systemTag ?? "").Trim('{', '}'))); }
-        public string GetProjectRelatedPath(string systemTag) { return EnsureFolder(Path.Combine(m_DataPath, "Project")); }
-
-        private static string EnsureFolder(string path)
-        {
-            Directory.CreateDirectory(path);
-            return path;
-        }
+        public string GetInstanceRelatedPath(string systemTag) { return Path.Combine(m_DataPath, "Instances", (systemTag ?? "").Trim('{', '}')); }
+        public string GetProjectRelatedPath(string systemTag) { return Path.Combine(m_DataPath, "Project"); }
     }
 
     // DTM instances are created from the implementation type named by their catalogue entry; without
@@ -247,21 +226,9 @@ namespace OEMFDTContainer.Runtime
         }
     }
 
-    // Start-up of the FDT 3 part of the runtime; done once per process.
+    // Start-up of the FDT 3 part of the runtime; the stand-in has nothing to start.
     public static class RuntimeFrameFdt3Initializer
     {
-        private static readonly object s_Lock = new object();
-
-        public static bool Initialized { get; private set; }
-
-        public static void Initialize(bool reinitialize)
-        {
-            lock (s_Lock)
-            {
-                if (Initialized && !reinitialize)
-                    return;
-                Initialized = true;
-            }
-        }
+        public static void Initialize(bool reinitialize) { }
     }
 }
