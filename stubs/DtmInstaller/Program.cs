@@ -8,13 +8,13 @@ using System.Xml.Linq;
 
 namespace DtmInstallerStandIn
 {
-    // Usage: PACTwareDtmInstaller <file.dtmpkg | folder> [-y] [-nugetsrc:<fdt3 folder>]
+    // Usage: PACTwareDtmInstaller <file.dtmpkg> [-y] -nugetsrc:<fdt3 folder>
     // A package is a zip holding a manifest: a DtmType description (format: stubs/Dtms/README-format.md), manifest.xml
     // or another .xml at its root. It is unpacked into <nugetsrc>\DTMs\<vendor>.<name>.<version>\, where the runtime
     // catalogue lists it as an FDT 3 DTM. Exit codes as the plug-in reads them.
     public static class Program
     {
-        public const int Ok = 0, NoArgs = -1, NoPackage = -2, PathNotFound = -3, NoPackageInFolder = -4,
+        public const int Ok = 0, NoArgs = -1, NoPackage = -2, PathNotFound = -3,
             BaseNotCreated = -5, NoDeployPath = -6, AlreadyInstalled = -7, DeployNotCreated = -8,
             NoManifest = -9, InstallFailed = -12;
         public const string ManifestName = "manifest.xml";
@@ -22,7 +22,7 @@ namespace DtmInstallerStandIn
         public static int Main(string[] args)
         {
             if (args == null || args.Length == 0)
-                return Fail(NoArgs, "No arguments. Usage: PACTwareDtmInstaller <file.dtmpkg|folder> [-y] [-nugetsrc:<folder>]");
+                return Fail(NoArgs, "No arguments. Usage: PACTwareDtmInstaller <file.dtmpkg> [-y] -nugetsrc:<folder>");
             string package = null, baseDir = null;
             foreach (string a in args)
             {
@@ -32,33 +32,16 @@ namespace DtmInstallerStandIn
                     package = LocalPath(a);   // other switches (-y): nothing is ever asked
             }
             if (string.IsNullOrEmpty(package))
-                return Fail(NoPackage, "No DTM package file or folder given.");
-
-            List<string> files = new List<string>();
-            if (File.Exists(package))
-                files.Add(package);
-            else if (Directory.Exists(package))
-            {
-                files.AddRange(Directory.GetFiles(package, "*.dtmpkg").OrderBy(f => f, StringComparer.OrdinalIgnoreCase));
-                if (files.Count == 0)
-                    return Fail(NoPackageInFolder, "No .dtmpkg file in " + package);
-            }
-            else
+                return Fail(NoPackage, "No DTM package file given.");
+            if (!File.Exists(package))
                 return Fail(PathNotFound, "Not found: " + package);
-
             if (string.IsNullOrEmpty(baseDir))
-                baseDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "FDT3");
+                return Fail(NoDeployPath, "No FDT 3 folder given (-nugetsrc).");
+
             string dtmsDir = Path.Combine(baseDir, "DTMs");
             try { Directory.CreateDirectory(dtmsDir); }
             catch (Exception ex) { return Fail(BaseNotCreated, "Cannot create " + dtmsDir + ": " + ex.Message); }
-
-            foreach (string file in files)
-            {
-                int rc = Install(file, dtmsDir);
-                if (rc != Ok)
-                    return rc;
-            }
-            return Ok;
+            return Install(package, dtmsDir);
         }
 
         // Installs one package; the target folder is removed again when unpacking fails.

@@ -1,6 +1,5 @@
 // Stand-in for the maker's utility library (PWUtil5): device and diagnosis icons; the art is missing, so they are blank.
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using PWID.Enumerations;
@@ -9,8 +8,10 @@ namespace PWUtil5.Resources.Images
 {
     internal static class clsBlankIcon
     {
+        public static readonly Icon Blank = Create();
+
         // A fully transparent 32-bit 16x16 icon, written as .ico data so no native icon handle is needed.
-        public static Icon Create()
+        private static Icon Create()
         {
             const int size = 16;
             using (var ms = new MemoryStream())
@@ -32,26 +33,9 @@ namespace PWUtil5.Resources.Images
     }
 }
 
-namespace PWUtil5.Resources
-{
-    internal static class clsIconCache
-    {
-        private static readonly Dictionary<string, Icon> m_Icons = new Dictionary<string, Icon>();
-
-        public static Icon Get(string key)
-        {
-            lock (m_Icons)
-            {
-                if (!m_Icons.TryGetValue(key, out Icon icon)) m_Icons[key] = icon = Images.clsBlankIcon.Create();
-                return icon;
-            }
-        }
-    }
-}
-
 namespace PWUtil5
 {
-    using PWUtil5.Resources;
+    using PWUtil5.Resources.Images;
 
     public enum enumDtmIconType
     {
@@ -64,12 +48,12 @@ namespace PWUtil5
 
     public static class DtmIcons
     {
-        public static Icon GetIcon(enumDtmIconType type) => clsIconCache.Get("Dtm." + type);
+        public static Icon GetIcon(enumDtmIconType type) => clsBlankIcon.Blank;
     }
 
     public static class DiagnosisInfo
     {
-        public static Icon GetIcon(PACTwareEnumProjectNodeDiagnosisState state) => clsIconCache.Get("Diagnosis." + state);
+        public static Icon GetIcon(PACTwareEnumProjectNodeDiagnosisState state) => clsBlankIcon.Blank;
 
         public static string GetText(PACTwareEnumProjectNodeDiagnosisState state) => state.ToString();
     }
