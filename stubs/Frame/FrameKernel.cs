@@ -353,14 +353,7 @@ namespace FrameStandIn
         // The user accepts the modal window: the first list entry is selected and an OK button pressed.
         private void AcceptModal(FrameWindow window)
         {
-            var controls = new List<Control>();
-            var todo = new Queue<Control>(window.Form.Controls.Cast<Control>());
-            while (todo.Count > 0)
-            {
-                Control c = todo.Dequeue();
-                controls.Add(c);
-                foreach (Control sub in c.Controls) todo.Enqueue(sub);
-            }
+            List<Control> controls = All(window.Form).ToList();
             foreach (ListView list in controls.OfType<ListView>())
                 if (list.SelectedItems.Count == 0 && list.Items.Count > 0) list.Items[0].Selected = true;
             Button ok = controls.OfType<Button>().FirstOrDefault(b => b.Text.Trim().ToUpperInvariant() == "OK" || b.Name.ToUpperInvariant().EndsWith("OK"));
