@@ -55,8 +55,10 @@ static class Program
     {
         foreach (IPACTwareCatalogueNode c in Kernel.UpdateCatalogue())
             Console.WriteLine("  " + c.Name + " | " + c.Vendor + " | DTM " + c.DTMVersion + " | protocols " +
-                string.Join(", ", c.SupportedProtocols.Concat(c.RequiredProtocols).Select(p => p.Name)));
-        Show(Entry("StandIn Pressure Transmitter"), PACTwareEnumUserinterfaceType.StatusDlg, "", "catalogue-entry.png", true);
+                string.Join(", ", c.SupportedProtocols.Concat(c.RequiredProtocols).Select(p => p.Name)) + " | " + c.Description);
+        var info = (FrameWindow)Show(Entry("StandIn Pressure Transmitter"), PACTwareEnumUserinterfaceType.StatusDlg, "", "catalogue-entry.png", false);
+        Kernel.Gui.Invoke(() => Controls(info.Form).OfType<Button>().Single(b => b.DialogResult == DialogResult.OK).PerformClick());
+        Console.WriteLine("  closed the info screen with OK: " + info.UnloadedHandle.WaitOne(5000));
         var result = Device.EndGetCatalogueNodes(Device.BeginGetCatalogueNodes(clsGuid.GetGuid(), new CancellationToken(true), null, null));
         Console.WriteLine("  cancelled update: " + (result == null ? "null" : result.Count + " entries") + ", list kept: " + Device.CatalogueNodes.Count + " entries");
     }
@@ -88,7 +90,12 @@ static class Program
         Console.WriteLine("  tag applied in the DTM window: node tag " + node.Tagname + ", caption " + node.Caption + ", " + node.ChangeState);
         Console.WriteLine("  closed the parameter window through the DTM: " + Kernel.CloseWindow(window));
         IPACTwareWindow props = Show(node, PACTwareEnumUserinterfaceType.UserTyp, "", "properties-window.png", false);
-        Kernel.Gui.Invoke(() => { ((Control)((FrameWindow)props).Control).Controls.Find("txtDesc", true)[0].Text = "installed 2026"; });
+        Kernel.Gui.Invoke(() =>
+        {
+            var box = (TextBox)((Control)((FrameWindow)props).Control).Controls.Find("txtDesc", true)[0];
+            box.Focus();
+            if (!box.ReadOnly) box.Text = "installed 2026";
+        });
         Kernel.CloseWindow(props);
         Console.WriteLine("  comment kept on the node: " + node.Comment);
 
@@ -178,7 +185,6 @@ static class Program
     static void Install()
     {
         string good = Package("Flow", true), broken = Package("Broken", false);
-        Environment.CurrentDirectory = Dir;
         foreach (string file in new[] { good, broken })
         {
             var picker = new Thread(() => PickFile(file));
@@ -212,11 +218,16 @@ static class Program
                 Picked.Add(dialog);
                 // The dialog may still be setting itself up: the user reads it first.
                 Thread.Sleep(500);
-                dialog.Invoke((Action)(() =>
-                {
-                    Controls(dialog).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown && !(c.GetType().Name == "DirComboBox")).Text = Path.GetFileName(file);
-                    Controls(dialog).OfType<Button>().First(b => b.Text == "Open").PerformClick();
-                }));
+                // It opens in the folder it remembers, which may hold another package of that name or be gone (it then
+                // refuses every path with a message box): the user goes to the package's folder, then types its full path.
+                // The frame's GUI thread waits meanwhile: a long path scrolls the box, and Mono's X11 driver then waits for
+                // an event that a second thread reading the display can take away for good.
+                foreach (string text in new[] { Path.GetDirectoryName(file), file })
+                    Kernel.Gui.Invoke(() => dialog.Invoke((Action)(() =>
+                    {
+                        Controls(dialog).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown && !(c.GetType().Name == "DirComboBox")).Text = text;
+                        Controls(dialog).OfType<Button>().First(b => b.Text == "Open").PerformClick();
+                    })));
                 return;
             }
             Thread.Sleep(50);

@@ -63,7 +63,7 @@ namespace DtmStandIn
             if (parent == null)
                 throw new DTMException("<" + Tag + "> has no communication DTM above it; the device cannot be reached.");
             string channel;
-            SimulatedDevice device = parent.FindDevice(Address, out channel);
+            SimulatedDevice device = parent.FindDevice(SystemTag, Address, out channel);
             if (device == null)
                 throw new DTMException("No device answers at address " + Address + " on " + channel + ".");
             if (!string.Equals(device.DeviceType, Entry.DeviceType, StringComparison.OrdinalIgnoreCase))
@@ -136,11 +136,6 @@ namespace DtmStandIn
 
         public bool DownloadRequest(string invokeId, string parameterPath) { return StartTransfer(invokeId, true); }
         public bool UploadRequest(string invokeId, string parameterPath) { return StartTransfer(invokeId, false); }
-
-        public bool CancelAction(string invokeId)
-        {
-            lock (m_TransferLock) { return m_TransferId == invokeId && CancelOperation(); }
-        }
 
         // Copies the data set to the device (download) or from it (upload) on a worker thread, then reports the end.
         private bool StartTransfer(string invokeId, bool download)

@@ -136,36 +136,12 @@ namespace DtmStandIn
             return true;
         }
 
-        public string GetInformation(string request)
-        {
-            return "<FDT><DtmInfo name=\"" + Esc(Entry.Name) + "\" vendor=\"" + Esc(Entry.Vendor.Name) + "\" version=\"" + Esc(Entry.Version)
-                + "\" deviceType=\"" + Esc(Entry.DeviceType) + "\" fdtVersion=\"" + Entry.FdtVersion + "\"/></FDT>";
-        }
-
         public string GetFunctions(string operationState)
         {
             StringBuilder sb = new StringBuilder("<FDT xmlns=\"x-schema:DTMFunctionsSchema.xml\" defaultFunctionId=\"" + FunctionParameter + "\"><Functions>");
             foreach (FunctionItem f in Functions.FunctionItems)
                 sb.Append("<Function functionId=\"" + ((ExecutableFunction)f).FunctionId + "\" name=\"" + Esc(f.Label) + "\"/>");
             return sb.Append("</Functions></FDT>").ToString();
-        }
-
-        public bool InvokeFunctionRequest(string invokeId, string functionCall)
-        {
-            Match m = Regex.Match(functionCall ?? "", "functionId\\s*=\\s*\"(\\d+)\"");
-            if (!m.Success)
-                return false;
-            OpenUserInterface(int.Parse(m.Groups[1].Value));
-            Raise<IDtmEvents>(c => c.OnInvokedFunctionFinished(invokeId, true));
-            return true;
-        }
-
-        public bool SetLanguage(int languageId) { return true; }
-
-        public bool PrepareToRelease()
-        {
-            Raise<IDtmEvents>(c => c.OnPreparedToRelease(SystemTag));
-            return true;
         }
         #endregion
 
@@ -361,20 +337,13 @@ namespace DtmStandIn
             get { return Channels.ConvertAll(c => new CommChannelInfo(c.Name, new[] { c.Protocol })).ToArray(); }
         }
 
-        // The simulated device at address on one of the channels (null when none answers).
-        public SimulatedDevice FindDevice(string address, out string channel)
+        // The simulated device at address on the channel the frame lists the child DTM under (null when none answers).
+        public SimulatedDevice FindDevice(string systemTag, string address, out string channel)
         {
-            foreach (StandInChannel c in Channels)
-            {
-                SimulatedDevice d = Bus.Find(c.Name, address);
-                if (d != null)
-                {
-                    channel = c.Name;
-                    return d;
-                }
-            }
-            channel = Channels.Count > 0 ? Channels[0].Name : "";
-            return null;
+            string child = "\"" + DescriptionEntry.Escape(systemTag) + "\"", list = "";
+            StandInChannel own = Channels.Find(c => { Raise<IFdtTopology>(t => list = t.GetChildNodes(SystemTag, c.Name) ?? ""); return list.Contains(child); });
+            channel = own == null ? "" : own.Name;
+            return Bus.Find(channel, address);
         }
 
         internal void SendScanResponse(string invokeId, string response)

@@ -41,6 +41,8 @@ namespace FrameStandIn
         public string LocalMachineRegistryPath => "SOFTWARE\\PACTware\\PACTware 6.0\\";
         public string LocalMachineRegistryCorePath => "SOFTWARE\\PACTware\\PACTware 6.0\\Core\\";
         public RegistryKey KeyMain { get; }
+        // The project tree the runtime stand-in answers the DTMs' topology requests from.
+        internal IPACTwareProject Project { get; set; }
     }
 
     // A message box the frame was asked to show, and the answer it gave.
@@ -71,6 +73,7 @@ namespace FrameStandIn
             m_SystemInformation = new FrameSystemInformation(systemPath);
             m_Gui = FrameGuiThread.Shared;
             m_Project = new FrameProject(this);
+            m_SystemInformation.Project = m_Project;
             m_Database = new FrameDatabase(this);
         }
 
@@ -326,6 +329,9 @@ namespace FrameStandIn
                 if (!ok) window.Close();
             }
             if (!ok) return null;
+            // A status dialog closes when a button of its control sets a dialog result, as a dialog does.
+            if (uityp == PACTwareEnumUserinterfaceType.StatusDlg)
+                m_Gui.Invoke(() => { foreach (Button b in All(window.Form).OfType<Button>().Where(b => b.DialogResult != DialogResult.None)) b.Click += (s, e) => window.BeginUnload(clsGuid.GetGuid()); });
             m_Gui.Invoke(() => window.Form.Show());
             return window;
         }
@@ -342,17 +348,12 @@ namespace FrameStandIn
             return window;
         }
 
+        private static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+
         // The user accepts the modal window: the first list entry is selected and an OK button pressed.
         private void AcceptModal(FrameWindow window)
         {
-            var controls = new List<Control>();
-            var todo = new Queue<Control>(window.Form.Controls.Cast<Control>());
-            while (todo.Count > 0)
-            {
-                Control c = todo.Dequeue();
-                controls.Add(c);
-                foreach (Control sub in c.Controls) todo.Enqueue(sub);
-            }
+            List<Control> controls = All(window.Form).ToList();
             foreach (ListView list in controls.OfType<ListView>())
                 if (list.SelectedItems.Count == 0 && list.Items.Count > 0) list.Items[0].Selected = true;
             Button ok = controls.OfType<Button>().FirstOrDefault(b => b.Text.Trim().ToUpperInvariant() == "OK" || b.Name.ToUpperInvariant().EndsWith("OK"));
@@ -368,7 +369,7 @@ namespace FrameStandIn
         public IPACTwareErrorHandler ErrorHandler => this;
         public IPACTwareAction Action => this;
         public IPACTwareUIKernel UserInterface => this;
-        public emPWUserRole UserRole => emPWUserRole.allRights;
+        public emPWUserRole UserRole => emPWUserRole.administrator;
         #endregion
 
         #region IPACTwareUIKernel
@@ -466,8 +467,6 @@ namespace FrameStandIn
             AddError(source, message);
             return Done(true, callback, state);
         }
-
-        public bool EndAdd(IAsyncResult asyncResult) => End<bool>(asyncResult);
         #endregion
     }
 }

@@ -82,7 +82,6 @@ namespace OEMFDTContainer.Runtime
         public IDeviceClassificationEntry[] Classifications { get; private set; }
         public IDeviceIdentificationEntry[] DeviceIdentifications { get; private set; }
 
-        public string FileName { get; private set; }
         public string ImplementationType { get; private set; }
         public string DeviceType { get; private set; }
         public string Description { get; private set; }
@@ -114,7 +113,6 @@ namespace OEMFDTContainer.Runtime
             if (root == null || root.LocalName != "DtmType" || root.GetAttribute("id").Length == 0)
                 return null;
             DescriptionEntry e = new DescriptionEntry();
-            e.FileName = file;
             e.Document = root;
             e.Id = root.GetAttribute("id");
             e.Name = Attr(root, "name", e.Id);
@@ -134,7 +132,8 @@ namespace OEMFDTContainer.Runtime
                     Version = e.Version,
                     Date = e.Date,
                     ProgId = Attr(root, "progId", e.Id),
-                    DtmInfoXml = "<DtmDeviceType id=\"" + Escape(e.Id) + "\" name=\"" + Escape(e.Name) + "\"/>\n"
+                    DtmInfoXml = "<fdt:VersionInformation name=\"" + Escape(e.Name) + "\" vendor=\"" + Escape(e.Vendor.Name) + "\" version=\"" + Escape(e.Version) + "\" date=\"" + Escape(e.Date) + "\"/>\n"
+                        + "<DtmDeviceType id=\"" + Escape(e.Id) + "\" name=\"" + Escape(e.Name) + "\"/>\n"
                 };
             else
                 e.DTM = new DtmInfoEntryFdt3 { DtmRootPath = folder, Version = e.Version, Date = e.Date };

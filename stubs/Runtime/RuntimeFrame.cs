@@ -36,36 +36,33 @@ namespace OEMFDTContainer.Runtime
     }
 
     // The runtime's own FDT container: the frame's container forwards every DTM callback here.
-    // It keeps the data set locks and the last online state of each DTM, hands out the DTM objects
-    // it hosts by system tag, and leaves topology, dialogs and ActiveX to the frame.
+    // It keeps the data set locks of each DTM, hands out the DTM objects it hosts by system tag, lists a
+    // channel's children from the frame's project tree, and leaves the rest of the topology, dialogs and
+    // ActiveX to the frame.
     public class RuntimeFdtContainer : IFdtContainer, IDtmEvents, IDtmEvents2, IDtmScanEvents, IDtmAuditTrailEvents,
         IDtmRedundancyEvents, IDtmSingleDeviceDataAccessEvents, IDtmSingleInstanceDataAccessEvents, IFdtActiveX, IFdtActiveX2,
         IFdtDialog, IFdtTopology, IFdtBulkData, IFdtBtmTopology
     {
         private readonly string m_SchemaPath;
         private readonly string m_DataPath;
+        private readonly IPACTwareSystemInformation m_SystemInformation;
         private readonly HashSet<string> m_Locked = new HashSet<string>();
-        private readonly Dictionary<string, bool> m_Online = new Dictionary<string, bool>();
 
-        public RuntimeFdtContainer(string schemaPath, string dataPath)
+        public RuntimeFdtContainer(string schemaPath, string dataPath, IPACTwareSystemInformation systemInformation)
         {
             m_SchemaPath = schemaPath;
             m_DataPath = dataPath;
+            m_SystemInformation = systemInformation;
         }
 
         internal DtmRuntimeFrame Frame { get; set; }
-
-        public bool IsOnline(string systemTag)
-        {
-            lock (m_Online) { bool on; return m_Online.TryGetValue(systemTag ?? "", out on) && on; }
-        }
 
         public string GetXmlSchemaPath() { return m_SchemaPath; }
         public bool LockDataSet(string systemTag) { lock (m_Locked) { return m_Locked.Add(systemTag); } }
         public bool UnlockDataSet(string systemTag) { lock (m_Locked) { return m_Locked.Remove(systemTag); } }
         public bool SaveRequest(string systemTag) { lock (m_Locked) { return !m_Locked.Contains(systemTag); } }
 
-        public void OnOnlineStateChanged(string systemTag, bool onlineState) { lock (m_Online) { m_Online[systemTag ?? ""] = onlineState; } }
+        public void OnOnlineStateChanged(string systemTag, bool onlineState) { }
         public void OnApplicationClosed(string invokeId) { }
         public void OnChannelFunctionChanged(string systemTag, string channelPath) { }
         public void OnDownloadFinished(string invokeId, bool success) { }
@@ -103,13 +100,26 @@ namespace OEMFDTContainer.Runtime
         // The project topology belongs to the frame; the runtime only knows its DTM instances.
         public string CreateChild(string deviceType, string channelPath) { return null; }
         public bool DeleteChild(string systemTag, string channelPath) { return false; }
-        public string GetChildNodes(string systemTag, string channelPath) { return ""; }
         public string GetParentNodes(string systemTag) { return ""; }
         public bool MoveChild(string systemTag, string destinationChannelPath) { return false; }
         public bool ReleaseDtmForSystemTag(string systemTag) { return true; }
         public IBtm GetBtmForSystemTag(string systemTag) { return null; }
         public string GetBtmInfoList() { return "<FDT/>"; }
+        public string GetDtmInfoList() { return "<FDT/>"; }
         public bool ReleaseBtmForSystemTag(string systemTag) { return true; }
+
+        // The DTMs under a channel of a DTM, read from the frame's project tree.
+        public string GetChildNodes(string systemTag, string channelPath)
+        {
+            StringBuilder sb = new StringBuilder("<FDT xmlns=\"x-schema:DTMSystemTagListSchema.xml\"><DtmChildList>");
+            IPACTwareProjectNode node = (m_SystemInformation as FrameStandIn.FrameSystemInformation)?.Project?.GetProjectNode(systemTag);
+            if (node != null)
+                foreach (IPACTwareProjectNode channel in node.Children)
+                    if (channel.DeviceName == channelPath)
+                        foreach (IPACTwareProjectNode child in channel.Children)
+                            sb.Append("<DtmSystemTag systemTag=\"" + DescriptionEntry.Escape(child.Id) + "\"/>");
+            return sb.Append("</DtmChildList></FDT>").ToString();
+        }
 
         public IDtm GetDtmForSystemTag(string systemTag)
         {
@@ -117,24 +127,8 @@ namespace OEMFDTContainer.Runtime
             return frame == null ? null : frame.FindDtm(systemTag) as IDtm;
         }
 
-        public string GetDtmInfoList()
-        {
-            StringBuilder sb = new StringBuilder("<FDT><DtmInfoList>");
-            DtmRuntimeFrame frame = Frame;
-            if (frame != null)
-                foreach (IDeviceTypeInfoEntry e in frame.DtmCatalog.DeviceTypes)
-                    sb.Append("<DtmInfo id=\"" + DescriptionEntry.Escape(e.Id) + "\" name=\"" + DescriptionEntry.Escape(e.Name) + "\"/>");
-            return sb.Append("</DtmInfoList></FDT>").ToString();
-        }
-
-        public string GetInstanceRelatedPath(string systemTag) { return EnsureFolder(Path.Combine(m_DataPath, "Instances", (systemTag ?? "").Trim('{', '}'))); }
-        public string GetProjectRelatedPath(string systemTag) { return EnsureFolder(Path.Combine(m_DataPath, "Project")); }
-
-        private static string EnsureFolder(string path)
-        {
-            Directory.CreateDirectory(path);
-            return path;
-        }
+        public string GetInstanceRelatedPath(string systemTag) { return Path.Combine(m_DataPath, "Instances", (systemTag ?? "").Trim('{', '}')); }
+        public string GetProjectRelatedPath(string systemTag) { return Path.Combine(m_DataPath, "Project"); }
     }
 
     // DTM instances are created from the implementation type named by their catalogue entry; without
@@ -228,25 +222,13 @@ namespace OEMFDTContainer.Runtime
                 return list;
             };
             IDtmCatalog catalog = new DtmCatalog(source, Path.Combine(settings, "DtmCatalog.txt"));
-            return new DtmRuntimeFrame(catalog, new RuntimeFdtContainer(systemInformation.XMLSchemaPath, Path.Combine(settings, "DtmData")), root);
+            return new DtmRuntimeFrame(catalog, new RuntimeFdtContainer(systemInformation.XMLSchemaPath, Path.Combine(settings, "DtmData"), systemInformation), root);
         }
     }
 
-    // Start-up of the FDT 3 part of the runtime; done once per process.
+    // Start-up of the FDT 3 part of the runtime; the stand-in has nothing to start.
     public static class RuntimeFrameFdt3Initializer
     {
-        private static readonly object s_Lock = new object();
-
-        public static bool Initialized { get; private set; }
-
-        public static void Initialize(bool reinitialize)
-        {
-            lock (s_Lock)
-            {
-                if (Initialized && !reinitialize)
-                    return;
-                Initialized = true;
-            }
-        }
+        public static void Initialize(bool reinitialize) { }
     }
 }
