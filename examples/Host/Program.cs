@@ -108,10 +108,11 @@ static class Program
         Kernel.Save(file);
         Console.WriteLine("  saved the project to " + file + ", device now " + node.ChangeState);
 
-        var exchange = (IPACTwareProjectNodeInt)node;
         IPACTwareProjectNode exchanged = Device.EndExchangeDevice(Device.BeginExchangeDevice(node, Entry("StandIn Temperature Transmitter"), null, null));
         Tree("exchanged the device for " + exchanged.CatalogueObject.Name);
+        IPACTwareProjectNode channel = exchanged.Parents.Single();
         Console.WriteLine("  deleted the device: " + Kernel.RemoveNode(exchanged.Id));
+        SpinWait.SpinUntil(() => !channel.Children.Any(c => c.Id == exchanged.Id), 5000);
         Tree("after deleting");
         Install();
     }
