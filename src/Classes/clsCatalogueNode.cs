@@ -328,8 +328,7 @@ namespace PWDO_FDT.Classes
                                     break;
                                 }
                             }
-                            // retresult is never set on the FDT 2 path, so the event reports false
-                            // even when data is returned.
+                            // On the FDT 2 path the event reports success when data is returned.
                             if(protocol != null)
                             {
                                 Fdt.Dtm.DeviceIdentInfo[] helpinfo =((IDtmCatalogFdt2)m_PWDO.CCDtmCatalog).DeviceIdentInfoByProtocolQuery(m_CCDeviceInfoEntry.Id, protocol);
@@ -337,6 +336,7 @@ namespace PWDO_FDT.Classes
                                 {
                                     List<Fdt.Dtm.DeviceIdentInfo> infocol = new List<Fdt.Dtm.DeviceIdentInfo>(helpinfo);
                                     retinfo = infocol.AsReadOnly();
+                                    retresult = true;
                                 }
                             }
                         }
@@ -759,9 +759,12 @@ namespace PWDO_FDT.Classes
                     // TryGetValue sets the out value to null on a miss, so it is reset to "" here.
                     // The event's success flag below is then false both for a missing id and for
                     // an id stored with an empty value.
-                    if (m_PersDataCol.TryGetValue(param.Result1.Id, out retval) == false)
+                    lock (m_PersDataCol)
                     {
-                        retval = "";
+                        if (m_PersDataCol.TryGetValue(param.Result1.Id, out retval) == false)
+                        {
+                            retval = "";
+                        }
                     }
                 }
                 catch (System.Exception e)
@@ -1095,10 +1098,8 @@ namespace PWDO_FDT.Classes
         // <inherited />
         IAsyncResult IPACTwareCatalogueNode.BeginSetVisible(string invokeid, bool visible, AsyncCallback callback, object state)
         {
-            // An empty invoke id is passed here, so the visible parameter is ignored and
-            // SetVisibleEvent handlers receive "" instead of the caller's id.
             return AsyncResultFactory.StartAction(
-                new ActionParameterResult1<bool>(new AsyncResult<bool>(callback, state), "", visible),
+                new ActionParameterResult1<bool>(new AsyncResult<bool>(callback, state), invokeid, visible),
                 new WaitCallback(ActionSetVisible));
         }
 
@@ -1365,15 +1366,18 @@ namespace PWDO_FDT.Classes
                     writer.AddData("Version", "1");
                     writer.AddData("Name", m_Name);
                     writer.AddData("DeviceId", m_Id);
-                    // Enumerates m_PersDataCol without the lock that ActionSetPersistentData takes
+                    // Enumerates m_PersDataCol under the lock that ActionSetPersistentData takes
                     // on it. The counter datpos starts at 0 and is incremented first, so keys come
                     // out as DataId1, DataId2, and so on, which is what the reading constructor
                     // expects.
-                    foreach (KeyValuePair<string, string> kvp in m_PersDataCol)
+                    lock (m_PersDataCol)
                     {
-                        datpos += 1;
-                        writer.AddData("DataId" + datpos.ToString(), kvp.Key);
-                        writer.AddData("Data" + datpos.ToString(), kvp.Value);
+                        foreach (KeyValuePair<string, string> kvp in m_PersDataCol)
+                        {
+                            datpos += 1;
+                            writer.AddData("DataId" + datpos.ToString(), kvp.Key);
+                            writer.AddData("Data" + datpos.ToString(), kvp.Value);
+                        }
                     }
                     // Visible is written last. The reading constructor looks it up by name, so its
                     // position after the data pairs does not matter.

@@ -296,8 +296,11 @@ namespace PWDO_FDT.Classes
                 {
                     // A missing key yields an empty string. The event then reports success false,
                     // because success is derived from the data being non-empty.
-                    if(!m_PersDataCol.TryGetValue(ar.Result1.Id, out data))
-                        data = "";
+                    lock (m_PersDataCol)
+                    {
+                        if(!m_PersDataCol.TryGetValue(ar.Result1.Id, out data))
+                            data = "";
+                    }
                 }
                 catch (Exception ex)
                 {                    
@@ -402,8 +405,7 @@ namespace PWDO_FDT.Classes
 
                 try
                 {
-                    // The read in ActionGetPersistentData does not take this lock, so only writers
-                    // are serialised against each other.
+                    // The read in ActionGetPersistentData takes the same lock.
                     lock (m_PersDataCol)
                     {
                         // Remove then Add replaces an existing entry, because Add alone throws on

@@ -107,9 +107,10 @@ namespace PWDO_FDT.Classes
                                         dtmitem = xml.GetFirstElement(
                                             "fdt:DtmVariable[@name =\"port\"]/fdt:Value/fdt:Variant/fdt:NumberData", dtmprotocol
                                         );
-                                        // dtmitem is not rechecked for null before reading the
-                                        // port attribute.
-                                        address += ":" + dtmitem.GetAttribute("number");
+                                        // Without a port variable the address is the IP
+                                        // address alone.
+                                        if (dtmitem != null)
+                                            address += ":" + dtmitem.GetAttribute("number");
 
                                         retval = true;
                                     }

@@ -474,10 +474,10 @@ namespace PWDO_FDT.Classes
 					value = exception;
 				}
 
-				// A failed or empty readout is stored as ErrorDuringReadout with the current time,
-				// and the cyclic flag is left null.
+				// A failed or empty readout, also one without a DataItem, is stored as
+				// ErrorDuringReadout with the current time, and the cyclic flag is left null.
 				if ((exception != null) ||
-					 (data == null))
+					 (data == null) || (data.DataItem == null))
 				{
 					UpdateDiagnosisState(null, PACTwareEnumProjectNodeDiagnosisState.ebdpndsErrorDuringReadout, DateTime.Now);
 				}
@@ -581,17 +581,20 @@ namespace PWDO_FDT.Classes
 					exception = e;
 				}
 				// On an immediate outcome, the state is updated and the slot is freed before
-				// completing, so that a new request started from the callback is not rejected.
+				// completing, so that a new request started from the callback is not rejected. A
+				// request rejected as already running leaves the state and the running request's
+				// slot alone.
 				if ((exception != null) ||
 					 (diagData != null))
 				{
 					if (diagData != null)
 						UpdateDiagnosisState(cyclicUpd, diagData.State, diagData.TimeStamp);
-					else
+					else if (!(exception is PACTwareExceptionFunctionAlreadyRunning))
 						UpdateDiagnosisState(cyclicUpd, PACTwareEnumProjectNodeDiagnosisState.ebdpndsErrorDuringReadout, DateTime.Now);
 					lock (this)
 					{
-						m_DiagnosisScanResult = null;
+						if (m_DiagnosisScanResult == asyncResult)
+							m_DiagnosisScanResult = null;
 					}
 					if (diagData != null)
 						asyncResult.SetAsCompleted(diagData, false);

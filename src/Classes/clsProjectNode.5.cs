@@ -376,6 +376,7 @@ namespace PWDO_FDT.Classes
 
 				Exception exception = null;
 				bool bResult = false;
+				bool bLast = false;
 				try
 				{
 					lock (this)
@@ -384,13 +385,13 @@ namespace PWDO_FDT.Classes
 						{
 							m_ObjectPointerReferenceCount--;
 							bResult = true;
+							bLast = (m_ObjectPointerReferenceCount == 0);
 						}
 					}
 
-					// This check runs outside the lock and also succeeds when the count was
-					// already zero. In that case the proxy wrapper is disposed again even though
-					// nothing was released.
-					if (m_ObjectPointerReferenceCount <= 0)
+					// Only the call that released the last object disposes the proxy wrapper; a
+					// release with nothing left to release disposes nothing.
+					if (bLast)
 					{
 						m_CCProxyWrapper.Dispose();
 					}

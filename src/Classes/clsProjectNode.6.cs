@@ -288,20 +288,27 @@ namespace PWDO_FDT.Classes
                     }
                 }
 
-                // Pending transfer results are dropped only after a disconnect without error. They
-                // are set to null and not completed, so any caller still waiting on them is never
-                // signalled from here.
+                // Pending transfer results are taken only after a disconnect without error, and
+                // their callers are completed as cancelled.
                 if (lerror != null)
                 {
                     result.SetAsCompleted(lerror, false);
                 }
                 else
                 {
+                    AsyncResult<Boolean> download = null;
+                    AsyncResult<Boolean> upload = null;
                     lock (this)
                     {
+                        download = m_DownloadResult;
+                        upload = m_UploadResult;
                         m_DownloadResult = null;
                         m_UploadResult = null;
                     }
+                    if (download != null)
+                        download.SetAsCompleted(new PACTwareExceptionActionCancelled(), false);
+                    if (upload != null)
+                        upload.SetAsCompleted(new PACTwareExceptionActionCancelled(), false);
 
                     result.SetAsCompleted(null, false);
                 }
@@ -339,10 +346,9 @@ namespace PWDO_FDT.Classes
 
                 lock (this)
                 {
-                    // A second download while one is active is rejected. breturn stays true and
-                    // the later cleanup check finds m_DownloadResult not null, so this call clears
-                    // the other download's marker and completes its own result with lerror null
-                    // and lres false.
+                    // A second download while one is active is rejected. breturn stays true, the
+                    // later cleanup leaves the other download's marker in place, and this call
+                    // completes its own result with lerror null and lres false.
                     if (m_DownloadResult != null)
                     {
                         breturn = true;
@@ -352,15 +358,16 @@ namespace PWDO_FDT.Classes
                         m_DownloadResult = result;
                 }
 
-                // A true DownloadParameters call leaves breturn false. The result then stays
-                // registered in m_DownloadResult and is not completed here, so completion must
-                // happen elsewhere, after the transfer ends.
+                // Only a successful DownloadParameters call leaves breturn false. The result then
+                // stays registered in m_DownloadResult and is not completed here, so completion
+                // must happen elsewhere, after the transfer ends.
                 if (breturn == false)
                 {
+                    breturn = true;
                     try
                     {
-                        // With no list item or no proxy, breturn stays false, so the result stays
-                        // registered and is never completed from this method.
+                        // With no list item or no proxy, breturn stays true and the result is
+                        // completed with false below.
                         if (m_CCDtmListItem != null)
                         {
                             using (clsCCProxyWrapper wrapper = this.GetProxyWrapper())
@@ -373,6 +380,7 @@ namespace PWDO_FDT.Classes
                                     {
                                         ((IProxyBaseOnline)proxy).DownloadParameters();
                                         lres = true;
+                                        breturn = false;
                                     }
                                     catch (DTMFunctionNotSupportedException)
                                     {
@@ -401,7 +409,7 @@ namespace PWDO_FDT.Classes
 
                 // Claim the right to complete under the lock. If another thread, such as a cancel
                 // or disconnect, already cleared m_DownloadResult, this thread must not complete
-                // the result a second time.
+                // the result a second time. Another download's marker is left in place.
                 if (breturn == true)
                 {
                     lock (this)
@@ -410,7 +418,7 @@ namespace PWDO_FDT.Classes
                         {
                             breturn = false;
                         }
-                        else
+                        else if (m_DownloadResult == result)
                             m_DownloadResult = null;
                     }
                 }

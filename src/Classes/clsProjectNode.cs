@@ -479,12 +479,15 @@ namespace PWDO_FDT.Classes {
                             if (requiredProtocol.Id.ToUpper() == supportedProtocol.Id.ToUpper()) {
                                 diagnosisScanComponent = GetScanComponentByRegistryEntry(requiredProtocol.Id, "PROT");
                                 if (diagnosisScanComponent != null) {
-                                    // This break leaves only the inner loop. The outer loop goes
-                                    // on, so a later required protocol that finds a component
-                                    // replaces the earlier result.
+                                    // The first required protocol that finds a component ends
+                                    // both loops.
                                     break;
                                 }
                             }
+                        }
+
+                        if (diagnosisScanComponent != null) {
+                            break;
                         }
                     }
                 }
@@ -514,15 +517,15 @@ namespace PWDO_FDT.Classes {
             // such as "DEVICE", "FDTTYPE" or "PROT", and each value holds the identifier it
             // serves. Subkeys are tried in registry order, and the first one that loads wins.
             foreach (string sk in m_RegDiagnosisUpdate.GetSubKeyNames()) {
-                Microsoft.Win32.RegistryKey regKey = m_RegDiagnosisUpdate.OpenSubKey(sk);
-                Microsoft.Win32.RegistryKey subRegKey = regKey.OpenSubKey("Supported");
-
-                foreach (string vn in subRegKey.GetValueNames()) {
-                    // The identifier is matched without regard to case.
-                    if (vn == componentType && (subRegKey.GetValue(componentType) as string).ToUpper() == identifier.ToUpper()) {
-                        scanComp = LoadScanComponent(regKey);
-                        if (scanComp != null) {
-                            break;
+                using (Microsoft.Win32.RegistryKey regKey = m_RegDiagnosisUpdate.OpenSubKey(sk))
+                using (Microsoft.Win32.RegistryKey subRegKey = regKey.OpenSubKey("Supported")) {
+                    foreach (string vn in subRegKey.GetValueNames()) {
+                        // The identifier is matched without regard to case.
+                        if (vn == componentType && (subRegKey.GetValue(componentType) as string).ToUpper() == identifier.ToUpper()) {
+                            scanComp = LoadScanComponent(regKey);
+                            if (scanComp != null) {
+                                break;
+                            }
                         }
                     }
                 }

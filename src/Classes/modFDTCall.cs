@@ -320,7 +320,7 @@ namespace PWDO_FDT.Classes
 
             try
             {
-                retval = pars.GetParameters(parameterpath);
+                retval = pars.GetParameters(parameterpath) ?? "";
                 m_LastError = "";
             }
             catch (Exception ex)
@@ -331,8 +331,6 @@ namespace PWDO_FDT.Classes
                 // them apart.
                 retval = "";
             }
-            // If the DTM returns null without throwing, ToString throws here, outside the try
-            // block.
             PWDebug.TraceFdtOut("IDtmParameter->GetParameters RETURN: " + retval.ToString(), node);
             return retval;
         }

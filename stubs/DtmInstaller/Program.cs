@@ -84,6 +84,7 @@ namespace DtmInstallerStandIn
                         }
                         Directory.CreateDirectory(Path.GetDirectoryName(dest));
                         entry.ExtractToFile(dest, false);
+                        Console.WriteLine("Extracted " + dest);
                     }
                 }
                 catch (Exception ex)

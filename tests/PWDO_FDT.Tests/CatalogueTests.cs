@@ -60,5 +60,18 @@ namespace PWDO_FDT.Tests
                 Assert.Same(before[0], frame.Device.CatalogueNodes[0]);
             }
         }
+
+        [Fact]
+        public void SetVisibleReportsTheCallersInvokeId()
+        {
+            using (var frame = new TestFrame())
+            {
+                IPACTwareCatalogueNode entry = frame.Entry("Pressure Transmitter");
+                string invokeId = null;
+                entry.SetVisibleEvent += (s, e) => invokeId = e.InvokeId;
+                Assert.True(entry.EndSetVisible(entry.BeginSetVisible("show-1", true, null, null)));
+                Assert.Equal("show-1", invokeId);
+            }
+        }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using PWID.Classes;
 using PWID.Enumerations;
 using PWID.Interfaces;
@@ -57,6 +58,25 @@ namespace PWDO_FDT.Tests
                 dtm.SetValue("Damping", "9");
                 Assert.True(pn.EndUpload(pn.BeginUpload(null, null)));
                 Assert.Equal("2.5", dtm.GetValue("Damping"));
+            }
+        }
+
+        [Fact]
+        public void SecondDownloadIsRefusedAndDisconnectEndsAPendingOne()
+        {
+            using (var frame = new TestFrame())
+            {
+                var pn = (IPACTwareProjectNodeInt)frame.AddDevice();
+                frame.Connect((IPACTwareProjectNode)pn);
+                IAsyncResult[] both = { pn.BeginDownload(null, null), pn.BeginDownload(null, null) };
+                Assert.True(both.All(r => r.AsyncWaitHandle.WaitOne(5000)));
+                Assert.Single(both, r => pn.EndDownload(r));
+
+                IAsyncResult pending = pn.BeginDownload(null, null);
+                Thread.Sleep(100);
+                pn.EndDisconnect(pn.BeginDisconnect(clsGuid.GetGuid(), false, true, null, null));
+                Assert.True(pending.AsyncWaitHandle.WaitOne(5000));
+                Assert.ThrowsAny<Exception>(() => pn.EndDownload(pending));
             }
         }
 

@@ -23,5 +23,16 @@ namespace PWDO_FDT.Tests
                 Assert.Contains("<td>3.5</td>", doc);
             }
         }
+
+        [Fact]
+        public void PrintoutWithoutTemplateIsEmpty()
+        {
+            using (var frame = new TestFrame(printTemplate: false))
+            {
+                IPACTwareProjectNode node = frame.AddDevice();
+                var report = TestFrame.Menu(node, PACTwareEnumMenuTyp.Print).Single(m => m.UiTypInfo.StartsWith("REPORTID="));
+                Assert.Equal("", node.EndGetPrintStream(node.BeginGetPrintStream(clsGuid.GetGuid(), PACTwareEnumUserinterfaceType.XML, report.UiTypInfo, null, null)));
+            }
+        }
     }
 }

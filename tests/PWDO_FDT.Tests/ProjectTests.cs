@@ -45,19 +45,22 @@ namespace PWDO_FDT.Tests
                 {
                     dokey.DeleteValue("ChannelVisibleOnCreation");
                 }
+                // The behaviour counts where it is set: under the core path, else under the global one.
                 string progid = frame.Entry("Communication DTM").ProgId;
-                var keys = new[] { @"SOFTWARE\PACTware\PACTware 6.0\Core\DtmBehavior\", @"SOFTWARE\PACTware\PACTware 6.0\DtmBehavior\" }
-                    .Select(k => Microsoft.Win32.Registry.LocalMachine.CreateSubKey(k + progid)).ToList();
-                keys.ForEach(k => k.SetValue("ChannelInitialVisible", "yes"));
-                try
-                {
-                    frame.Kernel.UpdateCatalogue();
-                    Assert.All(frame.Add(null, "Communication DTM").Children, c => Assert.True(c.Visible));
-                }
-                finally
-                {
-                    keys.ForEach(k => { k.DeleteValue("ChannelInitialVisible"); k.Dispose(); });
-                }
+                foreach (string path in new[] { @"SOFTWARE\PACTware\PACTware 6.0\Core\DtmBehavior\", @"SOFTWARE\PACTware\PACTware 6.0\DtmBehavior\" })
+                    using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(path + progid))
+                    {
+                        key.SetValue("ChannelInitialVisible", "yes");
+                        try
+                        {
+                            frame.Kernel.UpdateCatalogue();
+                            Assert.All(frame.Add(null, "Communication DTM").Children, c => Assert.True(c.Visible));
+                        }
+                        finally
+                        {
+                            key.DeleteValue("ChannelInitialVisible");
+                        }
+                    }
             }
         }
 

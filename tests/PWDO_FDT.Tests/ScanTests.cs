@@ -49,5 +49,20 @@ namespace PWDO_FDT.Tests
                 Assert.Equal(PACTwareEnumProjectNodeDiagnosisState.ebdpndsFailure, ((IPACTwareProjectNodeDiagnosis)node).State);
             }
         }
+
+        [Fact]
+        public void DiagnosisRequestWhileOneRunsLeavesTheRunningOne()
+        {
+            using (var frame = new TestFrame())
+            {
+                IPACTwareProjectNode node = frame.AddDevice();
+                var diag = (IPACTwareProjectNodeDiagnosisInt)node;
+                frame.Connect(node);
+                IAsyncResult[] both = { diag.BeginUpdateDiagnosisData(false, null, null), diag.BeginUpdateDiagnosisData(false, null, null) };
+                Assert.True(both.All(r => r.AsyncWaitHandle.WaitOne(5000)));
+                Assert.Equal(PACTwareEnumProjectNodeDiagnosisState.ebdpndsOK, ((IPACTwareProjectNodeDiagnosis)node).State);
+                Assert.DoesNotContain(PACTwareEnumProjectNodeDiagnosisState.ebdpndsErrorDuringReadout, ((IPACTwareProjectNodeDiagnosis2)node).HistoryList.Select(h => h.State));
+            }
+        }
     }
 }

@@ -28,14 +28,17 @@ namespace PWDO_FDT.Tests
         public readonly FrameKernel Kernel;
         public readonly IPACTwareDeviceInt Device;
 
-        public TestFrame(bool updateCatalogue = true)
+        public TestFrame(bool updateCatalogue = true, bool printTemplate = true)
         {
             Setup.Install(Dir);
             string fdt3 = Path.Combine(Dir, "Fdt3", "DTMs");
             if (Directory.Exists(fdt3))
                 Directory.Delete(fdt3, true);
             Directory.CreateDirectory(Path.Combine(Dir, "XSL"));
-            File.Copy(Path.Combine(Bin, "XSL", "DTMSTYLE.XSL"), Path.Combine(Dir, "XSL", "DTMSTYLE.XSL"), true);
+            if (printTemplate)
+                File.Copy(Path.Combine(Bin, "XSL", "DTMSTYLE.XSL"), Path.Combine(Dir, "XSL", "DTMSTYLE.XSL"), true);
+            else
+                File.Delete(Path.Combine(Dir, "XSL", "DTMSTYLE.XSL"));
             Directory.CreateDirectory(Path.Combine(Dir, "Fdt3", "DtmInstaller"));
             File.Copy(Path.Combine(Bin, "PACTwareDtmInstaller.exe"), Path.Combine(Dir, "Fdt3", "DtmInstaller", "PACTwareDtmInstaller.exe"), true);
             StandInDiagnosisScan.Registration.Register(@"SOFTWARE\PACTware\PACTware 6.0\", Path.Combine(Bin, "StandInDiagnosisScan.dll"));

@@ -273,7 +273,7 @@ namespace PWDO_FDT.Classes.Helpers
         /// </summary>
         private void StateMachine_SetData()
         {
-            bool ok = false;
+            bool ok = (m_NodeBusAddresses == null);
 
             //restore tagname
             //---------------------
@@ -335,10 +335,6 @@ namespace PWDO_FDT.Classes.Helpers
                     }
                 }
 
-            }
-            else
-            {
-                ok = true;
             }
 
 

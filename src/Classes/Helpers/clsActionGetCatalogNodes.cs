@@ -45,13 +45,23 @@ namespace PWDO_FDT.Classes.Helpers
             // cancellation does not complete the result a second time.
             if (m_Result != null) {
                 ReadOnlyCollection<IPACTwareCatalogueNode> cataloguenodes = null;
+                Exception error = null;
                 if (success) {
                     // The catalogue is saved only after a successful update, and a cancelled
-                    // update saves nothing.
-                    cataloguenodes = m_PWDO.FillCatalogueEntries();
-                    m_PWDO.CCDtmCatalog.Save();
+                    // update saves nothing. A failure to fill or save completes the result with
+                    // that error.
+                    try {
+                        cataloguenodes = m_PWDO.FillCatalogueEntries();
+                        m_PWDO.CCDtmCatalog.Save();
+                    } catch (Exception ex) {
+                        error = ex;
+                    }
                 }
-                m_Result.SetAsCompleted(cataloguenodes, false);
+                if (error != null) {
+                    m_Result.SetAsCompleted(error, false);
+                } else {
+                    m_Result.SetAsCompleted(cataloguenodes, false);
+                }
                 // Gibts hier nicht wie sonst üblich ein Dispose, daher hier einfach auch das eigentlich Dispose
                 Dispose();
             }

@@ -100,14 +100,16 @@ namespace PWDO_FDT.Classes.Helpers
                 if (!String.IsNullOrEmpty(cmdline))
                     p.StartInfo.Arguments = cmdline;
 
-                // Output and error are redirected but never read, so the child cannot print to a
-                // console window while CreateNoWindow is set.
+                // Output and error are redirected and read away unseen, so the child cannot print
+                // to a console window while CreateNoWindow is set, nor block on a full pipe.
                 p.StartInfo.RedirectStandardOutput = true;
                 p.StartInfo.RedirectStandardError = true;
                 // Redirection and CreateNoWindow only take effect with UseShellExecute off.
                 p.StartInfo.UseShellExecute = false;
                 p.StartInfo.CreateNoWindow = true;
                 p.Start();
+                p.BeginOutputReadLine();
+                p.BeginErrorReadLine();
 
                 do
                 {
@@ -247,9 +249,9 @@ namespace PWDO_FDT.Classes.Helpers
                 {
                     if (iprogresswindow != null)
                     {
-                        // Progress rises by 10 for each file, so the third file shows 30. From the
-                        // eleventh file on it passes 100.
-                        startValue += 10.0F;
+                        // Progress rises by an equal share for each file, so the third of four
+                        // files shows 75 and the last one 100.
+                        startValue += 100.0F / m_FileList.Count;
                         iprogresswindow.BeginProgress(startValue, "Install " + Path.GetFileNameWithoutExtension(filename));
                         // Cancel is checked only between files; an installer already running is
                         // not interrupted.
@@ -375,9 +377,10 @@ namespace PWDO_FDT.Classes.Helpers
                     }
                 }
             }
-            catch (PWID.Exceptions.PACTwareExceptionUserCancel)
+            catch (PWID.Exceptions.PACTwareExceptionUserCancel ex)
             {
-                //do nothing
+                // No message; the action ends as cancelled.
+                m_InstallException = ex;
             }
             catch (PWID.Exceptions.PACTwareExceptionUserMessage ex)
             {

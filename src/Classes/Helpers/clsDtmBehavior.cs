@@ -67,9 +67,8 @@ namespace PWDO_FDT.Classes.Helpers
         }
 
         /// <summary>
-        /// Reads a behavior for this DTM's ProgId from the core path first. The second read from
-        /// the global path happens only when isempty comes back false, and its result replaces the
-        /// first.
+        /// Reads a behavior for this DTM's ProgId from the core path first. The global path is
+        /// read only when the core path has no value.
         /// </summary>
         private string GetBehavior(string setting, string defvalue)
         {
@@ -79,7 +78,7 @@ namespace PWDO_FDT.Classes.Helpers
             // erst lokal
             retval = clsRegistry.GetRegValue(Microsoft.Win32.Registry.LocalMachine, m_PACTwareLocalMachineRegistryCorePath + CREG_DTMBEHAVIOR, m_DtmProgId, setting, defvalue, ref isempty).ToString();
             // dann Global
-            if (!isempty) {
+            if (isempty) {
                 retval = clsRegistry.GetRegValue(Microsoft.Win32.Registry.LocalMachine, m_PACTwareLocalMachineRegistryPath + CREG_DTMBEHAVIOR, m_DtmProgId, setting, defvalue, ref isempty).ToString();
             }
             return retval;   

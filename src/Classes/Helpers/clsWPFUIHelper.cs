@@ -13,8 +13,8 @@ namespace PWDO_FDT.Classes.Helpers
     static class clsWPFUIHelper
     {
         /// <summary>
-        /// Returns the larger of the measured size and any explicit Width or Height. It returns
-        /// Size.Empty when nothing can be determined.
+        /// Returns the larger of the measured size and any explicit Width or Height. A dimension
+        /// that cannot be determined is 0.
         /// </summary>
         public static Size GetDesiredDipSize(UIElement control)
         {
@@ -32,16 +32,20 @@ namespace PWDO_FDT.Classes.Helpers
                 // We have no control over this thus, we need to temporary reset the size to to be able to perform layout recalculation. Afterwards we re-apply
                 // the values.
                 originSize = new Size(fe.Width, fe.Height);
-                // The explicit size is set to NaN so Measure reports the content's own size. The
-                // values are not written back to fe afterwards; they only take part in the Max
-                // below.
+                // The explicit size is set to NaN so Measure reports the content's own size, and
+                // written back to fe right after; it also takes part in the Max below.
                 fe.Width = double.NaN;
                 fe.Height = double.NaN;
             }
-            Size desiredSize = Size.Empty;
+            Size desiredSize = new Size(0, 0);
             // Infinite available space lets the control report its unconstrained size, for example
             // 640x480 for content laid out at that size.
             control.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+            if (fe != null)
+            {
+                fe.Width = originSize.Width;
+                fe.Height = originSize.Height;
+            }
 
             // Firstly, get the size value from this Element's Desired size, we need to use measure function
             // to calculate the actual desired size
@@ -66,8 +70,8 @@ namespace PWDO_FDT.Classes.Helpers
                     desiredSize = new Size(userControl.Width, userControl.Height);
                 }
             }
-            // If the measured size is Empty, its Width is negative infinity, so Max takes the
-            // explicit value. For example, an explicit 300 gives 300.
+            // If nothing was measured, the size is 0, so Max takes the explicit value. For
+            // example, an explicit 300 gives 300.
             if (!double.IsNaN(originSize.Width)) desiredSize.Width = Math.Max(desiredSize.Width, originSize.Width);
             if (!double.IsNaN(originSize.Height)) desiredSize.Height = Math.Max(desiredSize.Height, originSize.Height);
             

@@ -96,7 +96,9 @@ namespace PWDO_FDT.Classes.Helpers
             // settings do not apply to it.
             XmlNode style = printxml.SelectSingleNode("x:FDT/x:DTMStyleForCompleteDocument");
 
-            if (style == null || string.IsNullOrEmpty(style.InnerXml))
+            // Without an own stylesheet and without a template, xslstream stays empty and the
+            // transform returns "".
+            if ((style == null || string.IsNullOrEmpty(style.InnerXml)) && m_XslStyleStream != "")
             {
                 xslstream = m_XslStyleStream;
 
@@ -132,7 +134,7 @@ namespace PWDO_FDT.Classes.Helpers
 
                 xslstream = printxml.DocumentElement.OuterXml;
             }
-            else
+            else if (style != null)
             {
                 xslstream = style.InnerXml;
             }
