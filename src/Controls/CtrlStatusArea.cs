@@ -114,7 +114,8 @@ namespace PWDO_FDT.Controls
 
             this.communicationIconTimer.Tick += new EventHandler(HandleCommunicationIconTimerTick);
 
-            m_StateText = new Dictionary<string, string>();
+            // The built-in texts apply until a language is set.
+            m_StateText = new Dictionary<string, string>(m_StateTextDefault);
 
             // The designer width is captured before any state changes AutoSize, giving the width
             // empty labels fall back to.
@@ -189,7 +190,11 @@ namespace PWDO_FDT.Controls
                     if (m_StateText.ContainsKey(key))
                         stateText = m_StateText[key];
 
+                    // Each image is a copy of its own, so the one it replaces is disposed.
+                    Image oldimage = lbl.Image;
                     lbl.Image = stateimage;
+                    if (oldimage != null && oldimage != stateimage)
+                        oldimage.Dispose();
                     // NextString consumes the text up to the first "|" as the label text and
                     // leaves the remainder in stateText, which then serves as the tooltip. A value
                     // such as "|Ungültig" therefore gives an empty label with a tooltip only.

@@ -283,6 +283,12 @@ namespace PWDO_FDT.Controls
 
 				if (m_StandardActions != null && m_StandardActions.ActionItemSet != null)
 				{
+					bool bCloseEnabled = true;
+					foreach (StandardActionItem standardActionItem in m_StandardActions.ActionItemSet)
+					{
+						if (standardActionItem.ActionId == StandardActionId.Close)
+							bCloseEnabled = standardActionItem.Enabled;
+					}
 					foreach (StandardActionItem standardActionItem in m_StandardActions.ActionItemSet)
 					{
 						// One device action maps onto several buttons. Close drives both Close and
@@ -309,10 +315,10 @@ namespace PWDO_FDT.Controls
 								Button button = (Button)this.buttonBar.Controls[i];
 								if (button.Tag is StandardButtonType && buttons.Contains((StandardButtonType)button.Tag))
 								{
-									// OK depends on both Apply and Close, but here it takes the
-									// state of whichever item comes last; at creation it uses both
-									// states combined.
-									button.Enabled = standardActionItem.Enabled;
+									// OK applies and closes, so, as at creation, it is enabled
+									// only while Apply and Close both are.
+									button.Enabled = standardActionItem.Enabled &&
+										((StandardButtonType)button.Tag != StandardButtonType.Ok || bCloseEnabled);
 								}
 							}
 						}
@@ -426,7 +432,8 @@ namespace PWDO_FDT.Controls
 			buttonBar.SetDefaultWidth(nNewPanelWidth);
 
 			nLeft = CBUTTONDISTANCE;
-			if (listSpecificActionItems != null)
+			// An empty custom set gets no separator, as it adds no width above.
+			if (listSpecificActionItems != null && listSpecificActionItems.Count > 0)
 			{
 				foreach (Fdt.Dtm.Functions.ApplicationSpecificActionItem actionItem in listSpecificActionItems)
 				{

@@ -182,9 +182,9 @@ public class ctrlChannelSelection : ctrlPWBase
                 listViewItem.SubItems.Add(text);
             }
 
-            // If ChannelCol is empty, this index throws. The exception is shown and the list stays
-            // empty.
-            lsvChannel.Items[0].Selected = true;
+            // With an empty ChannelCol the list stays empty and nothing is selected.
+            if (lsvChannel.Items.Count > 0)
+                lsvChannel.Items[0].Selected = true;
             PWDebug.TraceOut();
         }
         catch (Exception ex)

@@ -121,7 +121,8 @@ namespace PWDO_FDT.Controls
 		/// Shortens text until it fits maxsize minus a 6 px margin by cutting the two characters
 		/// around the middle on each pass, then puts " ... " at the cut. Text of 8 characters or
 		/// fewer is returned unchanged. A 20-character path that is too wide is next measured as 18
-		/// characters with " ... " in the middle, then 16, and so on.
+		/// characters with " ... " in the middle, then 16, and so on. Cutting stops at 8
+		/// characters, even when the text still does not fit.
 		/// </summary>
 		private string GetBoundText(string text, int maxsize)
 		{
@@ -132,7 +133,7 @@ namespace PWDO_FDT.Controls
 			
 			g = this.CreateGraphics();
 			result = text;
-			while (text.Length > 8) {
+			while (result.Length > 8) {
 				if (result.Length == text.Length) {
 					sizeF = g.MeasureString(result, this.Font);
 				} else {
@@ -237,7 +238,7 @@ namespace PWDO_FDT.Controls
                 // present.
                 foreach (PACTwareDeviceVariant deviceVariant in nodeInfo.DeviceVariants) {
                     if (!string.IsNullOrEmpty(sVariants)) {
-                        sVariants += "\n";
+                        sVariants += "\r\n";
                     }
                     sVariants = sVariants + "- " + deviceVariant.Name;
                     if (!string.IsNullOrEmpty(deviceVariant.OrderCode)) {

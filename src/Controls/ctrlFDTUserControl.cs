@@ -714,7 +714,7 @@ namespace PWDO_FDT.Controls
 
                 // Drops the stored result once it is finished or refused, so a later CloseWindow
                 // runs a fresh unload.
-                if (exc != null || !retvalue)
+                if (exc != null || !retvalue || setcompleted)
                 {
                     m_CloseResult = null;
                 }

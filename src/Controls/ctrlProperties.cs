@@ -107,9 +107,9 @@ namespace PWDO_FDT.Controls
                     txtChangeDate.Text = m_Source.ChangeDate.ToString();
                     txtDesc.Text = m_Source.Comment;
 
-                    // Every role up to and including allRights gets a read-only comment; only
-                    // roles ranked above allRights may edit it.
-                    if (_PWDO.PWBO.UserRole <= emPWUserRole.allRights)
+                    // Every role ranked below allRights gets a read-only comment; a user with
+                    // all rights may edit it.
+                    if (_PWDO.PWBO.UserRole < emPWUserRole.allRights)
                     {
                         txtDesc.ReadOnly = true;
                         txtDesc.BackColor = this.BackColor;

@@ -1030,9 +1030,11 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
                             XmlElement element = null;
                             resp.XmlStream = response;
                             // A response envelope can carry resultState="provisional" instead of a
-                            // device result. Such a response is skipped and the entry stays null,
-                            // so the next response with the same invoke id is matched to the same
-                            // protocol again.
+                            // device result, on its root as in the example or on a child. Such a
+                            // response is skipped and the entry stays null, so the next response
+                            // with the same invoke id is matched to the same protocol again.
+                            if (resp.DocumentElement.GetAttribute("resultState") == "provisional")
+                                validResponse = false;
                             foreach (var e in resp.DocumentElement.ChildNodes)
                             {
                                 element = e as XmlElement;

@@ -376,6 +376,8 @@ namespace DtmStandIn
             bool ours = !m.Success || new Guid(m.Groups[1].Value) == Protocol.ProtocolId;
             System.Threading.ThreadPool.QueueUserWorkItem(_ =>
             {
+                // A provisional answer first, as the response envelope allows, then the result.
+                m_Dtm.SendScanResponse(invokeId, "<FDT xmlns=\"x-schema:FDTResponseEnvelopeSchema.xml\" resultState=\"provisional\"><BusRequested/></FDT>");
                 System.Threading.Thread.Sleep(200);
                 lock (m_Cancelled) { if (m_Cancelled.Remove(invokeId)) return; }
                 m_Dtm.SendScanResponse(invokeId, BuildScanResponse(ours ? m_Dtm.Bus.OnChannel(Name) : new SimulatedDevice[0]));

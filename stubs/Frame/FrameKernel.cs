@@ -369,7 +369,7 @@ namespace FrameStandIn
         public IPACTwareErrorHandler ErrorHandler => this;
         public IPACTwareAction Action => this;
         public IPACTwareUIKernel UserInterface => this;
-        public emPWUserRole UserRole => emPWUserRole.administrator;
+        public emPWUserRole UserRole => emPWUserRole.allRights;
         #endregion
 
         #region IPACTwareUIKernel

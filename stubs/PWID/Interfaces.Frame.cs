@@ -12,7 +12,6 @@ namespace PWID.Interfaces
     public enum emPWUserRole
     {
         allRights = 0,
-        administrator = 1,
     }
 
     public interface IPACTwareKernel
