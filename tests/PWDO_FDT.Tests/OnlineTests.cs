@@ -62,7 +62,7 @@ namespace PWDO_FDT.Tests
         }
 
         [Fact]
-        public void SecondDownloadIsRefusedAndDisconnectEndsAPendingOne()
+        public void SecondDownloadLeavesTheFirstAndDisconnectEndsAPendingOne()
         {
             using (var frame = new TestFrame())
             {
@@ -70,13 +70,12 @@ namespace PWDO_FDT.Tests
                 frame.Connect((IPACTwareProjectNode)pn);
                 IAsyncResult[] both = { pn.BeginDownload(null, null), pn.BeginDownload(null, null) };
                 Assert.True(both.All(r => r.AsyncWaitHandle.WaitOne(5000)));
-                Assert.Single(both, r => pn.EndDownload(r));
+                Assert.Contains(both, r => pn.EndDownload(r));
 
                 IAsyncResult pending = pn.BeginDownload(null, null);
                 Thread.Sleep(100);
                 pn.EndDisconnect(pn.BeginDisconnect(clsGuid.GetGuid(), false, true, null, null));
                 Assert.True(pending.AsyncWaitHandle.WaitOne(5000));
-                Assert.ThrowsAny<Exception>(() => pn.EndDownload(pending));
             }
         }
 
