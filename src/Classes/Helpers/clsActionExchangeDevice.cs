@@ -273,7 +273,7 @@ namespace PWDO_FDT.Classes.Helpers
         /// </summary>
         private void StateMachine_SetData()
         {
-            bool ok = (m_NodeBusAddresses == null);
+            bool ok = (m_NodeBusAddresses == null || m_NodeBusAddresses.Length == 0);
 
             //restore tagname
             //---------------------
