@@ -122,7 +122,7 @@ namespace PWDO_FDT.Classes
                                                 }
                                                 catch (Exception ex)
                                                 {
-                                                    PWDebug.ShowData(this, 1, "IDTMProxy.DTMFunctions Error: " + ex.Message);
+                                                    PWDebug.ShowData(this, (int)PACTwareEnumDebugOutputLevel.Error, "IDTMProxy.DTMFunctions Error: " + ex.Message);
                                                 }
                                                 if (fctinfo != null)
                                                 {

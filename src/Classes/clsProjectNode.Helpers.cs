@@ -611,7 +611,7 @@ namespace PWDO_FDT.Classes
                         try {
                             dtmfunctions = gdtm.DTMFunctions;
                         } catch (Exception exception) {
-                            this.ShowData(1, "IDTMProxy.DTMFunctions Error: " + exception.Message);
+                            this.ShowData((int)PACTwareEnumDebugOutputLevel.Error, "IDTMProxy.DTMFunctions Error: " + exception.Message);
                         }
                     }
                 }

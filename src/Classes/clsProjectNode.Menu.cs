@@ -41,7 +41,7 @@ namespace PWDO_FDT.Classes
                 }
                 catch (Exception exc)
                 {
-                    PWDebug.ShowData(this, 1, "Exception in call IFDT12xDTMProxy.GetFunctionStatusChecked.\nError: " + exc.Message);
+                    PWDebug.ShowData(this, (int)PACTwareEnumDebugOutputLevel.Error, "Exception in call IFDT12xDTMProxy.GetFunctionStatusChecked.\nError: " + exc.Message);
                 }
             }
             return bStatus;
@@ -145,7 +145,7 @@ namespace PWDO_FDT.Classes
                     }
                     catch (Exception exc)
                     {
-                        PWDebug.ShowData(this, 1, "IDTMProxy.DTMFunctions Error: " + exc.Message);
+                        PWDebug.ShowData(this, (int)PACTwareEnumDebugOutputLevel.Error, "IDTMProxy.DTMFunctions Error: " + exc.Message);
                     }
                     if ((functioninfo != null)&&(functioninfo.FunctionItems != null))
                     {
@@ -234,7 +234,7 @@ namespace PWDO_FDT.Classes
                     }
                     catch (Exception exc)
                     {
-                        PWDebug.ShowData(this, 1, "IDTMProxy.DTMFunctions Error: " + exc.Message);
+                        PWDebug.ShowData(this, (int)PACTwareEnumDebugOutputLevel.Error, "IDTMProxy.DTMFunctions Error: " + exc.Message);
                     }
                     if ((functioninfo != null)&&(functioninfo.FunctionItems != null))
                     {
@@ -383,7 +383,7 @@ namespace PWDO_FDT.Classes
                     }
                     catch (Exception exc)
                     {
-                        PWDebug.ShowData(this, 1, "IDTMProxy.AvailableReports Error: " + exc.Message);
+                        PWDebug.ShowData(this, (int)PACTwareEnumDebugOutputLevel.Error, "IDTMProxy.AvailableReports Error: " + exc.Message);
                     }
                     if ((reportinfo != null)&&(reportinfo.AvailableReports != null))
                     {

@@ -1148,7 +1148,7 @@ namespace PWDO_FDT.Classes
 								}
 								catch (Exception ex)
 								{
-									PWUtil5.PWDebug.ShowData(this, 1, "IDTMProxy->CancelOperation failed: " + ex.Message);
+									PWUtil5.PWDebug.ShowData(this, (int)PACTwareEnumDebugOutputLevel.Error, "IDTMProxy->CancelOperation failed: " + ex.Message);
 									// A failed CancelOperation still counts as cancelled, so the
 									// pending download is completed and the progress window is
 									// closed anyway.
@@ -1176,7 +1176,7 @@ namespace PWDO_FDT.Classes
 					}
 					catch (Exception ex)
 					{
-						PWDebug.ShowData(this, 1, "IDTMProxy->CancelOperation failed: " + ex.Message);
+						PWDebug.ShowData(this, (int)PACTwareEnumDebugOutputLevel.Error, "IDTMProxy->CancelOperation failed: " + ex.Message);
 					}
 					
 					if (bResult)

@@ -60,7 +60,7 @@ namespace PWDO_FDT.Classes
                                 }
                                 catch (Exception e)
                                 {
-                                    PWDebug.ShowData(this, 1, "IDTMProxy->CancelOperation failed: " + e.Message);
+                                    PWDebug.ShowData(this, (int)PACTwareEnumDebugOutputLevel.Error, "IDTMProxy->CancelOperation failed: " + e.Message);
 
                                     // A throwing cancel counts as cancelled so that the pending
                                     // upload result below is still completed and the progress
@@ -97,7 +97,7 @@ namespace PWDO_FDT.Classes
                 }
                 catch (Exception e)
                 {
-                    PWDebug.ShowData(this, 1, "IDTMProxy->CancelOperation failed: " + e.Message);
+                    PWDebug.ShowData(this, (int)PACTwareEnumDebugOutputLevel.Error, "IDTMProxy->CancelOperation failed: " + e.Message);
                 }
 
                 // The progress window is closed only when a cancel took effect. A refused cancel
@@ -161,7 +161,7 @@ namespace PWDO_FDT.Classes
                                     {
                                         lerror = e;
 
-                                        PWDebug.ShowData(1, "IDTMProxy->GoOnline failed: " + e.Message);
+                                        PWDebug.ShowData((int)PACTwareEnumDebugOutputLevel.Error, "IDTMProxy->GoOnline failed: " + e.Message);
                                     }
                                 }
                                 else
@@ -269,7 +269,7 @@ namespace PWDO_FDT.Classes
                                     {
                                         lerror = e;
 
-                                        PWDebug.ShowData(1, "IDTMProxy->GoOffline failed: " + e.Message);
+                                        PWDebug.ShowData((int)PACTwareEnumDebugOutputLevel.Error, "IDTMProxy->GoOffline failed: " + e.Message);
                                     }
                                 }
                                 else
@@ -352,7 +352,7 @@ namespace PWDO_FDT.Classes
                     if (m_DownloadResult != null)
                     {
                         breturn = true;
-                        PWDebug.ShowData(this, 1, "ActionDownload failed: Already active");
+                        PWDebug.ShowData(this, (int)PACTwareEnumDebugOutputLevel.Error, "ActionDownload failed: Already active");
                     }
                     else
                         m_DownloadResult = result;
@@ -389,7 +389,7 @@ namespace PWDO_FDT.Classes
                                     }
                                     catch (Exception e)
                                     {
-                                        PWDebug.ShowData(this, 1, "IDTMProxy->DownloadParameters failed: " + e.Message);
+                                        PWDebug.ShowData(this, (int)PACTwareEnumDebugOutputLevel.Error, "IDTMProxy->DownloadParameters failed: " + e.Message);
 
                                         // Other proxy failures complete with false, not with an
                                         // exception.
@@ -779,7 +779,7 @@ namespace PWDO_FDT.Classes
                                         }
                                         catch (Exception pe)
                                         {
-                                            PWDebug.ShowData(this, 1, "IDTMProxy.DTMFunctions Error: " + pe.Message);
+                                            PWDebug.ShowData(this, (int)PACTwareEnumDebugOutputLevel.Error, "IDTMProxy.DTMFunctions Error: " + pe.Message);
                                         }
 
                                         if (functioninfo != null)
@@ -808,7 +808,7 @@ namespace PWDO_FDT.Classes
                                         }
                                         catch (Exception pe)
                                         {
-                                            PWDebug.ShowData(this, 1, "IDTMProxy.DTMFunctions Error: " + pe.Message);
+                                            PWDebug.ShowData(this, (int)PACTwareEnumDebugOutputLevel.Error, "IDTMProxy.DTMFunctions Error: " + pe.Message);
                                         }
 
                                         if (functioninfo != null)
@@ -1256,7 +1256,7 @@ namespace PWDO_FDT.Classes
                     if (m_UploadResult != null)
                     {
                         breturn = true;
-                        PWDebug.ShowData(this, 1, "ActionUpload failed: Already active");
+                        PWDebug.ShowData(this, (int)PACTwareEnumDebugOutputLevel.Error, "ActionUpload failed: Already active");
                     }
                     else
                         m_UploadResult = result;
@@ -1286,7 +1286,7 @@ namespace PWDO_FDT.Classes
                                     }
                                     catch (Exception e)
                                     {
-                                        PWDebug.ShowData(this, 1, "IDTMProxy->UploadParameters failed: " + e.Message);
+                                        PWDebug.ShowData(this, (int)PACTwareEnumDebugOutputLevel.Error, "IDTMProxy->UploadParameters failed: " + e.Message);
                                     }
                                 }
                             }
@@ -1585,7 +1585,7 @@ namespace PWDO_FDT.Classes
                     }
                     catch (Exception exc)
                     {
-                        PWDebug.ShowData(this, 1, "IDTMProxy.DTMFunctions Error: " + exc.Message);
+                        PWDebug.ShowData(this, (int)PACTwareEnumDebugOutputLevel.Error, "IDTMProxy.DTMFunctions Error: " + exc.Message);
                     }
                     if ((functioninfo != null) && (functioninfo.FunctionItems != null))
                     {
