@@ -491,7 +491,7 @@ namespace PWDO_FDT.Classes
 				if (pn != null)
 				{
 					if (m_PWDOInt.PWBO.Project.BeginDisconnectNode(clsGuid.GetGuid(false), pn.Id, false, 
-                        new AsyncCallback(Disconnect_DiagnosisUpdateFinished), value as object) == null)
+                        new AsyncCallback(Disconnect_DiagnosisUpdateFinished), value) == null)
 					{
 						pn = null;
 					}
@@ -500,7 +500,7 @@ namespace PWDO_FDT.Classes
 				// returned null, the caller is completed here directly.
 				if (pn == null)
 				{
-					DiagnosisUpdateFinished(value as object);
+					DiagnosisUpdateFinished(value);
 				}
 
 				PWDebug.TraceOut();
@@ -667,7 +667,7 @@ namespace PWDO_FDT.Classes
 			{
 				PWDebug.TraceIn();
 				ActionParameterResult1<object> actParRes1 = (ActionParameterResult1<object>)state;
-				AsyncResult<bool> asyncResult = (AsyncResult<bool>)((ActionParameter)actParRes1).AsyncResult;
+				AsyncResult<bool> asyncResult = (AsyncResult<bool>)actParRes1.AsyncResult;
 				Exception exception = null;
 				bool ret = false;
 				try
@@ -679,7 +679,7 @@ namespace PWDO_FDT.Classes
 					exception = e;
 				}
 				if (m_AddObjectCallbackObserverEvent != null)
-					m_AddObjectCallbackObserverEvent(this, new PACTwareEventActionBaseArgs(((ActionParameter)actParRes1).InvokeId, ret, exception));
+					m_AddObjectCallbackObserverEvent(this, new PACTwareEventActionBaseArgs(actParRes1.InvokeId, ret, exception));
 				if (exception != null)
 					asyncResult.SetAsCompleted(exception, false);
 				else

@@ -279,8 +279,8 @@ namespace PWDO_FDT.Classes
                         }
                         // DocumentElement is assumed present once the XmlStream assignment has
                         // succeeded.
-                        if (xml != null && ((XmlDocument)xml).DocumentElement.LocalName == "UserDefinedBus") {
-                            foreach (XmlNode tmpnode in ((XmlDocument)xml).DocumentElement.ChildNodes) {
+                        if (xml != null && xml.DocumentElement.LocalName == "UserDefinedBus") {
+                            foreach (XmlNode tmpnode in xml.DocumentElement.ChildNodes) {
                                 if (tmpnode is XmlElement) {
                                     XmlElement xmlelement = null;
                                     switch (tmpnode.LocalName) {
@@ -472,7 +472,7 @@ namespace PWDO_FDT.Classes
                                             if (addressinfo != null) {
                                                 // Several device addresses are joined with single
                                                 // spaces, e.g. "3" and "7" give "3 7".
-                                                foreach (DeviceAddress deviceaddress in ((List<DeviceAddress>)addressinfo.DeviceAddresses)) {
+                                                foreach (DeviceAddress deviceaddress in addressinfo.DeviceAddresses) {
                                                     if (address.Length != 0) {
                                                         address.Append(" ");
                                                     }
@@ -620,7 +620,7 @@ namespace PWDO_FDT.Classes
                 if ((dtmfunctions != null) && (dtmfunctions.FunctionItems != null)) {
                     // A failure reading the driver's functions is only logged, and the lookup then
                     // returns null.
-                    foreach (FunctionItem item in ((List<FunctionItem>)dtmfunctions.FunctionItems)) {
+                    foreach (FunctionItem item in dtmfunctions.FunctionItems) {
                         retval = this.GetFunctionItem(item, functionid);
                         if (retval != null) {
                             break;

@@ -713,7 +713,7 @@ namespace PWDO_FDT.Classes
                             return new ctrlScanList();
                         };
 
-                        item = ((IPACTwareUIKernel)m_PWDOInt.PWPOUiKernel).GUIThreadInvoker.Invoke(inv) as IPACTwareControl;
+                        item = m_PWDOInt.PWPOUiKernel.GUIThreadInvoker.Invoke(inv) as IPACTwareControl;
                     }
                     else if (uityp == PACTwareEnumUserinterfaceType.UserTyp)
                     {
@@ -727,7 +727,7 @@ namespace PWDO_FDT.Classes
                                 return new ctrlProperties();
                         };
 
-                        item = ((IPACTwareUIKernel)m_PWDOInt.PWPOUiKernel).GUIThreadInvoker.Invoke(inv) as IPACTwareControl;
+                        item = m_PWDOInt.PWPOUiKernel.GUIThreadInvoker.Invoke(inv) as IPACTwareControl;
                     }
                     else if (m_CCDtmListItem != null)
                     {
@@ -853,7 +853,7 @@ namespace PWDO_FDT.Classes
                                 {
                                     if (uityp == PACTwareEnumUserinterfaceType.Properties)
                                     {
-                                        IAsyncResult t = AsyncResultFactory.StartAction(new ActionParameter(new AsyncResult<IPACTwareControl>(null, null), String.Empty), new WaitCallback(ActionGetPropertyControl), ((IPACTwareUIKernel)m_PWDOInt.PWPOUiKernel).GUIThreadInvoker);
+                                        IAsyncResult t = AsyncResultFactory.StartAction(new ActionParameter(new AsyncResult<IPACTwareControl>(null, null), String.Empty), new WaitCallback(ActionGetPropertyControl), m_PWDOInt.PWPOUiKernel.GUIThreadInvoker);
 
                                         try
                                         {
@@ -887,7 +887,7 @@ namespace PWDO_FDT.Classes
                                             // The DTM function is started on the GUI thread, and
                                             // this worker blocks until that call returns. The
                                             // control itself arrives later through the mode field.
-                                            IAsyncResult tact = AsyncResultFactory.StartAction(new ActionParameterResult1<FunctionItem>(new AsyncResultNoResult(null, null), String.Empty, funcitem), new WaitCallback(ActionGetDtmControl), ((IPACTwareUIKernel)m_PWDOInt.PWPOUiKernel).GUIThreadInvoker);
+                                            IAsyncResult tact = AsyncResultFactory.StartAction(new ActionParameterResult1<FunctionItem>(new AsyncResultNoResult(null, null), String.Empty, funcitem), new WaitCallback(ActionGetDtmControl), m_PWDOInt.PWPOUiKernel.GUIThreadInvoker);
 
                                             try
                                             {

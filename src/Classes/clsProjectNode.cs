@@ -250,7 +250,7 @@ namespace PWDO_FDT.Classes {
                 // has finished before the constructor goes on.
                 IAsyncResult result = m_PWDOInt.PWBO.Database.BeginAddPersistentObject(this, parentprojectnode != null ? (IPACTwareDescriptor)parentprojectnode : m_PWDO, new AsyncCallback(PWDB_AddPersistentObject), null);
                 if (result != null) {
-                    m_PWDOInt.PWBO.Database.EndAddPersistentObject((IAsyncResult)result);
+                    m_PWDOInt.PWBO.Database.EndAddPersistentObject(result);
                 }
             }
 
@@ -316,7 +316,7 @@ namespace PWDO_FDT.Classes {
                         // the references are cleared.
                         result = db.BeginRemovePersistentObject(this, null, null);
                         if (result != null) {
-                            db.EndRemovePersistentObject((IAsyncResult)result);
+                            db.EndRemovePersistentObject(result);
                         }
                     }
                 }
@@ -508,7 +508,7 @@ namespace PWDO_FDT.Classes {
             if (m_RegDiagnosisUpdate == null) {
                 string regPath;
 
-                regPath = System.IO.Path.Combine(((IPACTwareUIKernel)m_PWDOInt.PWPOUiKernel).SystemInformation.LocalMachineRegistryPath, "DiagnosisScan");
+                regPath = System.IO.Path.Combine(m_PWDOInt.PWPOUiKernel.SystemInformation.LocalMachineRegistryPath, "DiagnosisScan");
 
                 m_RegDiagnosisUpdate = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(regPath);
             }
@@ -547,7 +547,7 @@ namespace PWDO_FDT.Classes {
         private DiagnosisScan.DiagnosisScanComponentBase LoadScanComponent(Microsoft.Win32.RegistryKey scanComponentRegKey) {
             // The "Path" value may hold the placeholder "$(PACTwarePath)", which is replaced by
             // the install path. "Object" is a type name relative to the assembly's simple name.
-            Assembly scanComponentAssembly = Assembly.LoadFrom(scanComponentRegKey.GetValue("Path").ToString().Replace("$(PACTwarePath)", ((IPACTwareUIKernel)m_PWDOInt.PWPOUiKernel).SystemInformation.Path));
+            Assembly scanComponentAssembly = Assembly.LoadFrom(scanComponentRegKey.GetValue("Path").ToString().Replace("$(PACTwarePath)", m_PWDOInt.PWPOUiKernel.SystemInformation.Path));
             string objectName = scanComponentAssembly.GetName().Name + "." + scanComponentRegKey.GetValue("Object").ToString();
 
             // The component is built with this node as its only constructor argument. A type that
@@ -795,7 +795,7 @@ namespace PWDO_FDT.Classes {
 
             lock (m_ProgressWndLockObject) {
                 if (m_ProgressWndId != "") {
-                    pspWindow = ((IPACTwareUIKernel)m_PWDOInt.PWPOUiKernel).GetWindow(m_ProgressWndId);
+                    pspWindow = m_PWDOInt.PWPOUiKernel.GetWindow(m_ProgressWndId);
                     if (pspWindow == null) {
                         m_ProgressWndId = "";
                     }

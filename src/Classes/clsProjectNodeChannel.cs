@@ -310,7 +310,7 @@ public class clsProjectNodeChannel : clsPWBase, IPACTwareProjectNode2, IPACTware
 		bool b = true;
 		if (!IsDisposed)
 		{
-			foreach (IPACTwareWindow w in ((IPACTwareUIKernel)m_PWDOInt.PWPOUiKernel).WindowCollection)
+			foreach (IPACTwareWindow w in m_PWDOInt.PWPOUiKernel.WindowCollection)
 			{
 				if (w.Source == this)
 				{
@@ -1922,7 +1922,7 @@ public class clsProjectNodeChannel : clsPWBase, IPACTwareProjectNode2, IPACTware
 	{
 		// The control request runs through the GUI thread invoker, unlike the other actions,
 		// because window controls belong to the UI thread.
-		return AsyncResultFactory.StartAction(new ActionParameterResult2<PACTwareEnumUserinterfaceType, string>(new AsyncResult<IPACTwareControl>(callback, state), "", uityp, typinfo), ActionGetWindowControl, ((IPACTwareUIKernel)m_PWDOInt.PWPOUiKernel).GUIThreadInvoker);
+		return AsyncResultFactory.StartAction(new ActionParameterResult2<PACTwareEnumUserinterfaceType, string>(new AsyncResult<IPACTwareControl>(callback, state), "", uityp, typinfo), ActionGetWindowControl, m_PWDOInt.PWPOUiKernel.GUIThreadInvoker);
 	}
 
 	IPACTwareControl IPACTwareProjectNodeInt.EndGetWindowControl(IAsyncResult asyncResult)
