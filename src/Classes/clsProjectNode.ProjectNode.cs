@@ -50,11 +50,9 @@ namespace PWDO_FDT.Classes
 							clsStringUtil.NextString(ref reportid, "REPORTID=");
 							if (reportid != "")
 							{
-								clsCCProxyWrapper proxywrapper = GetProxyWrapper();
-
 								// The using block disposes the wrapper on every path, including
 								// when the documentation call throws.
-								using (proxywrapper)
+								using (clsCCProxyWrapper proxywrapper = GetProxyWrapper())
 								{
 									IDTMProxy dtmProxy = proxywrapper.GetProxy();
 									if (dtmProxy != null)
@@ -668,9 +666,7 @@ namespace PWDO_FDT.Classes
 
 				try
 				{
-					clsCCProxyWrapper proxywrapper = GetProxyWrapper();
-
-					using (proxywrapper)
+					using (clsCCProxyWrapper proxywrapper = GetProxyWrapper())
 					{
 						OEMFDTContainer.Runtime.IDTMProxy dtmProxy = proxywrapper.GetProxy();
 						if (dtmProxy != null && dtmProxy is OEMFDTContainer.Runtime.IFDT2DTMProxy)

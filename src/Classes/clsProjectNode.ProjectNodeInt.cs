@@ -871,8 +871,7 @@ namespace PWDO_FDT.Classes
                                     // acts as the busy marker and is guarded by m_ControlItemLock.
                                     if (ldefaultexecute == true || funcitem != null)
                                     {
-                                        Object lock_object = this.m_ControlItemLock;
-                                        lock (lock_object)
+                                        lock (m_ControlItemLock)
                                         {
                                             if (m_ExecuteFunctionMode != enumExecuteFunctionMode.None)
                                             {
@@ -913,7 +912,7 @@ namespace PWDO_FDT.Classes
 
                                             do
                                             {
-                                                lock (lock_object)
+                                                lock (m_ControlItemLock)
                                                 {
                                                     switch (m_ExecuteFunctionMode)
                                                     {
@@ -964,7 +963,7 @@ namespace PWDO_FDT.Classes
                                                             lerror = new PACTwareExceptionUserCancel();
                                                             lreturn = true;
 
-                                                            lock (lock_object)
+                                                            lock (m_ControlItemLock)
                                                             {
                                                                 m_ExecuteFunctionMode = enumExecuteFunctionMode.None;
                                                                 lreturn = true;
@@ -985,7 +984,7 @@ namespace PWDO_FDT.Classes
                                         {
                                             // A failed start resets the mode so that later
                                             // function calls are not blocked as already running.
-                                            lock (lock_object)
+                                            lock (m_ControlItemLock)
                                             {
                                                 m_ExecuteFunctionMode = enumExecuteFunctionMode.None;
                                                 m_ControlItemUserControl = null;
