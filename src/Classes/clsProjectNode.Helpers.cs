@@ -58,20 +58,20 @@ namespace PWDO_FDT.Classes
 
             // Address Scan via Ethernet<-->Internal
 
-            bool dtmethernetip = true;
+            bool skipextendedhart = true;
             // The flag turns false when the node requires one of the two listed protocols. Only
-            // then is the driver's extended HART variable read, despite the flag's name.
+            // then is the driver's extended HART variable read.
             foreach (PACTwareProtocol protocol in m_CatalogueNode.RequiredProtocols)
                 if (string.Compare(protocol.Id, "74D29D22-F752-40EF-A747-ACA72C791155", true) == 0 ||
                     // Hilscher FDT 1.2 HART DTM
                     (string.Compare(protocol.Id, "D122D172-F0C7-4B03-965B-512CD4C0871E", true) == 0))
                     // PACTware block internal 
                 {
-                    dtmethernetip = false;
+                    skipextendedhart = false;
                     break;
                 }
 
-            if (!dtmethernetip) {
+            if (!skipextendedhart) {
                 clsXml xml = new clsXml();
                 xml.XmlStream = ((FDTXmlDocument)fdt12proxy.DTMParameters).FdtXml;
                 // extended hart: scan connection via Ethernet
@@ -280,13 +280,13 @@ namespace PWDO_FDT.Classes
                         // DocumentElement is assumed present once the XmlStream assignment has
                         // succeeded.
                         if (xml != null && xml.DocumentElement.LocalName == "UserDefinedBus") {
-                            foreach (XmlNode tmpnode in xml.DocumentElement.ChildNodes) {
-                                if (tmpnode is XmlElement) {
+                            foreach (XmlNode busnode in xml.DocumentElement.ChildNodes) {
+                                if (busnode is XmlElement) {
                                     XmlElement xmlelement = null;
-                                    switch (tmpnode.LocalName) {
+                                    switch (busnode.LocalName) {
                                         case "DeviceList":
                                             // FDT GenericBusScanTypes 1.0
-                                            foreach (XmlNode networknode in tmpnode.ChildNodes) {
+                                            foreach (XmlNode networknode in busnode.ChildNodes) {
                                                 if (networknode.LocalName == "Network")
                                                 {
                                                     xmlelement = networknode as XmlElement;
@@ -313,18 +313,18 @@ namespace PWDO_FDT.Classes
                                             break;
                                         case "ListOfH1NmaVfds":
                                             // fsh:ListOfH1NmaVfds/fsh:H1NmaVfd/fftypes:nodeId
-                                            xmlelement = (XmlElement)tmpnode;
+                                            xmlelement = (XmlElement)busnode;
                                             if (xmlelement.OuterXml != "") {
-                                                clsXml tmp = new clsXml();
-                                                tmp.XmlStream = xmlelement.OuterXml;
-                                                address = tmp.GetInformation("x:ListOfH1NmaVfds/x:H1NmaVfd/fftypes:nodeId", (XmlElement)null, "");
+                                                clsXml vfdxml = new clsXml();
+                                                vfdxml.XmlStream = xmlelement.OuterXml;
+                                                address = vfdxml.GetInformation("x:ListOfH1NmaVfds/x:H1NmaVfd/fftypes:nodeId", (XmlElement)null, "");
                                                 this.ShowData(0, "Address: <" + address + "> (Internal converter: <ListOfH1NmaVfds>)");
                                             }
                                             break;
 
                                         case "ModbusTCP":
                                             // x:ModbusTCP/@tcpAddress
-                                            xmlelement = (XmlElement)tmpnode;
+                                            xmlelement = (XmlElement)busnode;
                                             if (xmlelement.HasAttribute("tcpAddress")) {
                                                 address = xmlelement.Attributes["tcpAddress"].Value;
                                                 this.ShowData(0, "Address: <" + address + "> (Internal converter: <ModbusTCP>)");
@@ -333,7 +333,7 @@ namespace PWDO_FDT.Classes
 
                                         case "ModbusSerial":
                                             // x:ModbusSerial/@slaveAddress
-                                            xmlelement = (XmlElement)tmpnode;
+                                            xmlelement = (XmlElement)busnode;
                                             if (xmlelement.HasAttribute("slaveAddress")) {
                                                 address = xmlelement.Attributes["slaveAddress"].Value;
                                                 this.ShowData(0, "Address: <" + address + "> (Internal converter: <ModbusSerial>)");
@@ -342,7 +342,7 @@ namespace PWDO_FDT.Classes
 
                                         case "VVODevice":
                                             // x:VVODevice/@address
-                                            xmlelement = (XmlElement)tmpnode;
+                                            xmlelement = (XmlElement)busnode;
                                             foreach (XmlAttribute attribute in xmlelement.Attributes) {
                                                 if (attribute.LocalName == "address") {
                                                     address = attribute.Value;
@@ -406,35 +406,35 @@ namespace PWDO_FDT.Classes
 
             if (m_CCDtmListItem != null) {
                 using (clsCCProxyWrapper proxywrapper = GetProxyWrapper()) {
-                    IDTMProxy gdtm = proxywrapper.GetProxy();
-                    if (gdtm != null) {
-                        IFDT12xDTMProxy fdt12proxy = gdtm as IFDT12xDTMProxy;
+                    IDTMProxy dtmproxy = proxywrapper.GetProxy();
+                    if (dtmproxy != null) {
+                        IFDT12xDTMProxy fdt12proxy = dtmproxy as IFDT12xDTMProxy;
                         if (fdt12proxy != null) {
-                            string tmp;
+                            string fdt12address;
                             bool found;
 
                             // Get address from transformed bus
-                            found = this.GetAddressXSLTransformed(fdt12proxy, out tmp);
+                            found = this.GetAddressXSLTransformed(fdt12proxy, out fdt12address);
 
                             // Get address from bus extended hart
                             if (!found)
-                                found = this.GetAddressExtendedHART(fdt12proxy, out tmp);
+                                found = this.GetAddressExtendedHART(fdt12proxy, out fdt12address);
 
                             // Get address from builtin address converters
                             if (!found)
-                                found = this.GetAddressInternalTransformed(fdt12proxy, out tmp);
+                                found = this.GetAddressInternalTransformed(fdt12proxy, out fdt12address);
 
                             // Get address from bus address string
                             if (!found)
-                                found = this.GetAddressCCTransformed(fdt12proxy, out tmp);
+                                found = this.GetAddressCCTransformed(fdt12proxy, out fdt12address);
 
-                            // found can be true while tmp is empty only in theory; the check keeps
-                            // an empty result from being appended.
-                            if (found && !String.IsNullOrEmpty(tmp))
-                                address.Append(tmp);
+                            // found can be true while fdt12address is empty only in theory; the
+                            // check keeps an empty result from being appended.
+                            if (found && !String.IsNullOrEmpty(fdt12address))
+                                address.Append(fdt12address);
                         }
                         else {
-                            IFDT2DTMProxy fdt2proxy = gdtm as IFDT2DTMProxy;
+                            IFDT2DTMProxy fdt2proxy = dtmproxy as IFDT2DTMProxy;
                             if (fdt2proxy != null) {
                                 // Get parent connection protocol id
                                 ReadOnlyCollection<IPACTwareProjectNode> parents = ((IPACTwareProjectNode)this).Parents;
@@ -583,8 +583,8 @@ namespace PWDO_FDT.Classes
             FunctionItem retval = null;
 
             if (item is FunctionGroup) {
-                foreach (FunctionItem item2 in ((FunctionGroup)item).FunctionItems) {
-                    retval = this.GetFunctionItem(item2, functionid);
+                foreach (FunctionItem childitem in ((FunctionGroup)item).FunctionItems) {
+                    retval = this.GetFunctionItem(childitem, functionid);
                     if (retval != null) {
                         break;
                     }
@@ -606,10 +606,10 @@ namespace PWDO_FDT.Classes
 
             if (m_CCDtmListItem != null) {
                 using (clsCCProxyWrapper proxywrapper = GetProxyWrapper()) {
-                    IDTMProxy gdtm = proxywrapper.GetProxy();
-                    if (gdtm != null) {
+                    IDTMProxy dtmproxy = proxywrapper.GetProxy();
+                    if (dtmproxy != null) {
                         try {
-                            dtmfunctions = gdtm.DTMFunctions;
+                            dtmfunctions = dtmproxy.DTMFunctions;
                         } catch (Exception exception) {
                             this.ShowData((int)PACTwareEnumDebugOutputLevel.Error, "IDTMProxy.DTMFunctions Error: " + exception.Message);
                         }
@@ -787,9 +787,9 @@ namespace PWDO_FDT.Classes
 
                     try {
                         using (clsCCProxyWrapper proxywrapper = this.GetProxyWrapper()) {
-                            IDTMProxy gdtm = proxywrapper.GetProxy();
-                            if (gdtm != null) {
-                                gdtm.TAG = m_Tagname;
+                            IDTMProxy dtmproxy = proxywrapper.GetProxy();
+                            if (dtmproxy != null) {
+                                dtmproxy.TAG = m_Tagname;
                             }
                         }
                     } catch (Exception exception) {
