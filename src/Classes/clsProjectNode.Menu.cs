@@ -132,7 +132,7 @@ namespace PWDO_FDT.Classes
         /// </summary>
         internal List<PACTwareMenuItem> GetFunctionList(List<Fdt.ApplicationId> appidlist)
         {
-            List<PACTwareMenuItem> restemp = null;
+            List<PACTwareMenuItem> functionlist = null;
             using (clsCCProxyWrapper proxywrapper = GetProxyWrapper())
             {
                 IDTMProxy dtmproxy = proxywrapper.GetProxy();
@@ -149,12 +149,12 @@ namespace PWDO_FDT.Classes
                     }
                     if ((functioninfo != null)&&(functioninfo.FunctionItems != null))
                     {
-                        restemp = new List<PACTwareMenuItem>();
-                        AddStdMenuEntries(restemp, appidlist, functioninfo, dtmproxy as IFDT12xDTMProxy, false);
+                        functionlist = new List<PACTwareMenuItem>();
+                        AddStdMenuEntries(functionlist, appidlist, functioninfo, dtmproxy as IFDT12xDTMProxy, false);
                     }
                 }
             }
-            return restemp;
+            return functionlist;
         }
         private void AddStdMenuEntries(List<PACTwareMenuItem> items, List<Fdt.ApplicationId> appidlist, Fdt.Dtm.Functions.FunctionInfo funcs, IFDT12xDTMProxy dtmproxy, bool addnotavailablemenu)
         {
@@ -239,31 +239,31 @@ namespace PWDO_FDT.Classes
                     if ((functioninfo != null)&&(functioninfo.FunctionItems != null))
                     {
                         List<Fdt.ApplicationId> paralist = null;
-                        List<PACTwareMenuItem> restemp = null;
+                        List<PACTwareMenuItem> entries = null;
 
                         paralist = new List<Fdt.ApplicationId>();
                         paralist.Add(OEMFDTContainer.Proxy.Provider.CommParam);
                         paralist.Add(OEMFDTContainer.Proxy.Provider.TagData);
                         paralist.Add(Fdt.ApplicationId.Factory);
-                        restemp = new List<PACTwareMenuItem>();
-                        AddStdMenuEntries(restemp, paralist, functioninfo, dtmproxy as IFDT12xDTMProxy, false);
+                        entries = new List<PACTwareMenuItem>();
+                        AddStdMenuEntries(entries, paralist, functioninfo, dtmproxy as IFDT12xDTMProxy, false);
                         // A single parameter entry is promoted to one top-level "Parameter" item
                         // that carries that entry's state, function id and UI type. It gets no
                         // cascading submenu.
-                        if (restemp.Count == 1)
-                            colitems.Add(new clsFunctionMenuItem(true, m_PWDOInt.GetLabel("pwParameter", false, ""), restemp[0].Checked, restemp[0].Enabled, restemp[0].Icon, null, restemp[0].UiTyp, restemp[0].UiTypInfo, ((clsFunctionMenuItem) restemp[0]).FunctionId  ));
-                        else if (restemp.Count > 1)
+                        if (entries.Count == 1)
+                            colitems.Add(new clsFunctionMenuItem(true, m_PWDOInt.GetLabel("pwParameter", false, ""), entries[0].Checked, entries[0].Enabled, entries[0].Icon, null, entries[0].UiTyp, entries[0].UiTypInfo, ((clsFunctionMenuItem) entries[0]).FunctionId  ));
+                        else if (entries.Count > 1)
                         {
                             // With several parameter entries, a cascading "Parameter" parent is
                             // added, and each top-level entry is re-parented under it. Entries
                             // that already have a parent keep it, so nested group items stay under
                             // their own group.
-                            clsFunctionMenuItem ocommenu = new clsFunctionMenuItem(true, m_PWDOInt.GetLabel("pwParameter", false, ""), false, true, null, null, PACTwareEnumUserinterfaceType.Cascading, null, null);
-                            colitems.Add(ocommenu);
-                            foreach (PACTwareMenuItem item in restemp)
+                            clsFunctionMenuItem parametermenu = new clsFunctionMenuItem(true, m_PWDOInt.GetLabel("pwParameter", false, ""), false, true, null, null, PACTwareEnumUserinterfaceType.Cascading, null, null);
+                            colitems.Add(parametermenu);
+                            foreach (PACTwareMenuItem item in entries)
                             {
                                 if (item.Parent == null)
-                                    item.Parent = ocommenu;
+                                    item.Parent = parametermenu;
                                 colitems.Add(item);
                             }
                         }
@@ -274,21 +274,21 @@ namespace PWDO_FDT.Classes
                         paralist.Add(OEMFDTContainer.Proxy.Provider.Identification);
                         paralist.Add(OEMFDTContainer.Proxy.Provider.Diagnosis);
                         paralist.Add(OEMFDTContainer.Proxy.Provider.Maintenance);
-                        restemp = new List<PACTwareMenuItem>();
+                        entries = new List<PACTwareMenuItem>();
                         // Identification, diagnosis and maintenance always produce an entry,
                         // disabled if the driver offers nothing for them. The parameter block
                         // above passes false and skips missing ones.
-                        AddStdMenuEntries(restemp, paralist, functioninfo, dtmproxy as IFDT12xDTMProxy, true);
-                        foreach (PACTwareMenuItem item2 in restemp)
+                        AddStdMenuEntries(entries, paralist, functioninfo, dtmproxy as IFDT12xDTMProxy, true);
+                        foreach (PACTwareMenuItem entry in entries)
                         {
-                            colitems.Add(item2);
+                            colitems.Add(entry);
                         }
                     }
 
-                    ReadOnlyCollection<IPACTwareProjectNode> child = ((IPACTwareProjectNode)this).Children;
-                    if (child != null)
+                    ReadOnlyCollection<IPACTwareProjectNode> children = ((IPACTwareProjectNode)this).Children;
+                    if (children != null)
                     {
-                        if (child.Count > 0)
+                        if (children.Count > 0)
                         {
                             // The separator is added only when entries come before the channel
                             // block, so the menu never starts with a separator.
@@ -303,7 +303,7 @@ namespace PWDO_FDT.Classes
                                 bool bEnabled = (((clsCatalogueNode)m_CatalogueNode).DtmBehavior.ChannelInitialVisible == enumYesNoDynamic.Dynamic) ? false : true;
                                 // The first child's visibility decides whether the entry offers
                                 // hide or show, so all channels are treated as sharing one state.
-                                if (child[0].Visible)
+                                if (children[0].Visible)
                                 {
                                     colitems.Add(new clsFunctionMenuItem(false, m_PWDOInt.GetLabel("HideChannels", false, ""), false, bEnabled, null, null, PACTwareEnumUserinterfaceType.Standard, CCHANNEL_HIDE, null));
                                 }
@@ -312,15 +312,15 @@ namespace PWDO_FDT.Classes
                                     colitems.Add(new clsFunctionMenuItem(false, m_PWDOInt.GetLabel("ShowChannels", false, ""), false, bEnabled, null, null, PACTwareEnumUserinterfaceType.Standard, CCHANNEL_SHOW, null));
                                 }
                             }
-                            PACTwareMenuItem chiptutton = new clsFunctionMenuItem(false, m_PWDOInt.GetLabel("Channels", false, ""), false, true, null, null, PACTwareEnumUserinterfaceType.Standard, null, null);
-                            colitems.Add(chiptutton);
+                            PACTwareMenuItem channelsitem = new clsFunctionMenuItem(false, m_PWDOInt.GetLabel("Channels", false, ""), false, true, null, null, PACTwareEnumUserinterfaceType.Standard, null, null);
+                            colitems.Add(channelsitem);
                             colitems.Add(new clsFunctionMenuItem(false, "-", false, false, null, null, PACTwareEnumUserinterfaceType.Standard, null , null));
 
-                            foreach (IPACTwareProjectNode child1 in child)
+                            foreach (IPACTwareProjectNode child in children)
                             {
                                 // Channel names are added as disabled, informational entries under
                                 // the "Channels" item.
-                                colitems.Add(new clsFunctionMenuItem(false, child1.DeviceName, false, false, null, chiptutton, PACTwareEnumUserinterfaceType.Standard, null, null));
+                                colitems.Add(new clsFunctionMenuItem(false, child.DeviceName, false, false, null, channelsitem, PACTwareEnumUserinterfaceType.Standard, null, null));
                             }
                         }
                     }
@@ -412,25 +412,25 @@ namespace PWDO_FDT.Classes
                 ActionParameterResult1<PACTwareEnumMenuTyp> param = (ActionParameterResult1<PACTwareEnumMenuTyp>)state;
                 AsyncResult<ReadOnlyCollection<PACTwareMenuItem>> result = (AsyncResult<ReadOnlyCollection<PACTwareMenuItem>>)param.AsyncResult;
                 Exception ex = null;
-                List<PACTwareMenuItem> obj = null;
+                List<PACTwareMenuItem> menu = null;
 
                 try
                 {
                     if (m_CCDtmListItem != null)
                     {
-                        // Menu types not listed leave obj null, and the result completes with null
+                        // Menu types not listed leave menu null, and the result completes with null
                         // rather than an empty collection.
                         switch (param.Result1)
                         {
                             case PACTwareEnumMenuTyp.Device:
-                                obj = GetMenuDevice();
+                                menu = GetMenuDevice();
 
                                 break;
                             case PACTwareEnumMenuTyp.DeviceExtended:
-                                obj = GetMenuDeviceAdditional();
+                                menu = GetMenuDeviceAdditional();
                                 break;
                             case PACTwareEnumMenuTyp.Print:
-                                obj = GetMenuPrint();
+                                menu = GetMenuPrint();
                                 break;
                         }
                     }
@@ -445,9 +445,9 @@ namespace PWDO_FDT.Classes
                 {
                     result.SetAsCompleted(ex, false);
                 }
-                else if (obj != null)
+                else if (menu != null)
                 {
-                    result.SetAsCompleted(obj.AsReadOnly(), false);
+                    result.SetAsCompleted(menu.AsReadOnly(), false);
                 }
                 else
                 {
@@ -512,7 +512,7 @@ namespace PWDO_FDT.Classes
                 ActionParameter param = (ActionParameter)state;
                 AsyncResult<object> result = (AsyncResult<object>)param.AsyncResult;
                 Exception ex = null;
-                object obj = null;
+                object dtmobject = null;
 
                 try
                 {
@@ -523,22 +523,22 @@ namespace PWDO_FDT.Classes
                         {
                             // The driver is asked for its object in the order of the proxy kinds
                             // handled here. The first matching interface supplies it, and any
-                            // other proxy kind leaves obj null.
+                            // other proxy kind leaves dtmobject null.
                             if (proxy is IFDT12xDTMProxy)
                             {
-                                obj = ((IFDT12xDTMProxy)proxy).FDTDTM;
+                                dtmobject = ((IFDT12xDTMProxy)proxy).FDTDTM;
                             }
                             else if (proxy is IFDT2DTMProxy)
                             {
-                                obj = ((IFDT2DTMProxy)proxy).FDTDTM;
+                                dtmobject = ((IFDT2DTMProxy)proxy).FDTDTM;
                             }
                             else if (proxy is IFdt3DtmProxy)
-                                obj = ((IFdt3DtmProxy)proxy).FDTDTM;
+                                dtmobject = ((IFdt3DtmProxy)proxy).FDTDTM;
                             // When no object was obtained and no earlier caller holds one, the
                             // shared proxy wrapper is disposed. While the reference count is above
                             // zero, the wrapper is kept alive for the callers that already
                             // received the object.
-                            if (obj == null)
+                            if (dtmobject == null)
                             {
                                 if (m_ObjectPointerReferenceCount == 0)
                                 {
@@ -568,7 +568,7 @@ namespace PWDO_FDT.Classes
                     // The event fires before the async result completes, so subscribers see the
                     // outcome before EndGetObjectPointer returns. Success is reported only when an
                     // object was obtained.
-                    ev(this, new PACTwareEventActionObjectArgs(param.InvokeId, (obj != null), ex, obj));
+                    ev(this, new PACTwareEventActionObjectArgs(param.InvokeId, (dtmobject != null), ex, dtmobject));
                 }
                 if (ex != null)
                 {
@@ -576,7 +576,7 @@ namespace PWDO_FDT.Classes
                 }
                 else
                 {
-                    result.SetAsCompleted(obj, false);
+                    result.SetAsCompleted(dtmobject, false);
                 }
                 PWDebug.TraceOut(tm);
             }
