@@ -316,18 +316,18 @@ namespace PWDO_FDT.Classes
 			// parents.
 			get
 			{
-				System.Collections.Generic.List<PWID.Interfaces.IPACTwareProjectNode> l_CollCatPar = null;
+				System.Collections.Generic.List<PWID.Interfaces.IPACTwareProjectNode> parents = null;
 
 				if (m_ParentCol != null)
 				{
-					l_CollCatPar = new System.Collections.Generic.List<PWID.Interfaces.IPACTwareProjectNode>(m_ParentCol);
+					parents = new System.Collections.Generic.List<PWID.Interfaces.IPACTwareProjectNode>(m_ParentCol);
 				}
 				else
 				{
-					l_CollCatPar = new System.Collections.Generic.List<PWID.Interfaces.IPACTwareProjectNode>();
+					parents = new System.Collections.Generic.List<PWID.Interfaces.IPACTwareProjectNode>();
 				}
 
-				return l_CollCatPar.AsReadOnly();
+				return parents.AsReadOnly();
 			}
 		}
 		

@@ -132,7 +132,7 @@ namespace PWDO_FDT.Classes
 
                 Exception lerror = null;
 
-                Boolean offlineparam = parameter.Result1;
+                Boolean verbose = parameter.Result1;
                 String invokeid = parameter.InvokeId;
 
                 // lerror is always null here, so this block always runs.
@@ -145,7 +145,7 @@ namespace PWDO_FDT.Classes
                             using (clsCCProxyWrapper wrapper = this.GetProxyWrapper())
                             {
                                 Exception innererror;
-                                IDTMProxy proxy = wrapper.GetProxy(offlineparam, out innererror);
+                                IDTMProxy proxy = wrapper.GetProxy(verbose, out innererror);
 
                                 if (proxy != null)
                                 {
@@ -169,7 +169,7 @@ namespace PWDO_FDT.Classes
                                     // When no proxy is available, the inner error is reported only
                                     // if the flag is false. With the flag set, the connect
                                     // completes without error.
-                                    if (offlineparam == false)
+                                    if (verbose == false)
                                         lerror = innererror;
                                 }
                             }
@@ -213,8 +213,8 @@ namespace PWDO_FDT.Classes
         }
         /// <summary>
         /// Worker for BeginDisconnect. Result1 is force and Result2 is verbose, in the order used
-        /// in BeginDisconnect. Result1 is passed to GoOffline. Result2, stored in the local named
-        /// force, is passed to GetProxy and decides whether a missing proxy is reported.
+        /// in BeginDisconnect. Result1 is passed to GoOffline. Result2 is passed to GetProxy and
+        /// decides whether a missing proxy is reported.
         /// </summary>
         private void ActionDisconnect(Object state)
         {
@@ -225,9 +225,7 @@ namespace PWDO_FDT.Classes
                 ActionParameterResult2<Boolean, Boolean> parameter = (ActionParameterResult2<Boolean, Boolean>)state;
                 AsyncResultNoResult result = (AsyncResultNoResult)parameter.AsyncResult;
 
-                // This local holds Result2, which is the verbose argument of BeginDisconnect, not
-                // the force argument.
-                Boolean force = parameter.Result2;
+                Boolean verbose = parameter.Result2;
                 Exception lerror = null;
                 String invokeid = parameter.InvokeId;
 
@@ -240,7 +238,7 @@ namespace PWDO_FDT.Classes
                             using (clsCCProxyWrapper wrapper = this.GetProxyWrapper())
                             {
                                 Exception innererror;
-                                IDTMProxy proxy = wrapper.GetProxy(force, out innererror);
+                                IDTMProxy proxy = wrapper.GetProxy(verbose, out innererror);
 
                                 if (proxy != null)
                                 {
@@ -276,7 +274,7 @@ namespace PWDO_FDT.Classes
                                 {
                                     // Same rule as connect: when the flag is set, a missing proxy
                                     // is not an error.
-                                    if (force == false)
+                                    if (verbose == false)
                                         lerror = innererror;
                                 }
                             }
@@ -533,11 +531,11 @@ namespace PWDO_FDT.Classes
                     // User data for the device is looked up under the key "DTM_" plus the system
                     // tag in the "DTMTable" entry. If either entry is missing, the clone is
                     // returned without it.
-                    IPACTwarePersistentDataItem param = this.m_PWDOInt.PWPersistentData.GetItem("DTMTable");
-                    if (param != null)
+                    IPACTwarePersistentDataItem dtmtable = this.m_PWDOInt.PWPersistentData.GetItem("DTMTable");
+                    if (dtmtable != null)
                     {
-                        IPACTwarePersistentDataItem person = param.GetItem("DTM_" + this.m_SystemTag);
-                        if (person != null) AddPersistentItem(item, person);
+                        IPACTwarePersistentDataItem dtmuserdata = dtmtable.GetItem("DTM_" + this.m_SystemTag);
+                        if (dtmuserdata != null) AddPersistentItem(item, dtmuserdata);
                     }
                 }
                 catch (Exception e)
@@ -853,11 +851,11 @@ namespace PWDO_FDT.Classes
                                 {
                                     if (uityp == PACTwareEnumUserinterfaceType.Properties)
                                     {
-                                        IAsyncResult t = AsyncResultFactory.StartAction(new ActionParameter(new AsyncResult<IPACTwareControl>(null, null), String.Empty), new WaitCallback(ActionGetPropertyControl), m_PWDOInt.PWPOUiKernel.GUIThreadInvoker);
+                                        IAsyncResult propertyresult = AsyncResultFactory.StartAction(new ActionParameter(new AsyncResult<IPACTwareControl>(null, null), String.Empty), new WaitCallback(ActionGetPropertyControl), m_PWDOInt.PWPOUiKernel.GUIThreadInvoker);
 
                                         try
                                         {
-                                            item = AsyncResultFactory.EndAction<IPACTwareControl>(t);
+                                            item = AsyncResultFactory.EndAction<IPACTwareControl>(propertyresult);
                                         }
                                         catch (Exception e)
                                         {
@@ -886,11 +884,11 @@ namespace PWDO_FDT.Classes
                                             // The DTM function is started on the GUI thread, and
                                             // this worker blocks until that call returns. The
                                             // control itself arrives later through the mode field.
-                                            IAsyncResult tact = AsyncResultFactory.StartAction(new ActionParameterResult1<FunctionItem>(new AsyncResultNoResult(null, null), String.Empty, funcitem), new WaitCallback(ActionGetDtmControl), m_PWDOInt.PWPOUiKernel.GUIThreadInvoker);
+                                            IAsyncResult functionresult = AsyncResultFactory.StartAction(new ActionParameterResult1<FunctionItem>(new AsyncResultNoResult(null, null), String.Empty, funcitem), new WaitCallback(ActionGetDtmControl), m_PWDOInt.PWPOUiKernel.GUIThreadInvoker);
 
                                             try
                                             {
-                                                AsyncResultFactory.EndAction(tact);
+                                                AsyncResultFactory.EndAction(functionresult);
                                             }
                                             catch (Exception e)
                                             {
@@ -1397,9 +1395,9 @@ namespace PWDO_FDT.Classes
             String tagname = null;
             using (clsCCProxyWrapper proxywrapper = this.GetProxyWrapper())
             {
-                IDTMProxy gdtm = proxywrapper.GetProxy();
-                if (gdtm != null)
-                    tagname = gdtm.TAG;
+                IDTMProxy dtmproxy = proxywrapper.GetProxy();
+                if (dtmproxy != null)
+                    tagname = dtmproxy.TAG;
             }
             String address = this.GetAddress();
             Boolean changed = false;
@@ -1435,16 +1433,16 @@ namespace PWDO_FDT.Classes
 
         void IPropertySupport.SetChangeFlag()
         {
-            Boolean sc = false;
+            Boolean firstchange = false;
             lock (this)
             {
                 if (!m_CommentChanged)
                 {
                     m_CommentChanged = true;
-                    sc = true;
+                    firstchange = true;
                 }
             }
-            if (sc)
+            if (firstchange)
                 SetChangeState(m_ChangeState);
         }
 
@@ -1492,11 +1490,11 @@ namespace PWDO_FDT.Classes
                             data.AddData("Comment", m_Comment);
                             lock (m_PersDataCol)
                             {
-                                foreach (KeyValuePair<String, String> de in m_PersDataCol)
+                                foreach (KeyValuePair<String, String> entry in m_PersDataCol)
                                 {
                                     cnt++;
-                                    data.AddData("DataId" + cnt.ToString(), de.Key);
-                                    data.AddData("Data" + cnt.ToString(), de.Value);
+                                    data.AddData("DataId" + cnt.ToString(), entry.Key);
+                                    data.AddData("Data" + cnt.ToString(), entry.Value);
                                 }
                             }
                             data.Close();
