@@ -119,9 +119,9 @@ public class clsProjectNodeChannel : clsPWBase, IPACTwareProjectNode2, IPACTware
 			}
 			if (parentnode != null)
 			{
-				enumYesNoDynamic ynd = ((clsCatalogueNode)catnode).DtmBehavior.ChannelInitialVisible;
+				enumYesNoDynamic initialvisible = ((clsCatalogueNode)catnode).DtmBehavior.ChannelInitialVisible;
 				// Only Yes gives true. Any other value of enumYesNoDynamic hides the channel.
-				m_Visible = (ynd == enumYesNoDynamic.Yes);
+				m_Visible = (initialvisible == enumYesNoDynamic.Yes);
 			}
 		}
 		if (persistentdata != null)
@@ -156,26 +156,26 @@ public class clsProjectNodeChannel : clsPWBase, IPACTwareProjectNode2, IPACTware
 				// and are read until the first empty or missing id. With ids stored for 1, 2 and
 				// 4, only 1 and 2 are loaded.
 				int cnt = 1;
-				string tag = "";
+				string key = "";
 				lock (m_PersDataCol)
 				{
-					string s = "";
+					string value = "";
 					m_PersDataCol.Clear();
 					do
 					{
 						// An empty id ends the loop, so a pair whose id is empty can never be read
 						// back.
-						data.GetValue("DataId" + cnt.ToString(), out tag, "");
-						if (!string.IsNullOrEmpty(tag))
+						data.GetValue("DataId" + cnt.ToString(), out key, "");
+						if (!string.IsNullOrEmpty(key))
 						{
-							data.GetValue("Data" + cnt.ToString(), out s, "");
+							data.GetValue("Data" + cnt.ToString(), out value, "");
 							// Dictionary.Add throws on a duplicate id. The ids written by
 							// PWDB_BeforeSaveEvent come from dictionary keys, so they are
 							// distinct.
-							m_PersDataCol.Add(tag, s);
+							m_PersDataCol.Add(key, value);
 							cnt++;
 						}
-					} while (!string.IsNullOrEmpty(tag));
+					} while (!string.IsNullOrEmpty(key));
 				}
 			}
 			stream.Close();
@@ -208,7 +208,7 @@ public class clsProjectNodeChannel : clsPWBase, IPACTwareProjectNode2, IPACTware
 	///</summary>
 	protected override bool Dispose(bool disposing)
 	{
-		bool b = false;
+		bool ret = false;
 		try
 		{
 			PWDebug.TraceIn();
@@ -257,14 +257,14 @@ public class clsProjectNodeChannel : clsPWBase, IPACTwareProjectNode2, IPACTware
 			m_CatalogueNode = null;
 			m_PWDO = null;
 			m_PWDOInt = null;
-			b = true;
+			ret = true;
 			PWDebug.TraceOut();
 		}
 		catch (Exception ex)
 		{
 			PWDebug.ShowException(ex);
 		}
-		return b;
+		return ret;
 	}
 
 	/// <summary>
@@ -307,15 +307,15 @@ public class clsProjectNodeChannel : clsPWBase, IPACTwareProjectNode2, IPACTware
 	{
 		// Defaults to true. A node that is already disposed, or has no window open, can be deleted
 		// at once.
-		bool b = true;
+		bool ret = true;
 		if (!IsDisposed)
 		{
 			foreach (IPACTwareWindow w in m_PWDOInt.PWPOUiKernel.WindowCollection)
 			{
 				if (w.Source == this)
 				{
-					b = AsyncActionHelper.UnloadWindow(w);
-					if (!b)
+					ret = AsyncActionHelper.UnloadWindow(w);
+					if (!ret)
 					{
 						// The first window whose unload is refused stops the loop, and the
 						// deletion is aborted.
@@ -324,7 +324,7 @@ public class clsProjectNodeChannel : clsPWBase, IPACTwareProjectNode2, IPACTware
 				}
 			}
 		}
-		return b;
+		return ret;
 	}
 
 	/// <summary>
@@ -529,19 +529,19 @@ public class clsProjectNodeChannel : clsPWBase, IPACTwareProjectNode2, IPACTware
 	{
 		get
 		{
-			List<IPACTwareProjectNode> tmplst = null;
+			List<IPACTwareProjectNode> children = null;
 			if (m_ChildrenCol != null)
 			{
 				lock (m_ChildrenCol)
 				{
-					tmplst = new List<IPACTwareProjectNode>(m_ChildrenCol);
+					children = new List<IPACTwareProjectNode>(m_ChildrenCol);
 				}
 			}
 			else
 			{
-				tmplst = new List<IPACTwareProjectNode>();
+				children = new List<IPACTwareProjectNode>();
 			}
-			return tmplst.AsReadOnly();
+			return children.AsReadOnly();
 		}
 	}
 
@@ -784,11 +784,11 @@ public class clsProjectNodeChannel : clsPWBase, IPACTwareProjectNode2, IPACTware
 			ActionParameter ap = (ActionParameter)state;
 			AsyncResult<object> result = (AsyncResult<object>)ap.AsyncResult;
 			Exception ex = null;
-			object o = null;
+			object objectpointer = null;
 			EventHandler<PACTwareEventActionObjectArgs> d = m_GetObjectPointerEvent;
 			if (d != null)
 			{
-				d(this, new PACTwareEventActionObjectArgs(ap.InvokeId, (o != null), ex, o));
+				d(this, new PACTwareEventActionObjectArgs(ap.InvokeId, (objectpointer != null), ex, objectpointer));
 			}
 			if (ex != null)
 			{
@@ -796,7 +796,7 @@ public class clsProjectNodeChannel : clsPWBase, IPACTwareProjectNode2, IPACTware
 			}
 			else
 			{
-				result.SetAsCompleted(o, false);
+				result.SetAsCompleted(objectpointer, false);
 			}
 			PWDebug.TraceOut();
 		}
@@ -913,11 +913,11 @@ public class clsProjectNodeChannel : clsPWBase, IPACTwareProjectNode2, IPACTware
 			ActionParameterResult2<PACTwareEnumUserinterfaceType, string> ap = (ActionParameterResult2<PACTwareEnumUserinterfaceType, string>)state;
 			AsyncResult<string> result = (AsyncResult<string>)ap.AsyncResult;
 			Exception ex = null;
-			string s = "";
+			string printdocument = "";
 			EventHandler<PACTwareEventActionPrintStreamArgs> d = m_GetPrintStreamEvent;
 			if (d != null)
 			{
-				d(this, new PACTwareEventActionPrintStreamArgs(ap.InvokeId, (!string.IsNullOrEmpty(s)), ex, s));
+				d(this, new PACTwareEventActionPrintStreamArgs(ap.InvokeId, (!string.IsNullOrEmpty(printdocument)), ex, printdocument));
 			}
 			if (ex != null)
 			{
@@ -925,7 +925,7 @@ public class clsProjectNodeChannel : clsPWBase, IPACTwareProjectNode2, IPACTware
 			}
 			else
 			{
-				result.SetAsCompleted(s, false);
+				result.SetAsCompleted(printdocument, false);
 			}
 			PWDebug.TraceOut();
 		}
@@ -1046,16 +1046,16 @@ public class clsProjectNodeChannel : clsPWBase, IPACTwareProjectNode2, IPACTware
 	{
 		get
 		{
-			List<IPACTwareProjectNode> tmplst = null;
+			List<IPACTwareProjectNode> parents = null;
 			if (m_ParentCol != null)
 			{
-				tmplst = new List<IPACTwareProjectNode>(m_ParentCol);
+				parents = new List<IPACTwareProjectNode>(m_ParentCol);
 			}
 			else
 			{
-				tmplst = new List<IPACTwareProjectNode>();
+				parents = new List<IPACTwareProjectNode>();
 			}
-			return tmplst.AsReadOnly();
+			return parents.AsReadOnly();
 		}
 	}
 
@@ -1605,10 +1605,10 @@ public class clsProjectNodeChannel : clsPWBase, IPACTwareProjectNode2, IPACTware
 						// dictionary while a set is changing it.
 						lock (m_PersDataCol)
 						{
-							foreach (KeyValuePair<string, string> de in m_PersDataCol)
+							foreach (KeyValuePair<string, string> entry in m_PersDataCol)
 							{
-								data.AddData("DataId" + (cnt + 1).ToString(), de.Key);
-								data.AddData("Data" + (cnt + 1).ToString(), de.Value);
+								data.AddData("DataId" + (cnt + 1).ToString(), entry.Key);
+								data.AddData("Data" + (cnt + 1).ToString(), entry.Value);
 								cnt++;
 							}
 						}
@@ -2085,14 +2085,14 @@ public class clsProjectNodeChannel : clsPWBase, IPACTwareProjectNode2, IPACTware
 			ActionParameterResult2<PACTwareEnumUserinterfaceType, string> ap = (ActionParameterResult2<PACTwareEnumUserinterfaceType, string>)state;
 			AsyncResult<string> result = (AsyncResult<string>)ap.AsyncResult;
 			Exception ex = null;
-			string s = "";
+			string refid = "";
 			if (ex != null)
 			{
 				result.SetAsCompleted(ex, false);
 			}
 			else
 			{
-				result.SetAsCompleted(s, false);
+				result.SetAsCompleted(refid, false);
 			}
 			PWDebug.TraceOut();
 		}
@@ -2211,16 +2211,16 @@ public class clsProjectNodeChannel : clsPWBase, IPACTwareProjectNode2, IPACTware
 	{
 		// The flag is tested and set under the lock, so concurrent callers get one state change
 		// between them. The event is raised outside the lock.
-		bool sc = false;
+		bool firstchange = false;
 		lock (this)
 		{
 			if (!m_CommentChanged)
 			{
 				m_CommentChanged = true;
-				sc = true;
+				firstchange = true;
 			}
 		}
-		if (sc)
+		if (firstchange)
 		{
 			// The current state is passed on, but the flag just set turns it into Changed. From OK
 			// this raises ChangeStateEvent once; when the state is already Changed nothing fires.
