@@ -184,7 +184,7 @@ public class clsProjectNodeChannel : clsPWBase, IPACTwareProjectNode2, IPACTware
 		else
 		{
 			//add to database
-			m_CatalogueNode = new clsCatalogueNodeChannel(pwdo, (clsProjectNode)null, m_ChannelName, catnode.Vendor, supportedprots);
+			m_CatalogueNode = new clsCatalogueNodeChannel(pwdo, null, m_ChannelName, catnode.Vendor, supportedprots);
 			// Begin and End are called back to back, so the node is in the database before the
 			// constructor returns. The callback stores the returned item in m_PersistentDataItem.
 			IAsyncResult result = m_PWDOInt.PWBO.Database.BeginAddPersistentObject(this, parentnode, PWDB_AddPersistentObject, null);
