@@ -75,22 +75,22 @@ namespace PWDO_FDT.Classes
                         // transfer to finish.
                         if (res == true)
                         {
-                            AsyncResult<Boolean> local = null;
+                            AsyncResult<Boolean> uploadresult = null;
 
                             // Take and clear the upload result under the lock so that only one
                             // thread ever completes it. Disconnect and the upload itself clear the
                             // same field.
                             lock (this)
                             {
-                                local = m_UploadResult;
+                                uploadresult = m_UploadResult;
                                 m_UploadResult = null;
                             }
 
-                            if (local != null)
+                            if (uploadresult != null)
                             {
                                 // Completion happens outside the lock, so a callback that calls
                                 // back into this node cannot deadlock on it.
-                                local.SetAsCompleted(new PACTwareExceptionActionCancelled(), false);
+                                uploadresult.SetAsCompleted(new PACTwareExceptionActionCancelled(), false);
                             }
                         }
                     }
