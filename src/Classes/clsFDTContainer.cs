@@ -71,8 +71,7 @@ namespace PWDO_FDT.Classes
 		{
 			if (disposing)
 			{
-				List<PWDO_FDT.Classes.Helpers.clsObserver> obj=this.m_ObserverList;
-				lock (obj)
+				lock (this.m_ObserverList)
 				{
 					this.m_ObserverList.Clear();
 				}
@@ -141,8 +140,7 @@ namespace PWDO_FDT.Classes
 		private void CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface interfacetype, clsFDTContainer.EnumObserverCallback callbacktype, string systemtag, object arg1 = null, object arg2 = null, object arg3 = null, object arg4 = null)
 		{
 			List<PWDO_FDT.Classes.Helpers.clsObserver> list = null;
-			List<PWDO_FDT.Classes.Helpers.clsObserver> obj=this.m_ObserverList;
-			lock (obj)
+			lock (this.m_ObserverList)
 			{
 				// The list is copied under the lock and the callbacks run outside it. This lets an
 				// observer call AddObserver or DeleteObserver from inside its callback without
@@ -425,8 +423,7 @@ namespace PWDO_FDT.Classes
 			{
 				PWUtil5.PWDebug.TraceIn();
 				PWUtil5.PWDebug.ShowData(0, "SYSTEMTAG=" + nodeid);
-				List<PWDO_FDT.Classes.Helpers.clsObserver> obj=this.m_ObserverList;
-				lock (obj)
+				lock (this.m_ObserverList)
 				{
 					result = true;
 					foreach (PWDO_FDT.Classes.Helpers.clsObserver current in this.m_ObserverList)
@@ -465,8 +462,7 @@ namespace PWDO_FDT.Classes
 			{
 				PWUtil5.PWDebug.TraceIn();
 				PWUtil5.PWDebug.ShowData(0, "SYSTEMTAG=" + nodeid);
-				List<PWDO_FDT.Classes.Helpers.clsObserver> obj=this.m_ObserverList;
-				lock (obj)
+				lock (this.m_ObserverList)
 				{
 					foreach (PWDO_FDT.Classes.Helpers.clsObserver current in this.m_ObserverList)
 					{
