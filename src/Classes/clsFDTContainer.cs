@@ -96,7 +96,7 @@ namespace PWDO_FDT.Classes
 		/// </summary>
 		private clsProjectNode GetProjectNodeBySystemtag(string systemtag)
 		{
-			clsProjectNode clsProjectNode = null;
+			clsProjectNode result = null;
 			try
 			{
 				if (this.m_PWDO != null)
@@ -107,7 +107,7 @@ namespace PWDO_FDT.Classes
 						projectNode = this.m_PWDO.PWBO.Project.GetProjectNode(systemtag);
 						if (projectNode is clsProjectNode)
 						{
-							clsProjectNode = (clsProjectNode)projectNode;
+							result = (clsProjectNode)projectNode;
 						}
 					}
 				}
@@ -115,7 +115,7 @@ namespace PWDO_FDT.Classes
 			catch
 			{
 			}
-			return clsProjectNode;
+			return result;
 		}
 
 		/// <summary>
@@ -253,9 +253,9 @@ namespace PWDO_FDT.Classes
 							PWUtil5.PWDebug.ShowData(1, "Error invoke ObserverObject! Unsupported Function:" + callbacktype);
 						}
 					}
-					catch (System.Exception ex2)
+					catch (System.Exception ex)
 					{
-						PWUtil5.PWDebug.ShowData(1, "Error invoke ObserverObject! Function:" + callbacktype + " - " + ex2.Message);
+						PWUtil5.PWDebug.ShowData(1, "Error invoke ObserverObject! Function:" + callbacktype + " - " + ex.Message);
 					}
 				}
 				break;
@@ -279,9 +279,9 @@ namespace PWDO_FDT.Classes
 							break;
 						}
 					}
-					catch (System.Exception ex3)
+					catch (System.Exception ex)
 					{
-						PWUtil5.PWDebug.ShowData(1, "Error invoke ObserverObject! Function:" + callbacktype + " - " + ex3.Message);
+						PWUtil5.PWDebug.ShowData(1, "Error invoke ObserverObject! Function:" + callbacktype + " - " + ex.Message);
 					}
 				}
 				break;
@@ -308,9 +308,9 @@ namespace PWDO_FDT.Classes
 							break;
 						}
 					}
-					catch (System.Exception ex4)
+					catch (System.Exception ex)
 					{
-						PWUtil5.PWDebug.ShowData(1, "Error invoke ObserverObject! Function:" + callbacktype + " - " + ex4.Message);
+						PWUtil5.PWDebug.ShowData(1, "Error invoke ObserverObject! Function:" + callbacktype + " - " + ex.Message);
 					}
 				}
 				break;
@@ -337,9 +337,9 @@ namespace PWDO_FDT.Classes
 							dtmEvents.OnRemovedRedundantChild(System.Convert.ToString(arg1), System.Convert.ToString(arg2));
 						}
 					}
-					catch (System.Exception ex5)
+					catch (System.Exception ex)
 					{
-						PWUtil5.PWDebug.ShowData(1, "Error invoke ObserverObject! Function:" + callbacktype + " - " + ex5.Message);
+						PWUtil5.PWDebug.ShowData(1, "Error invoke ObserverObject! Function:" + callbacktype + " - " + ex.Message);
 					}
 				}
 				break;
@@ -369,9 +369,9 @@ namespace PWDO_FDT.Classes
 							break;
 						}
 					}
-					catch (System.Exception ex6)
+					catch (System.Exception ex)
 					{
-						PWUtil5.PWDebug.ShowData(1, "Error invoke ObserverObject! Function:" + callbacktype + " - " + ex6.Message);
+						PWUtil5.PWDebug.ShowData(1, "Error invoke ObserverObject! Function:" + callbacktype + " - " + ex.Message);
 					}
 				}
 				break;
@@ -391,9 +391,9 @@ namespace PWDO_FDT.Classes
 							PWUtil5.PWDebug.ShowData(1, "Error invoke ObserverObject! Unsupported Function:" + callbacktype);
 						}
 					}
-					catch (System.Exception ex7)
+					catch (System.Exception ex)
 					{
-						PWUtil5.PWDebug.ShowData(1, "Error invoke ObserverObject! Function:" + callbacktype + " - " + ex7.Message);
+						PWUtil5.PWDebug.ShowData(1, "Error invoke ObserverObject! Function:" + callbacktype + " - " + ex.Message);
 					}
 				}
 				break;
@@ -488,8 +488,8 @@ namespace PWDO_FDT.Classes
 			string result = "";
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				this.TraceCallbackFDTIn("IFdtContainer->GetXmlSchemaPath", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				this.TraceCallbackFDTIn("IFdtContainer->GetXmlSchemaPath", projectNode, "");
 				// The field is read once into a local, so a concurrent SetFdtContainer or Dispose
 				// cannot change it between the null check and the call.
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
@@ -497,7 +497,7 @@ namespace PWDO_FDT.Classes
 				{
 					result = fdtContainer.GetXmlSchemaPath();
 				}
-				this.TraceCallbackFDTOut("IFdtContainer->GetXmlSchemaPath", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtContainer->GetXmlSchemaPath", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -511,15 +511,15 @@ namespace PWDO_FDT.Classes
 			bool result = false;
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IFdtContainer->LockDataSet", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IFdtContainer->LockDataSet", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = fdtContainer.LockDataSet(systemTag);
 				}
-				this.TraceCallbackFDTOut("IFdtContainer->LockDataSet", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtContainer->LockDataSet", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -533,15 +533,15 @@ namespace PWDO_FDT.Classes
 			bool result = false;
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IFdtContainer->SaveRequest", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IFdtContainer->SaveRequest", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = fdtContainer.SaveRequest(systemTag);
 				}
-				this.TraceCallbackFDTOut("IFdtContainer->SaveRequest", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtContainer->SaveRequest", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -555,15 +555,15 @@ namespace PWDO_FDT.Classes
 			bool result = false;
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IFdtContainer->UnlockDataSet", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IFdtContainer->UnlockDataSet", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = fdtContainer.UnlockDataSet(systemTag);
 				}
-				this.TraceCallbackFDTOut("IFdtContainer->UnlockDataSet", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtContainer->UnlockDataSet", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -576,15 +576,15 @@ namespace PWDO_FDT.Classes
 		{
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				this.TraceCallbackFDTIn("IDtmEvents->OnApplicationClosed", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				this.TraceCallbackFDTIn("IDtmEvents->OnApplicationClosed", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					((Jigfdt.Fdt100.IDtmEvents)fdtContainer).OnApplicationClosed(invokeId);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmEvents, clsFDTContainer.EnumObserverCallback.IDtmEvents_OnApplicationClosed, "", invokeId, null, null, null);
 				}
-				this.TraceCallbackFDTOut("IDtmEvents->OnApplicationClosed", clsProjectNode);
+				this.TraceCallbackFDTOut("IDtmEvents->OnApplicationClosed", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -596,16 +596,16 @@ namespace PWDO_FDT.Classes
 		{
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IDtmEvents->OnChannelFunctionChanged", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IDtmEvents->OnChannelFunctionChanged", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					((Jigfdt.Fdt100.IDtmEvents)fdtContainer).OnChannelFunctionChanged(systemTag, channelPath);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmEvents, clsFDTContainer.EnumObserverCallback.IDtmEvents_OnChannelFunctionChanged, systemTag, systemTag, channelPath, null, null);
 				}
-				this.TraceCallbackFDTOut("IDtmEvents->OnChannelFunctionChanged", clsProjectNode);
+				this.TraceCallbackFDTOut("IDtmEvents->OnChannelFunctionChanged", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -618,19 +618,19 @@ namespace PWDO_FDT.Classes
 			try
 			{
 				// The runtime starts transfers with the DTM's system tag as invoke id.
-				clsProjectNode clsProjectNode = this.GetProjectNodeBySystemtag(invokeId);
-				this.TraceCallbackFDTIn("IDtmEvents->OnDownloadFinished", clsProjectNode, "");
+				clsProjectNode projectNode = this.GetProjectNodeBySystemtag(invokeId);
+				this.TraceCallbackFDTIn("IDtmEvents->OnDownloadFinished", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					((Jigfdt.Fdt100.IDtmEvents)fdtContainer).OnDownloadFinished(invokeId, success);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmEvents, clsFDTContainer.EnumObserverCallback.IDtmEvents_OnDownloadFinished, "", invokeId, success, null, null);
 				}
-				if (clsProjectNode != null)
+				if (projectNode != null)
 				{
-					clsProjectNode.TransferFinished(true, success);
+					projectNode.TransferFinished(true, success);
 				}
-				this.TraceCallbackFDTOut("IDtmEvents->OnDownloadFinished", clsProjectNode);
+				this.TraceCallbackFDTOut("IDtmEvents->OnDownloadFinished", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -642,16 +642,16 @@ namespace PWDO_FDT.Classes
 		{
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IDtmEvents->OnErrorMessage", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IDtmEvents->OnErrorMessage", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					((Jigfdt.Fdt100.IDtmEvents)fdtContainer).OnErrorMessage(systemTag, errorMessage);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmEvents, clsFDTContainer.EnumObserverCallback.IDtmEvents_OnErrorMessage, systemTag, systemTag, errorMessage, null, null);
 				}
-				this.TraceCallbackFDTOut("IDtmEvents->OnErrorMessage", clsProjectNode);
+				this.TraceCallbackFDTOut("IDtmEvents->OnErrorMessage", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -663,16 +663,16 @@ namespace PWDO_FDT.Classes
 		{
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IDtmEvents->OnFunctionChanged", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IDtmEvents->OnFunctionChanged", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					((Jigfdt.Fdt100.IDtmEvents)fdtContainer).OnFunctionChanged(systemTag);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmEvents, clsFDTContainer.EnumObserverCallback.IDtmEvents_OnFunctionChanged, systemTag, systemTag, null, null, null);
 				}
-				this.TraceCallbackFDTOut("IDtmEvents->OnFunctionChanged", clsProjectNode);
+				this.TraceCallbackFDTOut("IDtmEvents->OnFunctionChanged", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -684,15 +684,15 @@ namespace PWDO_FDT.Classes
 		{
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				this.TraceCallbackFDTIn("IDtmEvents->OnInvokedFunctionFinished", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				this.TraceCallbackFDTIn("IDtmEvents->OnInvokedFunctionFinished", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					((Jigfdt.Fdt100.IDtmEvents)fdtContainer).OnInvokedFunctionFinished(invokeId, success);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmEvents, clsFDTContainer.EnumObserverCallback.IDtmEvents_OnInvokedFunctionFinished, "", invokeId, success, null, null);
 				}
-				this.TraceCallbackFDTOut("IDtmEvents->OnInvokedFunctionFinished", clsProjectNode);
+				this.TraceCallbackFDTOut("IDtmEvents->OnInvokedFunctionFinished", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -704,16 +704,16 @@ namespace PWDO_FDT.Classes
 		{
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IDtmEvents->OnNavigation", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IDtmEvents->OnNavigation", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					((Jigfdt.Fdt100.IDtmEvents)fdtContainer).OnNavigation(systemTag);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmEvents, clsFDTContainer.EnumObserverCallback.IDtmEvents_OnNavigation, systemTag, systemTag, null, null, null);
 				}
-				this.TraceCallbackFDTOut("IDtmEvents->OnNavigation", clsProjectNode);
+				this.TraceCallbackFDTOut("IDtmEvents->OnNavigation", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -725,20 +725,20 @@ namespace PWDO_FDT.Classes
 		{
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IDtmEvents->OnOnlineStateChanged", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IDtmEvents->OnOnlineStateChanged", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					((Jigfdt.Fdt100.IDtmEvents)fdtContainer).OnOnlineStateChanged(systemTag, onlineState);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmEvents, clsFDTContainer.EnumObserverCallback.IDtmEvents_OnOnlineStateChanged, systemTag, systemTag, onlineState, null, null);
 				}
-				if (clsProjectNode != null)
+				if (projectNode != null)
 				{
-					clsProjectNode.SetOnlineState(onlineState ? PWID.Enumerations.PACTwareEnumNodeOnlineState.Online : PWID.Enumerations.PACTwareEnumNodeOnlineState.Offline);
+					projectNode.SetOnlineState(onlineState ? PWID.Enumerations.PACTwareEnumNodeOnlineState.Online : PWID.Enumerations.PACTwareEnumNodeOnlineState.Offline);
 				}
-				this.TraceCallbackFDTOut("IDtmEvents->OnOnlineStateChanged", clsProjectNode);
+				this.TraceCallbackFDTOut("IDtmEvents->OnOnlineStateChanged", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -750,20 +750,20 @@ namespace PWDO_FDT.Classes
 		{
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IDtmEvents->OnParameterChanged", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IDtmEvents->OnParameterChanged", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					((Jigfdt.Fdt100.IDtmEvents)fdtContainer).OnParameterChanged(systemTag, parameter);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmEvents, clsFDTContainer.EnumObserverCallback.IDtmEvents_OnParameterChanged, systemTag, systemTag, parameter, null, null);
 				}
-				if (clsProjectNode != null)
+				if (projectNode != null)
 				{
-					clsProjectNode.DtmParameterChanged();
+					projectNode.DtmParameterChanged();
 				}
-				this.TraceCallbackFDTOut("IDtmEvents->OnParameterChanged", clsProjectNode);
+				this.TraceCallbackFDTOut("IDtmEvents->OnParameterChanged", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -775,16 +775,16 @@ namespace PWDO_FDT.Classes
 		{
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IDtmEvents->OnPreparedToRelease", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IDtmEvents->OnPreparedToRelease", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					((Jigfdt.Fdt100.IDtmEvents)fdtContainer).OnPreparedToRelease(systemTag);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmEvents, clsFDTContainer.EnumObserverCallback.IDtmEvents_OnPreparedToRelease, systemTag, systemTag, null, null, null);
 				}
-				this.TraceCallbackFDTOut("IDtmEvents->OnPreparedToRelease", clsProjectNode);
+				this.TraceCallbackFDTOut("IDtmEvents->OnPreparedToRelease", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -796,16 +796,16 @@ namespace PWDO_FDT.Classes
 		{
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IDtmEvents->OnPreparedToReleaseCommunication", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IDtmEvents->OnPreparedToReleaseCommunication", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					((Jigfdt.Fdt100.IDtmEvents)fdtContainer).OnPreparedToReleaseCommunication(systemTag);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmEvents, clsFDTContainer.EnumObserverCallback.IDtmEvents_OnPreparedToReleaseCommunication, systemTag, systemTag, null, null, null);
 				}
-				this.TraceCallbackFDTOut("IDtmEvents->OnPreparedToReleaseCommunication", clsProjectNode);
+				this.TraceCallbackFDTOut("IDtmEvents->OnPreparedToReleaseCommunication", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -817,16 +817,16 @@ namespace PWDO_FDT.Classes
 		{
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IDtmEvents->OnPrint", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IDtmEvents->OnPrint", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					((Jigfdt.Fdt100.IDtmEvents)fdtContainer).OnPrint(systemTag, functionCall);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmEvents, clsFDTContainer.EnumObserverCallback.IDtmEvents_OnPrint, systemTag, systemTag, functionCall, null, null);
 				}
-				this.TraceCallbackFDTOut("IDtmEvents->OnPrint", clsProjectNode);
+				this.TraceCallbackFDTOut("IDtmEvents->OnPrint", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -838,16 +838,16 @@ namespace PWDO_FDT.Classes
 		{
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IDtmEvents->OnProgress", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IDtmEvents->OnProgress", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					((Jigfdt.Fdt100.IDtmEvents)fdtContainer).OnProgress(systemTag, title, percent, show);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmEvents, clsFDTContainer.EnumObserverCallback.IDtmEvents_OnProgress, systemTag, systemTag, title, percent, show);
 				}
-				this.TraceCallbackFDTOut("IDtmEvents->OnProgress", clsProjectNode);
+				this.TraceCallbackFDTOut("IDtmEvents->OnProgress", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -859,15 +859,15 @@ namespace PWDO_FDT.Classes
 		{
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				this.TraceCallbackFDTIn("IDtmEvents->OnScanResponse", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				this.TraceCallbackFDTIn("IDtmEvents->OnScanResponse", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					((Jigfdt.Fdt100.IDtmEvents)fdtContainer).OnScanResponse(invokeId, response);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmEvents, clsFDTContainer.EnumObserverCallback.IDtmEvents_OnScanResponse, "", invokeId, response, null, null);
 				}
-				this.TraceCallbackFDTOut("IDtmEvents->OnScanResponse", clsProjectNode);
+				this.TraceCallbackFDTOut("IDtmEvents->OnScanResponse", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -880,19 +880,19 @@ namespace PWDO_FDT.Classes
 			try
 			{
 				// The runtime starts transfers with the DTM's system tag as invoke id.
-				clsProjectNode clsProjectNode = this.GetProjectNodeBySystemtag(invokeId);
-				this.TraceCallbackFDTIn("IDtmEvents->OnUploadFinished", clsProjectNode, "");
+				clsProjectNode projectNode = this.GetProjectNodeBySystemtag(invokeId);
+				this.TraceCallbackFDTIn("IDtmEvents->OnUploadFinished", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					((Jigfdt.Fdt100.IDtmEvents)fdtContainer).OnUploadFinished(invokeId, success);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmEvents, clsFDTContainer.EnumObserverCallback.IDtmEvents_OnUploadFinished, "", invokeId, success, null, null);
 				}
-				if (clsProjectNode != null)
+				if (projectNode != null)
 				{
-					clsProjectNode.TransferFinished(false, success);
+					projectNode.TransferFinished(false, success);
 				}
-				this.TraceCallbackFDTOut("IDtmEvents->OnUploadFinished", clsProjectNode);
+				this.TraceCallbackFDTOut("IDtmEvents->OnUploadFinished", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -904,16 +904,16 @@ namespace PWDO_FDT.Classes
 		{
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IDtmEvents2->OnStateChanged", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IDtmEvents2->OnStateChanged", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					((Jigfdt.Fdt100.IDtmEvents2)fdtContainer).OnStateChanged(systemTag, xmldoc);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmEvents2, clsFDTContainer.EnumObserverCallback.IDtmEvents2_OnStateChanged, systemTag, systemTag, xmldoc, null, null);
 				}
-				this.TraceCallbackFDTOut("IDtmEvents2->OnStateChanged", clsProjectNode);
+				this.TraceCallbackFDTOut("IDtmEvents2->OnStateChanged", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -926,9 +926,9 @@ namespace PWDO_FDT.Classes
 			bool result = false;
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IDtmRedundancyEvents->OnAddedRedundantChild", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IDtmRedundancyEvents->OnAddedRedundantChild", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
@@ -937,7 +937,7 @@ namespace PWDO_FDT.Classes
 					result = ((Jigfdt.Fdt100.IDtmRedundancyEvents)fdtContainer).OnAddedRedundantChild(systemTag, channelPath);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmRedundancyEvents, clsFDTContainer.EnumObserverCallback.IDtmRedundancyEvents_OnAddedRedundantChild, systemTag, systemTag, channelPath, null, null);
 				}
-				this.TraceCallbackFDTOut("IDtmRedundancyEvents->OnAddedRedundantChild", clsProjectNode);
+				this.TraceCallbackFDTOut("IDtmRedundancyEvents->OnAddedRedundantChild", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -951,16 +951,16 @@ namespace PWDO_FDT.Classes
 			bool result = false;
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IDtmRedundancyEvents->OnRemovedRedundantChild", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IDtmRedundancyEvents->OnRemovedRedundantChild", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = ((Jigfdt.Fdt100.IDtmRedundancyEvents)fdtContainer).OnRemovedRedundantChild(systemTag, channelPath);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmRedundancyEvents, clsFDTContainer.EnumObserverCallback.IDtmRedundancyEvents_OnRemovedRedundantChild, systemTag, systemTag, channelPath, null, null);
 				}
-				this.TraceCallbackFDTOut("IDtmRedundancyEvents->OnRemovedRedundantChild", clsProjectNode);
+				this.TraceCallbackFDTOut("IDtmRedundancyEvents->OnRemovedRedundantChild", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -973,15 +973,15 @@ namespace PWDO_FDT.Classes
 		{
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				this.TraceCallbackFDTIn("IDtmScanEvents->OnScanHardwareResponse", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				this.TraceCallbackFDTIn("IDtmScanEvents->OnScanHardwareResponse", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					((Jigfdt.Fdt100.IDtmScanEvents)fdtContainer).OnScanHardwareResponse(invokeId, response);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmScanEvents, clsFDTContainer.EnumObserverCallback.IDtmScanEvents_OnScanHardwareResponse, "", invokeId, response, null, null);
 				}
-				this.TraceCallbackFDTOut("IDtmScanEvents->OnScanHardwareResponse", clsProjectNode);
+				this.TraceCallbackFDTOut("IDtmScanEvents->OnScanHardwareResponse", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -993,15 +993,15 @@ namespace PWDO_FDT.Classes
 		{
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				this.TraceCallbackFDTIn("IDtmScanEvents->OnScanResponse", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				this.TraceCallbackFDTIn("IDtmScanEvents->OnScanResponse", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					((Jigfdt.Fdt100.IDtmScanEvents)fdtContainer).OnScanResponse(invokeId, response);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmScanEvents, clsFDTContainer.EnumObserverCallback.IDtmScanEvents_OnScanResponse, "", invokeId, response, null, null);
 				}
-				this.TraceCallbackFDTOut("IDtmScanEvents->OnScanResponse", clsProjectNode);
+				this.TraceCallbackFDTOut("IDtmScanEvents->OnScanResponse", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1013,15 +1013,15 @@ namespace PWDO_FDT.Classes
 		{
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				this.TraceCallbackFDTIn("IDtmSingleDeviceDataAccessEvents->OnDeviceItemListChanged", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				this.TraceCallbackFDTIn("IDtmSingleDeviceDataAccessEvents->OnDeviceItemListChanged", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					((Jigfdt.Fdt100.IDtmSingleDeviceDataAccessEvents)fdtContainer).OnDeviceItemListChanged(systemTag);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmSingleDeviceDataAccessEvents, clsFDTContainer.EnumObserverCallback.IDtmSingleDeviceDataAccessEvents_OnDeviceItemListChanged, systemTag, systemTag, null, null, null);
 				}
-				this.TraceCallbackFDTOut("IDtmSingleDeviceDataAccessEvents->OnDeviceItemListChanged", clsProjectNode);
+				this.TraceCallbackFDTOut("IDtmSingleDeviceDataAccessEvents->OnDeviceItemListChanged", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1033,8 +1033,8 @@ namespace PWDO_FDT.Classes
 		{
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				this.TraceCallbackFDTIn("IDtmSingleDeviceDataAccessEvents->OnItemListResponse", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				this.TraceCallbackFDTIn("IDtmSingleDeviceDataAccessEvents->OnItemListResponse", projectNode, "");
 				// Logs the full response payload, which may be large.
 				PWUtil5.PWDebug.ShowData(0, "INVOKEID=" + invokeId);
 				PWUtil5.PWDebug.ShowData(0, "RESPONSE=" + response);
@@ -1044,7 +1044,7 @@ namespace PWDO_FDT.Classes
 					((Jigfdt.Fdt100.IDtmSingleDeviceDataAccessEvents)fdtContainer).OnItemListResponse(invokeId, response);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmSingleDeviceDataAccessEvents, clsFDTContainer.EnumObserverCallback.IDtmSingleDeviceDataAccessEvents_OnItemListResponse, "", invokeId, response, null, null);
 				}
-				this.TraceCallbackFDTOut("IDtmSingleDeviceDataAccessEvents->OnItemListResponse", clsProjectNode);
+				this.TraceCallbackFDTOut("IDtmSingleDeviceDataAccessEvents->OnItemListResponse", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1056,15 +1056,15 @@ namespace PWDO_FDT.Classes
 		{
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				this.TraceCallbackFDTIn("IDtmSingleDeviceDataAccessEvents->OnReadResponse", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				this.TraceCallbackFDTIn("IDtmSingleDeviceDataAccessEvents->OnReadResponse", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					((Jigfdt.Fdt100.IDtmSingleDeviceDataAccessEvents)fdtContainer).OnReadResponse(invokeId, response);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmSingleDeviceDataAccessEvents, clsFDTContainer.EnumObserverCallback.IDtmSingleDeviceDataAccessEvents_OnReadResponse, "", invokeId, response, null, null);
 				}
-				this.TraceCallbackFDTOut("IDtmSingleDeviceDataAccessEvents->OnReadResponse", clsProjectNode);
+				this.TraceCallbackFDTOut("IDtmSingleDeviceDataAccessEvents->OnReadResponse", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1076,15 +1076,15 @@ namespace PWDO_FDT.Classes
 		{
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				this.TraceCallbackFDTIn("IDtmSingleDeviceDataAccessEvents->OnWriteResponse", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				this.TraceCallbackFDTIn("IDtmSingleDeviceDataAccessEvents->OnWriteResponse", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					((Jigfdt.Fdt100.IDtmSingleDeviceDataAccessEvents)fdtContainer).OnWriteResponse(invokeId, response);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmSingleDeviceDataAccessEvents, clsFDTContainer.EnumObserverCallback.IDtmSingleDeviceDataAccessEvents_OnWriteResponse, "", invokeId, response, null, null);
 				}
-				this.TraceCallbackFDTOut("IDtmSingleDeviceDataAccessEvents->OnWriteResponse", clsProjectNode);
+				this.TraceCallbackFDTOut("IDtmSingleDeviceDataAccessEvents->OnWriteResponse", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1096,16 +1096,16 @@ namespace PWDO_FDT.Classes
 		{
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IDtmSingleInstanceDataAccessEvents->OnInstanceItemListChanged", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IDtmSingleInstanceDataAccessEvents->OnInstanceItemListChanged", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					((Jigfdt.Fdt100.IDtmSingleInstanceDataAccessEvents)fdtContainer).OnInstanceItemListChanged(systemTag);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmSingleInstanceDataAccessEvents, clsFDTContainer.EnumObserverCallback.IDtmSingleInstanceDataAccessEvents_OnInstanceItemListChanged, systemTag, systemTag, null, null, null);
 				}
-				this.TraceCallbackFDTOut("IDtmSingleInstanceDataAccessEvents->OnInstanceItemListChanged", clsProjectNode);
+				this.TraceCallbackFDTOut("IDtmSingleInstanceDataAccessEvents->OnInstanceItemListChanged", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1118,14 +1118,14 @@ namespace PWDO_FDT.Classes
 			bool result = false;
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				this.TraceCallbackFDTIn("IFdtActiveX->CloseActiveXControlRequest", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				this.TraceCallbackFDTIn("IFdtActiveX->CloseActiveXControlRequest", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = ((Jigfdt.Fdt100.IFdtActiveX)fdtContainer).CloseActiveXControlRequest(invokeId);
 				}
-				this.TraceCallbackFDTOut("IFdtActiveX->CloseActiveXControlRequest", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtActiveX->CloseActiveXControlRequest", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1139,15 +1139,15 @@ namespace PWDO_FDT.Classes
 			bool result = false;
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IFdtActiveX->OpenActiveXControlRequest", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IFdtActiveX->OpenActiveXControlRequest", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = ((Jigfdt.Fdt100.IFdtActiveX)fdtContainer).OpenActiveXControlRequest(systemTag, functionCall);
 				}
-				this.TraceCallbackFDTOut("IFdtActiveX->OpenActiveXControlRequest", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtActiveX->OpenActiveXControlRequest", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1161,14 +1161,14 @@ namespace PWDO_FDT.Classes
 			bool result = false;
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				this.TraceCallbackFDTIn("IFdtActiveX2->CloseChannelActiveXControlRequest", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				this.TraceCallbackFDTIn("IFdtActiveX2->CloseChannelActiveXControlRequest", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = ((Jigfdt.Fdt100.IFdtActiveX2)fdtContainer).CloseChannelActiveXControlRequest(invokeId);
 				}
-				this.TraceCallbackFDTOut("IFdtActiveX2->CloseChannelActiveXControlRequest", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtActiveX2->CloseChannelActiveXControlRequest", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1182,14 +1182,14 @@ namespace PWDO_FDT.Classes
 			bool result = false;
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				this.TraceCallbackFDTIn("IFdtActiveX2->OpenChannelActiveXControlRequest", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				this.TraceCallbackFDTIn("IFdtActiveX2->OpenChannelActiveXControlRequest", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = ((Jigfdt.Fdt100.IFdtActiveX2)fdtContainer).OpenChannelActiveXControlRequest(channelPath, functionCall);
 				}
-				this.TraceCallbackFDTOut("IFdtActiveX2->OpenChannelActiveXControlRequest", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtActiveX2->OpenChannelActiveXControlRequest", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1203,15 +1203,15 @@ namespace PWDO_FDT.Classes
 			bool result = false;
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IFdtActiveX2->OpenDialogActiveXControlRequest", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IFdtActiveX2->OpenDialogActiveXControlRequest", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = ((Jigfdt.Fdt100.IFdtActiveX2)fdtContainer).OpenDialogActiveXControlRequest(systemTag, functionCall);
 				}
-				this.TraceCallbackFDTOut("IFdtActiveX2->OpenDialogActiveXControlRequest", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtActiveX2->OpenDialogActiveXControlRequest", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1225,14 +1225,14 @@ namespace PWDO_FDT.Classes
 			bool result = false;
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				this.TraceCallbackFDTIn("IFdtActiveX2->OpenDialogChannelActiveXControlRequest", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				this.TraceCallbackFDTIn("IFdtActiveX2->OpenDialogChannelActiveXControlRequest", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = ((Jigfdt.Fdt100.IFdtActiveX2)fdtContainer).OpenDialogChannelActiveXControlRequest(channelPath, functionCall);
 				}
-				this.TraceCallbackFDTOut("IFdtActiveX2->OpenDialogChannelActiveXControlRequest", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtActiveX2->OpenDialogChannelActiveXControlRequest", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1246,15 +1246,15 @@ namespace PWDO_FDT.Classes
 			string result = "";
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IFdtDialog->UserDialog", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IFdtDialog->UserDialog", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = ((Jigfdt.Fdt100.IFdtDialog)fdtContainer).UserDialog(systemTag, userMessage);
 				}
-				this.TraceCallbackFDTOut("IFdtDialog->UserDialog", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtDialog->UserDialog", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1268,14 +1268,14 @@ namespace PWDO_FDT.Classes
 			string result = "";
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				this.TraceCallbackFDTIn("IFdtTopology->CreateChild", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				this.TraceCallbackFDTIn("IFdtTopology->CreateChild", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = ((Jigfdt.Fdt100.IFdtTopology)fdtContainer).CreateChild(deviceType, channelPath);
 				}
-				this.TraceCallbackFDTOut("IFdtTopology->CreateChild", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtTopology->CreateChild", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1289,15 +1289,15 @@ namespace PWDO_FDT.Classes
 			bool result = false;
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IFdtTopology->DeleteChild", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IFdtTopology->DeleteChild", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = ((Jigfdt.Fdt100.IFdtTopology)fdtContainer).DeleteChild(systemTag, channelPath);
 				}
-				this.TraceCallbackFDTOut("IFdtTopology->DeleteChild", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtTopology->DeleteChild", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1311,17 +1311,17 @@ namespace PWDO_FDT.Classes
 			string result = "";
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
 				// Both arguments are added to the trace text through ToString, so null values log
 				// as empty strings.
-				this.TraceCallbackFDTIn("IFdtTopology->GetChildNodes", clsProjectNode, " (" + clsFDTContainer.ToString(systemTag) + ", " + clsFDTContainer.ToString(channelPath) + ")");
+				this.TraceCallbackFDTIn("IFdtTopology->GetChildNodes", projectNode, " (" + clsFDTContainer.ToString(systemTag) + ", " + clsFDTContainer.ToString(channelPath) + ")");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = ((Jigfdt.Fdt100.IFdtTopology)fdtContainer).GetChildNodes(systemTag, channelPath);
 				}
-				this.TraceCallbackFDTOut("IFdtTopology->GetChildNodes", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtTopology->GetChildNodes", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1335,15 +1335,15 @@ namespace PWDO_FDT.Classes
 			Jigfdt.Fdt100.IDtm result = null;
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IFdtTopology->GetDtmForSystemTag", clsProjectNode, " (" + clsFDTContainer.ToString(systemTag) + ")");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IFdtTopology->GetDtmForSystemTag", projectNode, " (" + clsFDTContainer.ToString(systemTag) + ")");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = ((Jigfdt.Fdt100.IFdtTopology)fdtContainer).GetDtmForSystemTag(systemTag);
 				}
-				this.TraceCallbackFDTOut("IFdtTopology->GetDtmForSystemTag", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtTopology->GetDtmForSystemTag", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1357,14 +1357,14 @@ namespace PWDO_FDT.Classes
 			string result = "";
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				this.TraceCallbackFDTIn("IFdtTopology->GetDtmInfoList", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				this.TraceCallbackFDTIn("IFdtTopology->GetDtmInfoList", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = ((Jigfdt.Fdt100.IFdtTopology)fdtContainer).GetDtmInfoList();
 				}
-				this.TraceCallbackFDTOut("IFdtTopology->GetDtmInfoList", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtTopology->GetDtmInfoList", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1378,43 +1378,43 @@ namespace PWDO_FDT.Classes
 			string result = "";
 			// Unlike the other handlers, the node lookup runs before the try.
 			// GetProjectNodeBySystemtag catches its own exceptions, so this cannot escape.
-			clsProjectNode clsProjectNode = null;
-			clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
+			clsProjectNode projectNode = null;
+			projectNode = this.GetProjectNodeBySystemtag(systemTag);
 			try
 			{
-				this.TraceCallbackFDTIn("IFdtTopology->GetParentNodes", clsProjectNode, "");
-				string text = null;
+				this.TraceCallbackFDTIn("IFdtTopology->GetParentNodes", projectNode, "");
+				string parentTag = null;
 				// An unknown system tag falls back to the PWDO's current creation parent. This
 				// covers a node being created that is not yet in the project. If no PWDO is set,
-				// text stays null.
-				if (clsProjectNode == null)
+				// parentTag stays null.
+				if (projectNode == null)
 				{
 					if (this.m_PWDO != null)
 					{
-						text = this.m_PWDO.CurrentCreationParent;
+						parentTag = this.m_PWDO.CurrentCreationParent;
 					}
 				}
 				else
 				{
 					// The path climbs two levels: the node's first parent, then that parent's
 					// first parent. Its Id is reported as the primary parent. With fewer than two
-					// levels above the node, text stays empty and the XML carries an empty
+					// levels above the node, parentTag stays empty and the XML carries an empty
 					// DtmParentList.
-					System.Collections.ObjectModel.ReadOnlyCollection<PWID.Interfaces.IPACTwareProjectNode> parents=((PWID.Interfaces.IPACTwareProjectNode)clsProjectNode).Parents;
-					text = "";
+					System.Collections.ObjectModel.ReadOnlyCollection<PWID.Interfaces.IPACTwareProjectNode> parents=((PWID.Interfaces.IPACTwareProjectNode)projectNode).Parents;
+					parentTag = "";
 					if (parents != null && parents.Count > 0)
 					{
 						System.Collections.ObjectModel.ReadOnlyCollection<PWID.Interfaces.IPACTwareProjectNode> parents2=parents[0].Parents;
 						if (parents2 != null && parents2.Count > 0)
 						{
-							text = parents2[0].Id;
+							parentTag = parents2[0].Id;
 						}
 					}
 				}
-				// A null text gives the bare FDT element with no DtmParentList. An empty text
-				// gives the full document with an empty list. Only a non-empty text adds a
+				// A null parentTag gives the bare FDT element with no DtmParentList. An empty parentTag
+				// gives the full document with an empty list. Only a non-empty parentTag adds a
 				// DtmPrimaryParentSystemTag entry.
-				if (text == null)
+				if (parentTag == null)
 				{
 					// Returned when the node is unknown and no creation parent is available.
 					result = "<FDT xmlns=\"x-schema:DTMSystemTagListSchema.xml\"/>";
@@ -1422,15 +1422,15 @@ namespace PWDO_FDT.Classes
 				else
 				{
 					result = "<?xml version=\"1.0\"?>\n<FDT xmlns=\"x-schema:DTMSystemTagListSchema.xml\">\n  <DtmParentList>\n";
-					if (text != "")
+					if (parentTag != "")
 					{
 						// The parent Id is placed into the attribute by plain string replacement,
 						// with no XML escaping.
-						result += "    <DtmPrimaryParentSystemTag systemTag = \"$(SYSTEMTAG)\"/>\n".Replace("$(SYSTEMTAG)", text);
+						result += "    <DtmPrimaryParentSystemTag systemTag = \"$(SYSTEMTAG)\"/>\n".Replace("$(SYSTEMTAG)", parentTag);
 					}
 					result += "  </DtmParentList>\n</FDT>";
 				}
-				this.TraceCallbackFDTOut("IFdtTopology->GetParentNodes", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtTopology->GetParentNodes", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1444,15 +1444,15 @@ namespace PWDO_FDT.Classes
 			bool result = false;
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IFdtTopology->MoveChild", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IFdtTopology->MoveChild", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = ((Jigfdt.Fdt100.IFdtTopology)fdtContainer).MoveChild(systemTag, destinationchannelPath);
 				}
-				this.TraceCallbackFDTOut("IFdtTopology->MoveChild", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtTopology->MoveChild", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1466,15 +1466,15 @@ namespace PWDO_FDT.Classes
 			bool result = false;
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IFdtTopology->ReleaseDtmForSystemTag", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IFdtTopology->ReleaseDtmForSystemTag", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = ((Jigfdt.Fdt100.IFdtTopology)fdtContainer).ReleaseDtmForSystemTag(systemTag);
 				}
-				this.TraceCallbackFDTOut("IFdtTopology->ReleaseDtmForSystemTag", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtTopology->ReleaseDtmForSystemTag", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1488,14 +1488,14 @@ namespace PWDO_FDT.Classes
 			string result = "";
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				this.TraceCallbackFDTIn("IFdtBtmTopology->CreateChild", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				this.TraceCallbackFDTIn("IFdtBtmTopology->CreateChild", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = ((Jigfdt.Fdt100.IFdtBtmTopology)fdtContainer).CreateChild(deviceType, channelPath);
 				}
-				this.TraceCallbackFDTOut("IFdtBtmTopology->CreateChild", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtBtmTopology->CreateChild", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1509,15 +1509,15 @@ namespace PWDO_FDT.Classes
 			bool result = false;
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IFdtBtmTopology->DeleteChild", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IFdtBtmTopology->DeleteChild", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = ((Jigfdt.Fdt100.IFdtBtmTopology)fdtContainer).DeleteChild(systemTag, channelPath);
 				}
-				this.TraceCallbackFDTOut("IFdtBtmTopology->DeleteChild", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtBtmTopology->DeleteChild", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1531,15 +1531,15 @@ namespace PWDO_FDT.Classes
 			string result = "";
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IFdtBtmTopology->GetChildNodes", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IFdtBtmTopology->GetChildNodes", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = ((Jigfdt.Fdt100.IFdtBtmTopology)fdtContainer).GetChildNodes(systemTag, channelPath);
 				}
-				this.TraceCallbackFDTOut("IFdtBtmTopology->GetChildNodes", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtBtmTopology->GetChildNodes", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1553,16 +1553,16 @@ namespace PWDO_FDT.Classes
 			Jigfdt.Fdt100.IBtm result = null;
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
 				// The trace labels for the BTM calls reuse the Dtm method names.
-				this.TraceCallbackFDTIn("IFdtBtmTopology->GetDtmForSystemTag", clsProjectNode, "");
+				this.TraceCallbackFDTIn("IFdtBtmTopology->GetDtmForSystemTag", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = ((Jigfdt.Fdt100.IFdtBtmTopology)fdtContainer).GetBtmForSystemTag(systemTag);
 				}
-				this.TraceCallbackFDTOut("IFdtBtmTopology->GetDtmForSystemTag", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtBtmTopology->GetDtmForSystemTag", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1576,14 +1576,14 @@ namespace PWDO_FDT.Classes
 			string result = "";
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				this.TraceCallbackFDTIn("IFdtBtmTopology->GetDtmInfoList", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				this.TraceCallbackFDTIn("IFdtBtmTopology->GetDtmInfoList", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = ((Jigfdt.Fdt100.IFdtBtmTopology)fdtContainer).GetBtmInfoList();
 				}
-				this.TraceCallbackFDTOut("IFdtBtmTopology->GetDtmInfoList", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtBtmTopology->GetDtmInfoList", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1597,15 +1597,15 @@ namespace PWDO_FDT.Classes
 			string result = "";
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IFdtBtmTopology->GetParentNodes", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IFdtBtmTopology->GetParentNodes", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = ((Jigfdt.Fdt100.IFdtBtmTopology)fdtContainer).GetParentNodes(systemTag);
 				}
-				this.TraceCallbackFDTOut("IFdtBtmTopology->GetParentNodes", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtBtmTopology->GetParentNodes", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1619,15 +1619,15 @@ namespace PWDO_FDT.Classes
 			bool result = false;
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IFdtBtmTopology->MoveChild", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IFdtBtmTopology->MoveChild", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = ((Jigfdt.Fdt100.IFdtBtmTopology)fdtContainer).MoveChild(systemTag, destinationchannelPath);
 				}
-				this.TraceCallbackFDTOut("IFdtBtmTopology->MoveChild", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtBtmTopology->MoveChild", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1641,15 +1641,15 @@ namespace PWDO_FDT.Classes
 			bool result = false;
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IFdtBtmTopology->ReleaseDtmForSystemTag", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IFdtBtmTopology->ReleaseDtmForSystemTag", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = ((Jigfdt.Fdt100.IFdtBtmTopology)fdtContainer).ReleaseBtmForSystemTag(systemTag);
 				}
-				this.TraceCallbackFDTOut("IFdtBtmTopology->ReleaseDtmForSystemTag", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtBtmTopology->ReleaseDtmForSystemTag", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1662,16 +1662,16 @@ namespace PWDO_FDT.Classes
 		{
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IDtmAuditTrailEvents->OnAuditTrailEvent", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IDtmAuditTrailEvents->OnAuditTrailEvent", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					((Jigfdt.Fdt100.IDtmAuditTrailEvents)fdtContainer).OnAuditTrailEvent(systemTag, logEntry);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmAuditTrailEvents, clsFDTContainer.EnumObserverCallback.IDtmAuditTrailEvents_OnAuditTrailEvent, systemTag, systemTag, logEntry, null, null);
 				}
-				this.TraceCallbackFDTOut("IDtmAuditTrailEvents->OnAuditTrailEvent", clsProjectNode);
+				this.TraceCallbackFDTOut("IDtmAuditTrailEvents->OnAuditTrailEvent", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1684,16 +1684,16 @@ namespace PWDO_FDT.Classes
 			bool result = false;
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IDtmAuditTrailEvents->OnEndTransaction", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IDtmAuditTrailEvents->OnEndTransaction", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = ((Jigfdt.Fdt100.IDtmAuditTrailEvents)fdtContainer).OnEndTransaction(systemTag);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmAuditTrailEvents, clsFDTContainer.EnumObserverCallback.IDtmAuditTrailEvents_OnEndTransaction, systemTag, systemTag, null, null, null);
 				}
-				this.TraceCallbackFDTOut("IDtmAuditTrailEvents->OnEndTransaction", clsProjectNode);
+				this.TraceCallbackFDTOut("IDtmAuditTrailEvents->OnEndTransaction", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1707,16 +1707,16 @@ namespace PWDO_FDT.Classes
 			bool result = false;
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IDtmAuditTrailEvents->OnStartTransaction", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IDtmAuditTrailEvents->OnStartTransaction", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = ((Jigfdt.Fdt100.IDtmAuditTrailEvents)fdtContainer).OnStartTransaction(systemTag);
 					this.CallObserverCallback(clsFDTContainer.EnumObserverCallbackInterface.IDtmAuditTrailEvents, clsFDTContainer.EnumObserverCallback.IDtmAuditTrailEvents_OnStartTransaction, systemTag, systemTag, null, null, null);
 				}
-				this.TraceCallbackFDTOut("IDtmAuditTrailEvents->OnStartTransaction", clsProjectNode);
+				this.TraceCallbackFDTOut("IDtmAuditTrailEvents->OnStartTransaction", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1730,15 +1730,15 @@ namespace PWDO_FDT.Classes
 			string result = "";
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IFdtBulkData->GetInstanceRelatedPath", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IFdtBulkData->GetInstanceRelatedPath", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = ((Jigfdt.Fdt100.IFdtBulkData)fdtContainer).GetInstanceRelatedPath(systemTag);
 				}
-				this.TraceCallbackFDTOut("IFdtBulkData->GetInstanceRelatedPath", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtBulkData->GetInstanceRelatedPath", projectNode);
 			}
 			catch (System.Exception ex)
 			{
@@ -1752,15 +1752,15 @@ namespace PWDO_FDT.Classes
 			string result = "";
 			try
 			{
-				clsProjectNode clsProjectNode = null;
-				clsProjectNode = this.GetProjectNodeBySystemtag(systemTag);
-				this.TraceCallbackFDTIn("IFdtBulkData->GetProjectRelatedPath", clsProjectNode, "");
+				clsProjectNode projectNode = null;
+				projectNode = this.GetProjectNodeBySystemtag(systemTag);
+				this.TraceCallbackFDTIn("IFdtBulkData->GetProjectRelatedPath", projectNode, "");
 				Jigfdt.Fdt100.IFdtContainer fdtContainer = this.m_FdtContainer;
 				if (fdtContainer != null)
 				{
 					result = ((Jigfdt.Fdt100.IFdtBulkData)fdtContainer).GetProjectRelatedPath(systemTag);
 				}
-				this.TraceCallbackFDTOut("IFdtBulkData->GetProjectRelatedPath", clsProjectNode);
+				this.TraceCallbackFDTOut("IFdtBulkData->GetProjectRelatedPath", projectNode);
 			}
 			catch (System.Exception ex)
 			{
