@@ -47,7 +47,7 @@ namespace PWDO_FDT.Classes
         private string m_ClassificationDomain = "";
         private PACTwareDatasetFormat m_CurrentDatasetFormat;
         private List<PACTwareDatasetFormat> m_DatasetFormatCol = null;
-        private List<PACTwareDeviceVariant> m_DeciceVariantCol = null;
+        private List<PACTwareDeviceVariant> m_DeviceVariantCol = null;
         private List<PACTwareDocument> m_DocumentCol = null;
         private clsDtmBehavior m_DtmBehavior = null;
         private bool? m_UploadDownloadFlag = null;
@@ -64,10 +64,10 @@ namespace PWDO_FDT.Classes
             // A missing IDtmInfoEntryFdt1 means the DTM is not FDT 1.x. In that case m_DTMId is
             // the root path alone. Otherwise it is the root path followed directly by the ProgId,
             // with no separator.
-            IDtmInfoEntryFdt1 diei1 = m_CCDeviceInfoEntry.DTM as IDtmInfoEntryFdt1;
+            IDtmInfoEntryFdt1 fdt1Entry = m_CCDeviceInfoEntry.DTM as IDtmInfoEntryFdt1;
             m_DTMId = m_CCDeviceInfoEntry.DTM.DtmRootPath;
-            if (diei1 != null)
-                m_DTMId += diei1.ProgId;
+            if (fdt1Entry != null)
+                m_DTMId += fdt1Entry.ProgId;
             m_Name = m_CCDeviceInfoEntry.Name;
             m_Vendor = m_CCDeviceInfoEntry.Vendor.Name;
             foreach (IProtocolEntry entry in m_CCDeviceInfoEntry.SupportedProtocols)
@@ -86,12 +86,12 @@ namespace PWDO_FDT.Classes
             if (m_CCDeviceInfoEntry.CurrentDataSetFormatInfo != null)
             {
                 m_CurrentDatasetFormat = new PACTwareDatasetFormat(m_CCDeviceInfoEntry.CurrentDataSetFormatInfo.Id.ToString(), m_CCDeviceInfoEntry.CurrentDataSetFormatInfo.Description, true);
-                foreach (IDeviceClassificationEntry noteentry in m_CCDeviceInfoEntry.Classifications)
+                foreach (IDeviceClassificationEntry classificationEntry in m_CCDeviceInfoEntry.Classifications)
                 {
-                    m_ClassificationCol.Add(new PACTwareClassification(noteentry.Classification));
+                    m_ClassificationCol.Add(new PACTwareClassification(classificationEntry.Classification));
                     if (foundDeviceType == false)
                     {
-                        foreach (IDeviceTypeInfoEntry node in noteentry.DeviceTypes)
+                        foreach (IDeviceTypeInfoEntry node in classificationEntry.DeviceTypes)
                         {
                             if (node.Name == m_CCDeviceInfoEntry.Name)
                             {
@@ -100,7 +100,7 @@ namespace PWDO_FDT.Classes
                                 // stays "" and the device type still counts as found.
                                 try
                                 {
-                                    m_ClassificationDomain = noteentry.Domain;
+                                    m_ClassificationDomain = classificationEntry.Domain;
                                 }
                                 catch { }
                                 break;
@@ -182,7 +182,7 @@ namespace PWDO_FDT.Classes
                 m_ClassificationCol = null;
                 m_DatasetFormatCol = null;
                 m_CurrentDatasetFormat = null;
-                m_DeciceVariantCol = null;
+                m_DeviceVariantCol = null;
                 m_DocumentCol = null;
                 m_DeviceIcon = null;
                 // EXTERN
@@ -210,10 +210,10 @@ namespace PWDO_FDT.Classes
             if (newflag != m_Changed)
             {
                 m_Changed = newflag;
-                EventHandler<PACTwareEventBaseArgs> tmpevent = m_ChangedEvent;
-                if (tmpevent != null)
+                EventHandler<PACTwareEventBaseArgs> handler = m_ChangedEvent;
+                if (handler != null)
                 {
-                    tmpevent(this, new PACTwareEventBaseArgs());
+                    handler(this, new PACTwareEventBaseArgs());
                 }
             }
         }
@@ -331,10 +331,10 @@ namespace PWDO_FDT.Classes
                             // On the FDT 2 path the event reports success when data is returned.
                             if(protocol != null)
                             {
-                                Fdt.Dtm.DeviceIdentInfo[] helpinfo =((IDtmCatalogFdt2)m_PWDO.CCDtmCatalog).DeviceIdentInfoByProtocolQuery(m_CCDeviceInfoEntry.Id, protocol);
-                                if(helpinfo != null)
+                                Fdt.Dtm.DeviceIdentInfo[] identInfos =((IDtmCatalogFdt2)m_PWDO.CCDtmCatalog).DeviceIdentInfoByProtocolQuery(m_CCDeviceInfoEntry.Id, protocol);
+                                if(identInfos != null)
                                 {
-                                    List<Fdt.Dtm.DeviceIdentInfo> infocol = new List<Fdt.Dtm.DeviceIdentInfo>(helpinfo);
+                                    List<Fdt.Dtm.DeviceIdentInfo> infocol = new List<Fdt.Dtm.DeviceIdentInfo>(identInfos);
                                     retinfo = infocol.AsReadOnly();
                                     retresult = true;
                                 }
@@ -354,10 +354,10 @@ namespace PWDO_FDT.Classes
                 }
                 // Subscribers are notified before the async result completes. A caller waiting on
                 // End can therefore rely on the event having already run.
-                EventHandler<PACTwareEventActionIdentificationInformationArgs> tmpevent = m_GetIdentificationInformationEvent;
-                if (tmpevent != null)
+                EventHandler<PACTwareEventActionIdentificationInformationArgs> handler = m_GetIdentificationInformationEvent;
+                if (handler != null)
                 {
-                    tmpevent(this, new PACTwareEventActionIdentificationInformationArgs(param.InvokeId, retresult, exception, retinfo));
+                    handler(this, new PACTwareEventActionIdentificationInformationArgs(param.InvokeId, retresult, exception, retinfo));
                 }
                 if (exception != null)
                 {
@@ -484,9 +484,9 @@ namespace PWDO_FDT.Classes
                         {
                             if (this.TypeInfoProvider is ITypeInfoProviderFdt1)
                             {
-                                clsXml dox = new clsXml();
-                                dox.LoadXml((m_CCDeviceInfoEntry).FDTXml);
-                                m_Description = dox.GetInformation("deviceTypeInformation");
+                                clsXml xml = new clsXml();
+                                xml.LoadXml((m_CCDeviceInfoEntry).FDTXml);
+                                m_Description = xml.GetInformation("deviceTypeInformation");
                             }
                             else if (this.TypeInfoProvider is ITypeInfoProviderFdt2)
                             {
@@ -771,10 +771,10 @@ namespace PWDO_FDT.Classes
                 {
                     exception = e;
                 }
-                EventHandler<PACTwareEventActionPersistentDataArgs> tmpevent = m_GetPersistentDataEvent;
-                if (tmpevent != null)
+                EventHandler<PACTwareEventActionPersistentDataArgs> handler = m_GetPersistentDataEvent;
+                if (handler != null)
                 {
-                    tmpevent(this, new PACTwareEventActionPersistentDataArgs(param.InvokeId, (string.IsNullOrEmpty(retval) == false), exception, retval));
+                    handler(this, new PACTwareEventActionPersistentDataArgs(param.InvokeId, (string.IsNullOrEmpty(retval) == false), exception, retval));
                 }
                 if (exception != null)
                 {
@@ -852,10 +852,10 @@ namespace PWDO_FDT.Classes
                 string retval = "";
                 if (m_CCDeviceInfoEntry != null)
                 {
-                    IDtmInfoEntryFdt1 diei1 = m_CCDeviceInfoEntry.DTM as IDtmInfoEntryFdt1;
-                    if(diei1 != null)
+                    IDtmInfoEntryFdt1 fdt1Entry = m_CCDeviceInfoEntry.DTM as IDtmInfoEntryFdt1;
+                    if(fdt1Entry != null)
                     {
-                        retval = diei1.ProgId;
+                        retval = fdt1Entry.ProgId;
                     }
                 }
                 return retval;
@@ -902,10 +902,10 @@ namespace PWDO_FDT.Classes
                 {
                     exception = e;
                 }
-                EventHandler<PACTwareEventActionBaseArgs> tmpevent = m_SetPersistentDataEvent;
-                if (tmpevent != null)
+                EventHandler<PACTwareEventActionBaseArgs> handler = m_SetPersistentDataEvent;
+                if (handler != null)
                 {
-                    tmpevent(this, new PACTwareEventActionBaseArgs(param.InvokeId, retval, exception));
+                    handler(this, new PACTwareEventActionBaseArgs(param.InvokeId, retval, exception));
                 }
                 if (exception != null)
                 {
@@ -1060,10 +1060,10 @@ namespace PWDO_FDT.Classes
                     if (m_Visible != param.Result1)
                     {
                         m_Visible = param.Result1;
-                        EventHandler<PACTwareEventBaseArgs> tmpevent = m_VisibleEvent;
-                        if (tmpevent != null)
+                        EventHandler<PACTwareEventBaseArgs> handler = m_VisibleEvent;
+                        if (handler != null)
                         {
-                            tmpevent(this, new PACTwareEventBaseArgs());
+                            handler(this, new PACTwareEventBaseArgs());
                         }
                         SetChangeFlag(true);
                     }
@@ -1073,10 +1073,10 @@ namespace PWDO_FDT.Classes
                 {
                     exception = e;
                 }
-                EventHandler<PACTwareEventActionBaseArgs> tmpevent1 = m_SetVisibleEvent;
-                if (tmpevent1 != null)
+                EventHandler<PACTwareEventActionBaseArgs> setVisibleHandler = m_SetVisibleEvent;
+                if (setVisibleHandler != null)
                 {
-                    tmpevent1(this, new PACTwareEventActionBaseArgs(param.InvokeId, retval, exception));
+                    setVisibleHandler(this, new PACTwareEventActionBaseArgs(param.InvokeId, retval, exception));
                 }
                 if (exception != null)
                 {
@@ -1236,15 +1236,15 @@ namespace PWDO_FDT.Classes
             {
                 lock (m_LockObject)
                 {
-                    if (m_DeciceVariantCol == null)
+                    if (m_DeviceVariantCol == null)
                     {
                         ITypeInfoProviderFdt1 fdt1 = this.TypeInfoProvider as ITypeInfoProviderFdt1;
-                        m_DeciceVariantCol = new List<PACTwareDeviceVariant>();
+                        m_DeviceVariantCol = new List<PACTwareDeviceVariant>();
                         if((fdt1 != null) && (fdt1.Fdt12XDeviceTypeVariants != null))
                         {
                             foreach (IDeviceTypeVariantFdt1 item in fdt1.Fdt12XDeviceTypeVariants)
                             {
-                                this.m_DeciceVariantCol.Add(new PACTwareDeviceVariant(
+                                this.m_DeviceVariantCol.Add(new PACTwareDeviceVariant(
                                     item.Variant,
                                     item.VariantInfo,
                                     item.OrderCode));
@@ -1252,7 +1252,7 @@ namespace PWDO_FDT.Classes
                         }
                     }
                 }
-                return m_DeciceVariantCol.AsReadOnly();
+                return m_DeviceVariantCol.AsReadOnly();
             }
         }
 
@@ -1329,10 +1329,10 @@ namespace PWDO_FDT.Classes
                 string retval = "";
                 if (m_CCDeviceInfoEntry != null)
                 {
-                    IDtmInfoEntryFdt1 diei1 = m_CCDeviceInfoEntry.DTM as IDtmInfoEntryFdt1;
-                    if (diei1 != null)
+                    IDtmInfoEntryFdt1 fdt1Entry = m_CCDeviceInfoEntry.DTM as IDtmInfoEntryFdt1;
+                    if (fdt1Entry != null)
                     {
-                        retval = diei1.ProgId;
+                        retval = fdt1Entry.ProgId;
                     }
                 }
                 return retval;
