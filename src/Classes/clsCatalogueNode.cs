@@ -134,16 +134,16 @@ namespace PWDO_FDT.Classes
                 // and so on. The loop stops at the first missing DataIdN, so a gap in the
                 // numbering drops every later pair. This matches the format written in
                 // ActionGetPersistentDataInt, which numbers from 1.
-                while (datareader.GetValue("DataId" + pos.ToString(), out dataId, ""))
+                while (datareader.GetValue(clsConsts.CCAT_DATAID + pos.ToString(), out dataId, ""))
                 {
-                    datareader.GetValue("Data" + pos.ToString(), out data, "");
+                    datareader.GetValue(clsConsts.CCAT_DATA + pos.ToString(), out data, "");
                     // Add throws on a duplicate key, so a stream that repeats an id aborts
                     // construction here.
                     m_PersDataCol.Add(dataId, data);
                     pos++;
                 }
             }
-            datareader.GetValue("Visible", out m_Visible, true);
+            datareader.GetValue(clsConsts.CCAT_VISIBLE, out m_Visible, true);
         }
 
 
@@ -1359,13 +1359,13 @@ namespace PWDO_FDT.Classes
                     PWDataWriter writer = null;
                     int datpos = 0;
                     stream = new MemoryStream();
-                    writer = new PWDataWriter(stream, "CATALOGUENODE", "1");
+                    writer = new PWDataWriter(stream, clsConsts.CNODETYPE_CATNODE, clsConsts.CAKTVERSION);
 
                     // The "Version" value and the writer header "1" mark the format version of
                     // this serialization.
-                    writer.AddData("Version", "1");
-                    writer.AddData("Name", m_Name);
-                    writer.AddData("DeviceId", m_Id);
+                    writer.AddData(clsConsts.CCAT_VERSION, clsConsts.CAKTVERSION);
+                    writer.AddData(clsConsts.CCAT_NAME, m_Name);
+                    writer.AddData(clsConsts.CCAT_DEVICEID, m_Id);
                     // Enumerates m_PersDataCol under the lock that ActionSetPersistentData takes
                     // on it. The counter datpos starts at 0 and is incremented first, so keys come
                     // out as DataId1, DataId2, and so on, which is what the reading constructor
@@ -1375,13 +1375,13 @@ namespace PWDO_FDT.Classes
                         foreach (KeyValuePair<string, string> kvp in m_PersDataCol)
                         {
                             datpos += 1;
-                            writer.AddData("DataId" + datpos.ToString(), kvp.Key);
-                            writer.AddData("Data" + datpos.ToString(), kvp.Value);
+                            writer.AddData(clsConsts.CCAT_DATAID + datpos.ToString(), kvp.Key);
+                            writer.AddData(clsConsts.CCAT_DATA + datpos.ToString(), kvp.Value);
                         }
                     }
                     // Visible is written last. The reading constructor looks it up by name, so its
                     // position after the data pairs does not matter.
-                    writer.AddData("Visible", m_Visible);
+                    writer.AddData(clsConsts.CCAT_VISIBLE, m_Visible);
 
                     writer.Close();
                     stream.Close();

@@ -183,7 +183,7 @@ namespace PWDO_FDT.Classes.Helpers
             //-----------------------------
             using (OpenFileDialog dlg = new OpenFileDialog())
             {
-                dlg.Filter = m_PWDO.GetLabel("InstallFdt3DtmFileFilter") + " (*.dtmpkg)|*.dtmpkg";
+                dlg.Filter = m_PWDO.GetLabel(clsConsts.CLABEL_INSTALLFDT3DTMFILEFILTER) + " (*.dtmpkg)|*.dtmpkg";
                 dlg.FilterIndex = 1;
                 dlg.CheckFileExists = true;
                 dlg.CheckPathExists = true;
@@ -205,7 +205,7 @@ namespace PWDO_FDT.Classes.Helpers
 
             //Start progress window
             //-----------------------------
-            IAsyncResult progressResult = UIKernel.BeginShowProgressWindow(clsGuid.GetGuid(), m_PWDO, m_PWDO.GetLabel("InstallFdt3DtmProgressTitle"), DoInstallFDT3Dtms);
+            IAsyncResult progressResult = UIKernel.BeginShowProgressWindow(clsGuid.GetGuid(), m_PWDO, m_PWDO.GetLabel(clsConsts.CLABEL_INSTALLFDT3DTMPROGRESSTITLE), DoInstallFDT3Dtms);
             if (progressResult == null)
             {
                 throw new Exception("Failed to show progress window");
@@ -342,8 +342,8 @@ namespace PWDO_FDT.Classes.Helpers
 
 
                 if (AsyncActionHelper.ShowMessageBox(UIKernel, UIKernel,
-                    m_PWDO.GetLabel("InstallFdt3DtmSuccessMsg").Replace("%s1", text),
-                    m_PWDO.GetLabel("InstallFdt3DtmProgressTitle"),
+                    m_PWDO.GetLabel(clsConsts.CLABEL_INSTALLFDT3SUCCESSMSG).Replace("%s1", text),
+                    m_PWDO.GetLabel(clsConsts.CLABEL_INSTALLFDT3DTMPROGRESSTITLE),
                      PWID.Enumerations.PACTwareEnumMessageTypes.PACTware_MB_YESNO_Question) == PWID.Enumerations.PACTwareEnumMessageReturn.PACTware_IDYES)
                 {
                     // A failed rescan is only reported and does not undo the installs that already
@@ -387,7 +387,7 @@ namespace PWDO_FDT.Classes.Helpers
                 m_InstallException = ex;
                 AsyncActionHelper.ShowMessageBox(UIKernel, UIKernel,
                     ex.Message,
-                    m_PWDO.GetLabel("InstallFdt3DtmProgressTitle"),
+                    m_PWDO.GetLabel(clsConsts.CLABEL_INSTALLFDT3DTMPROGRESSTITLE),
                      PWID.Enumerations.PACTwareEnumMessageTypes.PACTware_MB_OK_Information);
             }
             catch (Exception ex)
