@@ -14,18 +14,18 @@ namespace PWDO_FDT.Classes {
 
 		// Construction / Finalization
 		internal clsProgress(clsPWDO pwdo, string dtmId, string caption, CancelEventHandler cancelCallback) {
-			var desc = (IPACTwareDescriptor)null;
+			IPACTwareDescriptor desc = null;
 			m_PWDO = pwdo;
-			desc = ((IPACTwareUIKernel)pwdo.PWPOUiKernel).PACTwareKernel.Project.GetProjectNode(dtmId);
+			desc = pwdo.PWPOUiKernel.PACTwareKernel.Project.GetProjectNode(dtmId);
 			// Falls back to this object as the descriptor when the project holds no node for the
 			// given id.
 			if (desc == null) desc = pwdo;
-			var r = ((IPACTwareUIKernel)pwdo.PWPOUiKernel).BeginShowNonModalProgressWindow(clsGuid.GetGuid(false), desc, caption, null, null);
+			var r = pwdo.PWPOUiKernel.BeginShowNonModalProgressWindow(clsGuid.GetGuid(false), desc, caption, null, null);
 			// If no begin result is returned, m_Wnd stays null and every later update and the
 			// disposal do nothing.
 			if (r != null) {
-				var wndId = ((IPACTwareUIKernel)m_PWDO.PWPOUiKernel).EndShowNonModalProgressWindow(r);
-				m_Wnd = ((IPACTwareUIKernel)m_PWDO.PWPOUiKernel).GetWindow(wndId);
+				var wndId = m_PWDO.PWPOUiKernel.EndShowNonModalProgressWindow(r);
+				m_Wnd = m_PWDO.PWPOUiKernel.GetWindow(wndId);
 			}
 		}
 
