@@ -25,8 +25,7 @@ namespace PWDO_FDT.Classes
         }
         public IPACTwareDescriptor FactoryLoadObject()
         {
-            clsPWDO pwdo = new clsPWDO();            
-            return pwdo;
+            return new clsPWDO();
         }
 
         #endregion
