@@ -447,7 +447,7 @@ namespace PWDO_FDT.Classes
                 Jigfdt.Fdt100.IFdtChannelCollection col = dtmchannel != null ? modFdtCall.GetChannels(node, dtmchannel) : null;
                 for (int i = 1; col != null && i <= col.Count; i++)
                 {
-                    Jigfdt.Fdt100.IFdtChannel chobj = modFdtCall.get_Item(node, col, i);
+                    Jigfdt.Fdt100.IFdtChannel chobj = modFdtCall.Item(node, col, i);
                     string path = chobj != null ? modFdtCall.GetChannelPath(node, chobj) : null;
                     if (path != null)
                         names.Add(path.Split('/')[0]);

@@ -196,7 +196,7 @@ namespace PWDO_FDT.Classes
         /// <summary>
         /// Gibt den Kommunikationskanal mit dem (1-basierten) Index aus der Kanalliste zurück.
         /// </summary>
-        public static IFdtChannel get_Item(IPACTwareProjectNode node, IFdtChannelCollection col, int index)
+        public static IFdtChannel Item(IPACTwareProjectNode node, IFdtChannelCollection col, int index)
         {
             IFdtChannel retval = null;
             PWDebug.TraceFdtIn("IFdtChannelCollection->Item", node);

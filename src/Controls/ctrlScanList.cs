@@ -297,7 +297,7 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
                             // so it stays non-null only when a match was found.
                             for (int lv = 1; lv <= channels.Count; lv++)
                             {
-                                chanl = PWDO_FDT.Classes.modFdtCall.get_Item(m_Source, channels, lv);
+                                chanl = PWDO_FDT.Classes.modFdtCall.Item(m_Source, channels, lv);
                                 string channelpath = chanl.GetChannelPath();
                                 string sChannel = clsStringUtil.NextString(ref channelpath, "/", true);
                                 if (sChannel == selectedChannel)
