@@ -22,14 +22,14 @@ namespace PWDO_FDT
 		/// member name, then falls back to the built-in German text, then to an "Unknown message
 		/// id" text. It never returns an empty string.
 		/// </summary>
-		public static string GetMessage(clsLanguage lanuguage, enumMessage msg)
+		public static string GetMessage(clsLanguage language, enumMessage msg)
 		{
 			// An empty string from the lookup is treated as "not translated", so a translation
 			// that is deliberately empty still falls through to German.
 			string strReturn = "";
 			
 			// try to get message from current language first
-			strReturn = lanuguage.GetString("Errors", msg.ToString(), "");
+			strReturn = language.GetString("Errors", msg.ToString(), "");
 
 			// if fails, get message from default language strings (DEU)
 			if (strReturn == "" )
