@@ -57,8 +57,8 @@ namespace PWDO_FDT.Classes.Helpers
             DataContractSerializer serializer = new DataContractSerializer(obj.GetType());
             // The writer must be disposed before sb is read, since XmlWriter buffers output and
             // only flushes on dispose. That is why the return comes after the using blocks.
-            using (StringWriter sreader = new StringWriter(sb, CultureInfo.InvariantCulture))
-            using (XmlWriter xmlWriter = XmlWriter.Create(sreader))
+            using (StringWriter swriter = new StringWriter(sb, CultureInfo.InvariantCulture))
+            using (XmlWriter xmlWriter = XmlWriter.Create(swriter))
             {
                 if (xmlWriter != null) serializer.WriteObject(xmlWriter, obj);
             }

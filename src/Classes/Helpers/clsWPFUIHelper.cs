@@ -110,9 +110,9 @@ namespace PWDO_FDT.Classes.Helpers
             {
                 // TransformToDevice scales by DPI. At 144 DPI the factor is 1.5, so 200x100 DIP
                 // becomes 300x150 pixels.
-                var v = new Vector(size.Width, size.Height);
-                var v2 = target.TransformToDevice.Transform(v);
-                size = new Size(v2.X, v2.Y);
+                var dipVector = new Vector(size.Width, size.Height);
+                var deviceVector = target.TransformToDevice.Transform(dipVector);
+                size = new Size(deviceVector.X, deviceVector.Y);
             }
 
             // Without a target the size passes through unscaled.

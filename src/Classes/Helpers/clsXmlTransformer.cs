@@ -106,9 +106,9 @@ namespace PWDO_FDT.Classes.Helpers
                 // device name cannot break the stylesheet.
                 xslstream = xslstream.Replace("$(DTMNAME)", clsStringUtil.AnsiToHtml(projnod.Caption));
 
-                foreach (KeyValuePair<string, string> tmpitem in m_Dict)
+                foreach (KeyValuePair<string, string> entry in m_Dict)
                 {                   
-                    xslstream = xslstream.Replace("$(" + tmpitem.Key + ")", clsStringUtil.AnsiToHtml(m_Language.GetString("Print", tmpitem.Key, tmpitem.Value)));
+                    xslstream = xslstream.Replace("$(" + entry.Key + ")", clsStringUtil.AnsiToHtml(m_Language.GetString("Print", entry.Key, entry.Value)));
                 }
 
                 // The filled template is parsed as XML, so every placeholder value must leave it
@@ -158,8 +158,8 @@ namespace PWDO_FDT.Classes.Helpers
                     XslCompiledTransform myXslTrans = new XslCompiledTransform();
 
                     XPathDocument myXPathDoc = new XPathDocument(new StringReader(srcxml));
-                    StringBuilder t1 = new StringBuilder();
-                    TextWriter output = new StringWriter(t1);
+                    StringBuilder transformed = new StringBuilder();
+                    TextWriter output = new StringWriter(transformed);
 
                     // Setting XmlResolver to null stops the stylesheet from loading external
                     // documents or entities while it is read.
@@ -168,7 +168,7 @@ namespace PWDO_FDT.Classes.Helpers
                     // xsl:param values.
                     myXslTrans.Transform(myXPathDoc, null, output);
 
-                    result = t1.ToString();
+                    result = transformed.ToString();
 
                     PWDebug.ShowData(0, " Transformed Response <" + result + ">");
                 }

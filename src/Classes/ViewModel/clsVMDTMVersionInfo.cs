@@ -79,15 +79,15 @@ namespace PWDO_FDT.Classes.ViewModel
                     try
                     {
                         var xml = new clsXml();
-                        XmlElement aname = null;
+                        XmlElement assemblyNameElement = null;
                         xml.XmlStream = File.ReadAllText(manifestfile);
-                        aname = xml.GetFirstElement("//x:DtmConfigurationManifest/x:DtmDeviceModel/x:AssemblyName", null);
-                        if (aname != null)
+                        assemblyNameElement = xml.GetFirstElement("//x:DtmConfigurationManifest/x:DtmDeviceModel/x:AssemblyName", null);
+                        if (assemblyNameElement != null)
                         {
-                            var assname = new AssemblyName(aname.InnerText);
+                            var assemblyName = new AssemblyName(assemblyNameElement.InnerText);
                             // Only the simple name from the assembly name is used, so version and
                             // culture parts never reach the path.
-                            m_DTMFile = Path.Combine(path, assname.Name) + ".dll";
+                            m_DTMFile = Path.Combine(path, assemblyName.Name) + ".dll";
                         }
                     }
                     catch
