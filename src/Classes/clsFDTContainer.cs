@@ -1404,10 +1404,10 @@ namespace PWDO_FDT.Classes
 					parentTag = "";
 					if (parents != null && parents.Count > 0)
 					{
-						System.Collections.ObjectModel.ReadOnlyCollection<PWID.Interfaces.IPACTwareProjectNode> parents2=parents[0].Parents;
-						if (parents2 != null && parents2.Count > 0)
+						System.Collections.ObjectModel.ReadOnlyCollection<PWID.Interfaces.IPACTwareProjectNode> grandparents=parents[0].Parents;
+						if (grandparents != null && grandparents.Count > 0)
 						{
-							parentTag = parents2[0].Id;
+							parentTag = grandparents[0].Id;
 						}
 					}
 				}
