@@ -13,9 +13,8 @@ namespace PWDO_FDT.Classes.ViewModel
         {
             this.Position = position;
             this.Name = node.DeviceName;
-            var children = node.Children;
             string assignedto = "";
-            foreach(var child in children)
+            foreach(var child in node.Children)
             {
                 // Captions are joined with "; ", so children "A" and "B" give "A; B"; no children
                 // leave an empty string.
