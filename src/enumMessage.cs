@@ -1,7 +1,7 @@
 namespace PWDO_FDT
 {
     /// <summary>
-    /// Message keys; their names are likely used to look up localized texts.
+    /// Message keys; modMessage looks each name up in the "Errors" section of the language.
     /// </summary>
     internal enum enumMessage
     {
