@@ -90,7 +90,7 @@ namespace PWDO_FDT.Classes.Helpers
                 if (m_PrivateNode == enumYesNo.NotInitialized) {
                     // Any value other than "yes", in any case, counts as No, including a missing
                     // value that falls back to "no".
-                    if ((GetBehavior("PrivateNode", "no").ToString().ToLower(CultureInfo.InvariantCulture) == "yes")) {
+                    if ((GetBehavior("PrivateNode", "no").ToLower(CultureInfo.InvariantCulture) == "yes")) {
                         m_PrivateNode = enumYesNo.Yes;
                     } else {
                         m_PrivateNode = enumYesNo.No;
@@ -105,7 +105,7 @@ namespace PWDO_FDT.Classes.Helpers
             get {
                 if (m_UploadAfterTopologyScanAdd == enumYesNo.NotInitialized) {
                     // Default: false
-                    if ((GetBehavior("UploadAfterTopologyScanAdd", "no").ToString().ToLower(CultureInfo.InvariantCulture) == "yes")) {
+                    if ((GetBehavior("UploadAfterTopologyScanAdd", "no").ToLower(CultureInfo.InvariantCulture) == "yes")) {
                         m_UploadAfterTopologyScanAdd = enumYesNo.Yes;
                     } else {
                         m_UploadAfterTopologyScanAdd = enumYesNo.No;
@@ -120,7 +120,7 @@ namespace PWDO_FDT.Classes.Helpers
             get {
                 if (m_IsGeneric == enumYesNo.NotInitialized) {
                     // Default: false
-                    if ((GetBehavior("IsGeneric", "no").ToString().ToLower(CultureInfo.InvariantCulture) == "yes")) {
+                    if ((GetBehavior("IsGeneric", "no").ToLower(CultureInfo.InvariantCulture) == "yes")) {
                         m_IsGeneric = enumYesNo.Yes;
                     } else {
                         m_IsGeneric = enumYesNo.No;
@@ -135,7 +135,7 @@ namespace PWDO_FDT.Classes.Helpers
             get {
                 // Default: false
                 if (m_ClipboardValidateAdd == enumYesNo.NotInitialized) {
-                    if ((GetBehavior("ClipboardValidateAdd", "no").ToString().ToLower(CultureInfo.InvariantCulture) == "yes")) {
+                    if ((GetBehavior("ClipboardValidateAdd", "no").ToLower(CultureInfo.InvariantCulture) == "yes")) {
                         m_ClipboardValidateAdd = enumYesNo.Yes;
                     } else {
                         m_ClipboardValidateAdd = enumYesNo.No;
@@ -152,7 +152,7 @@ namespace PWDO_FDT.Classes.Helpers
                 if (m_ScanList == enumYesNo.NotInitialized) {
                     // The default is reversed here: only an explicit "no" turns ScanList off, and
                     // anything else, including garbage, leaves it on.
-                    if ((GetBehavior("ScanList", "yes").ToString().ToLower(CultureInfo.InvariantCulture) == "no")) {
+                    if ((GetBehavior("ScanList", "yes").ToLower(CultureInfo.InvariantCulture) == "no")) {
                         m_ScanList = enumYesNo.No;
                     } else {
                         m_ScanList = enumYesNo.Yes;
@@ -167,13 +167,13 @@ namespace PWDO_FDT.Classes.Helpers
             get {
                 // Default: false
                 if (m_FrameCommunication == enumYesNo.NotInitialized) {
-                    if ((GetBehavior("FrameCommunication", "no").ToString().ToLower(CultureInfo.InvariantCulture) == "yes")) {
+                    if ((GetBehavior("FrameCommunication", "no").ToLower(CultureInfo.InvariantCulture) == "yes")) {
                         // prüfen auf Fdt-Mindestversion
                         string mininfo = null;
                         // If FrameCommunication is "yes" but no minimum version is given, it is
                         // enabled unconditionally. If a minimum is given, it starts as No and is
                         // turned on only when the version check below passes.
-                        mininfo = GetBehavior("FrameCommunicationMinVersion", "").ToString();
+                        mininfo = GetBehavior("FrameCommunicationMinVersion", "");
                         if (!String.IsNullOrEmpty(mininfo)) {
                             // dann muss eine Mindestversion angegeben sein, wenn nicht gesetzt wird, dass er, wenn er true ist, false ist.
                             m_FrameCommunication = enumYesNo.No;
@@ -256,7 +256,7 @@ namespace PWDO_FDT.Classes.Helpers
                 if (m_ChannelInitialVisible == enumYesNoDynamicInt.NotInitialized) {
                     // Only "yes" and "dynamic" are recognised. An empty or missing value gives
                     // NotSet, and any other text gives No.
-                    switch (GetBehavior("ChannelInitialVisible", "").ToString().ToLower(CultureInfo.InvariantCulture)) {
+                    switch (GetBehavior("ChannelInitialVisible", "").ToLower(CultureInfo.InvariantCulture)) {
                         case "yes":
                             m_ChannelInitialVisible = enumYesNoDynamicInt.Yes;
                             break;
@@ -298,7 +298,7 @@ namespace PWDO_FDT.Classes.Helpers
                 // result stays null.
                 if (!m_SupportedScanProtocolsInitialized) {
                     m_SupportedScanProtocolsInitialized = true;
-                    String supscanprot = GetBehavior("SupportedTopologyScanProtocols", "").ToString().ToLower(CultureInfo.InvariantCulture);
+                    String supscanprot = GetBehavior("SupportedTopologyScanProtocols", "").ToLower(CultureInfo.InvariantCulture);
                     // This returns null when the setting is missing, or when it contains only
                     // separators. "onlyfirst" instead gives an empty, non-null list, so callers
                     // must tell null apart from empty.
