@@ -8,7 +8,7 @@ using PWUtil.WPF.Interfaces;
 namespace PWDO_FDT.Controls
 {
 	/// <summary>
-	/// Interaction logic for ctrlWpfDTMVersionInfo.xaml
+	/// Interaction logic for ctrlWPFDTMVersionInfo.xaml
 	/// </summary>
 	public partial class ctrlWPFDTMVersionInfo
 	{

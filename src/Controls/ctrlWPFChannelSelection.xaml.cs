@@ -13,7 +13,7 @@ using PWDO_FDT.Classes.ViewModel;
 namespace PWDO_FDT.Controls
 {
 	/// <summary>
-	/// Interaction logic for ctrlWpfChannelSelection.xaml
+	/// Interaction logic for ctrlWPFChannelSelection.xaml
 	/// </summary>
 	public partial class ctrlWPFChannelSelection
 	{

@@ -9,7 +9,7 @@ using PWUtil.Language.Classes;
 namespace PWDO_FDT.Controls
 {
 	/// <summary>
-	/// Interaction logic for ctrlWpfAboutCatalogueNode.xaml
+	/// Interaction logic for ctrlWPFAboutCatalogueNode.xaml
 	/// </summary>
 	public partial class ctrlWPFAboutCatalogueNode
 	{

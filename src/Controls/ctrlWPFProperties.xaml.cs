@@ -9,7 +9,7 @@ using PWUtil.Language.Classes;
 namespace PWDO_FDT.Controls
 {
 	/// <summary>
-	/// Interaction logic for ctrlWpfProperties.xaml
+	/// Interaction logic for ctrlWPFProperties.xaml
 	/// </summary>
 	public partial class ctrlWPFProperties
 	{
