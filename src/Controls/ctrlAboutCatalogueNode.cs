@@ -27,7 +27,7 @@ public class ctrlAboutCatalogueNode : ctrlPWBase
 
     internal ctrlDTMVersionInfo ctrlDTMVersionInfo;
 
-    public PictureBox Image2;
+    public PictureBox picLogo;
 
     private void SetLanguage()
     {
@@ -50,8 +50,7 @@ public class ctrlAboutCatalogueNode : ctrlPWBase
             }
 
             // The language helper is only created in OnInitialized, so it may still be null here.
-            clsControlLanguageHelper csControlLanguageHelper = m_Language;
-            csControlLanguageHelper?.Dispose();
+            m_Language?.Dispose();
         }
 
         // These fields are cleared even when called from the finalizer path.
@@ -62,7 +61,7 @@ public class ctrlAboutCatalogueNode : ctrlPWBase
 
     protected override bool OnInitialized()
     {
-        bool flag = false;
+        bool result = false;
         try
         {
             PWDebug.TraceIn();
@@ -78,38 +77,38 @@ public class ctrlAboutCatalogueNode : ctrlPWBase
                 // "X" gives "X Info".
                 base.Wnd.BeginSetCaption(clsGuid.GetGuid(), source.Name + " Info");
                 ctrlDTMVersionInfo.SetDtmInfo(m_MainLanguage, source, null);
-                flag = true;
+                result = true;
             }
 
             PWDebug.TraceOut();
-            return flag;
+            return result;
         }
         catch (Exception ex)
         {
             PWDebug.ShowException(ex);
-            return flag;
+            return result;
         }
     }
 
     protected override bool OnUnload()
     {
-        bool flag = false;
+        bool result = false;
         try
         {
             PWDebug.TraceIn();
             if (base.OnUnload())
             {
                 m_Source = null;
-                flag = true;
+                result = true;
             }
 
             PWDebug.TraceOut();
-            return flag;
+            return result;
         }
         catch (Exception ex)
         {
             PWDebug.ShowException(ex);
-            return flag;
+            return result;
         }
     }
 
@@ -137,9 +136,9 @@ public class ctrlAboutCatalogueNode : ctrlPWBase
         System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ctrlAboutCatalogueNode));
         this.lblTitle = new System.Windows.Forms.Label();
         this.btOK = new System.Windows.Forms.Button();
-        this.Image2 = new System.Windows.Forms.PictureBox();
+        this.picLogo = new System.Windows.Forms.PictureBox();
         this.ctrlDTMVersionInfo = new PWDO_FDT.Controls.ctrlDTMVersionInfo();
-        ((System.ComponentModel.ISupportInitialize)(this.Image2)).BeginInit();
+        ((System.ComponentModel.ISupportInitialize)(this.picLogo)).BeginInit();
         base.SuspendLayout();
         this.lblTitle.Cursor = System.Windows.Forms.Cursors.Default;
         this.lblTitle.Font = new System.Drawing.Font("Microsoft Sans Serif", 9f, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
@@ -164,15 +163,15 @@ public class ctrlAboutCatalogueNode : ctrlPWBase
         this.btOK.TabIndex = 1;
         this.btOK.Text = "&OK";
         this.btOK.UseVisualStyleBackColor = false;
-        this.Image2.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
-        this.Image2.Cursor = System.Windows.Forms.Cursors.Default;
-        this.Image2.Image = (System.Drawing.Image)resources.GetObject("Image2.Image");
-        this.Image2.Location = new System.Drawing.Point(312, 0);
-        this.Image2.Name = "Image2";
-        this.Image2.Size = new System.Drawing.Size(160, 64);
-        this.Image2.SizeMode = System.Windows.Forms.PictureBoxSizeMode.StretchImage;
-        this.Image2.TabIndex = 18;
-        this.Image2.TabStop = false;
+        this.picLogo.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
+        this.picLogo.Cursor = System.Windows.Forms.Cursors.Default;
+        this.picLogo.Image = (System.Drawing.Image)resources.GetObject("picLogo.Image");
+        this.picLogo.Location = new System.Drawing.Point(312, 0);
+        this.picLogo.Name = "picLogo";
+        this.picLogo.Size = new System.Drawing.Size(160, 64);
+        this.picLogo.SizeMode = System.Windows.Forms.PictureBoxSizeMode.StretchImage;
+        this.picLogo.TabIndex = 18;
+        this.picLogo.TabStop = false;
         this.ctrlDTMVersionInfo.Location = new System.Drawing.Point(8, 70);
         this.ctrlDTMVersionInfo.Name = "ctrlDTMVersionInfo";
         this.ctrlDTMVersionInfo.Size = new System.Drawing.Size(464, 356);
@@ -183,11 +182,11 @@ public class ctrlAboutCatalogueNode : ctrlPWBase
         base.Controls.Add(this.ctrlDTMVersionInfo);
         base.Controls.Add(this.btOK);
         base.Controls.Add(this.lblTitle);
-        base.Controls.Add(this.Image2);
+        base.Controls.Add(this.picLogo);
         this.ForeColor = System.Drawing.SystemColors.ControlText;
         base.Name = "ctrlAboutCatalogueNode";
         base.Size = new System.Drawing.Size(480, 468);
-        ((System.ComponentModel.ISupportInitialize)(this.Image2)).EndInit();
+        ((System.ComponentModel.ISupportInitialize)(this.picLogo)).EndInit();
         base.ResumeLayout(false);
     }
 }
