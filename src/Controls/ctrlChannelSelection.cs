@@ -27,11 +27,11 @@ public class ctrlChannelSelection : ctrlPWBase
 
     public ctrlListView lsvChannel;
 
-    internal ColumnHeader ColumnHeader1;
+    internal ColumnHeader colChannel;
 
-    internal ColumnHeader ColumnHeader2;
+    internal ColumnHeader colChannelId;
 
-    internal ColumnHeader ColumnHeader3;
+    internal ColumnHeader colAssignedTo;
 
     public ctrlChannelSelection()
     {
@@ -51,8 +51,7 @@ public class ctrlChannelSelection : ctrlPWBase
                 components.Dispose();
             }
 
-            clsControlLanguageHelper csControlLanguageHelper = m_Language;
-            csControlLanguageHelper?.Dispose();
+            m_Language?.Dispose();
         }
 
         m_Language = null;
@@ -71,7 +70,7 @@ public class ctrlChannelSelection : ctrlPWBase
 
     protected override bool OnInitialized()
     {
-        bool flag = false;
+        bool result = false;
         try
         {
             PWDebug.TraceIn();
@@ -80,38 +79,38 @@ public class ctrlChannelSelection : ctrlPWBase
                 m_Source = (clsDTMChannelSelector)base.Source;
                 m_MainLanguage = m_Source.PWDO.PWMainLanguage;
                 m_Language = new clsControlLanguageHelper(m_MainLanguage, this);
-                flag = true;
+                result = true;
             }
 
             PWDebug.TraceOut();
-            return flag;
+            return result;
         }
         catch (Exception ex)
         {
             PWDebug.ShowException(ex);
-            return flag;
+            return result;
         }
     }
 
     protected override bool OnUnload()
     {
-        bool flag = false;
+        bool result = false;
         try
         {
             PWDebug.TraceIn();
             if (base.OnUnload())
             {
                 m_Source = null;
-                flag = true;
+                result = true;
             }
 
             PWDebug.TraceOut();
-            return flag;
+            return result;
         }
         catch (Exception ex)
         {
             PWDebug.ShowException(ex);
-            return flag;
+            return result;
         }
     }
 
@@ -155,7 +154,7 @@ public class ctrlChannelSelection : ctrlPWBase
         {
             PWDebug.TraceIn();
             ListViewItem listViewItem = null;
-            int num = 0;
+            int rowNumber = 0;
             if (base.ParentForm != null)
             {
                 // Enter and Escape only trigger OK and Cancel when the panel is hosted in a form.
@@ -166,13 +165,12 @@ public class ctrlChannelSelection : ctrlPWBase
             foreach (IPACTwareProjectNode channel in m_Source.ChannelCol)
             {
                 // Rows are numbered from 1 in list order.
-                num++;
-                listViewItem = lsvChannel.Items.Add(num.ToString());
+                rowNumber++;
+                listViewItem = lsvChannel.Items.Add(rowNumber.ToString());
                 listViewItem.Tag = channel.DeviceName;
                 listViewItem.SubItems.Add(channel.DeviceName);
-                var children = channel.Children;
                 string text = "";
-                foreach (IPACTwareProjectNode item in children)
+                foreach (IPACTwareProjectNode item in channel.Children)
                 {
                     // The assigned devices' captions are joined with "; ". Children "A" and "B"
                     // give "A; B", and a channel with no children gives "".
@@ -208,9 +206,9 @@ public class ctrlChannelSelection : ctrlPWBase
         this.btCancel = new System.Windows.Forms.Button();
         this.btOk = new System.Windows.Forms.Button();
         this.lsvChannel = new PWUtil5.ctrlListView();
-        this.ColumnHeader1 = new System.Windows.Forms.ColumnHeader();
-        this.ColumnHeader2 = new System.Windows.Forms.ColumnHeader();
-        this.ColumnHeader3 = new System.Windows.Forms.ColumnHeader();
+        this.colChannel = new System.Windows.Forms.ColumnHeader();
+        this.colChannelId = new System.Windows.Forms.ColumnHeader();
+        this.colAssignedTo = new System.Windows.Forms.ColumnHeader();
         base.SuspendLayout();
         this.btCancel.Anchor = System.Windows.Forms.AnchorStyles.Right | System.Windows.Forms.AnchorStyles.Bottom;
         this.btCancel.BackColor = System.Drawing.SystemColors.Control;
@@ -238,7 +236,7 @@ public class ctrlChannelSelection : ctrlPWBase
         this.btOk.UseVisualStyleBackColor = false;
         this.lsvChannel.Anchor = System.Windows.Forms.AnchorStyles.Right | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Top;
         this.lsvChannel.BackColor = System.Drawing.SystemColors.Window;
-        this.lsvChannel.Columns.AddRange(new System.Windows.Forms.ColumnHeader[3] { this.ColumnHeader1, this.ColumnHeader2, this.ColumnHeader3 });
+        this.lsvChannel.Columns.AddRange(new System.Windows.Forms.ColumnHeader[3] { this.colChannel, this.colChannelId, this.colAssignedTo });
         this.lsvChannel.FullRowSelect = true;
         this.lsvChannel.GridLines = true;
         this.lsvChannel.HideSelection = false;
@@ -249,12 +247,12 @@ public class ctrlChannelSelection : ctrlPWBase
         this.lsvChannel.TabIndex = 0;
         this.lsvChannel.UseCompatibleStateImageBehavior = false;
         this.lsvChannel.View = System.Windows.Forms.View.Details;
-        this.ColumnHeader1.Text = "Kanal";
-        this.ColumnHeader1.Width = 58;
-        this.ColumnHeader2.Text = "Channel Id";
-        this.ColumnHeader2.Width = 70;
-        this.ColumnHeader3.Text = "assigned to";
-        this.ColumnHeader3.Width = 236;
+        this.colChannel.Text = "Kanal";
+        this.colChannel.Width = 58;
+        this.colChannelId.Text = "Channel Id";
+        this.colChannelId.Width = 70;
+        this.colAssignedTo.Text = "assigned to";
+        this.colAssignedTo.Width = 236;
         base.AutoScaleDimensions = new System.Drawing.SizeF(6f, 13f);
         base.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
         base.Controls.Add(this.lsvChannel);
