@@ -139,15 +139,15 @@ namespace PWDO_FDT.Controls
 				} else {
 					// Once the text has been shortened, it is measured with the ellipsis included,
 					// so the final string with the ellipsis fits.
-					sizeF = g.MeasureString(result.Substring(0, Convert.ToInt32(result.Length / 2)) + " ... " + result.Substring(Convert.ToInt32(result.Length / 2)), this.Font);
+					sizeF = g.MeasureString(result.Substring(0, result.Length / 2) + " ... " + result.Substring(result.Length / 2), this.Font);
 				}
 				if (sizeF.Width <= maxsize - 6) {
 					if (result.Length > 8 & result.Length < text.Length) {
-						result = result.Substring(0, Convert.ToInt32(result.Length / 2)) + " ... " + result.Substring(Convert.ToInt32(result.Length / 2));
+						result = result.Substring(0, result.Length / 2) + " ... " + result.Substring(result.Length / 2);
 					}
 					break;
 				} else {
-					result = result.Substring(0, Convert.ToInt32(result.Length / 2) - 1) + result.Substring(Convert.ToInt32(result.Length / 2) + 1);
+					result = result.Substring(0, result.Length / 2 - 1) + result.Substring(result.Length / 2 + 1);
 				}
 			}
 			g.Dispose();
@@ -169,7 +169,7 @@ namespace PWDO_FDT.Controls
 		/// </summary>
 		internal void SetDtmInfo(clsLanguage mainlanguage, IPACTwareCatalogueNode catnode, IPACTwareProjectNode prjnode)
 		{
-			clsCatalogueNode tmp = catnode as clsCatalogueNode;
+			clsCatalogueNode catalogueNode = catnode as clsCatalogueNode;
             string sName = "";
 			string sClassGuid = string.Empty;
 
@@ -186,7 +186,7 @@ namespace PWDO_FDT.Controls
 			txtVendor.Text = catnode.Vendor;
 			
 			// Geräteinfo
-			if (tmp.TypeInfoProvider is OEMFDTContainer.Runtime.ITypeInfoProviderFdt1) {
+			if (catalogueNode.TypeInfoProvider is OEMFDTContainer.Runtime.ITypeInfoProviderFdt1) {
 				clsXml xml = null;
 				xml = new clsXml();
 				xml.XmlStream = catnode.DeviceTypeId;
