@@ -68,9 +68,9 @@ namespace PWDO_FDT.Controls
 			InitializeComponent();
             m_SystemTag = node.Id;
             m_FunctionId = functionid;
-            m_PWDO = (clsPWDO)node.PWDO;
-			m_PWBO = (IPACTwareKernel) m_PWDO.PWBO;
-			m_Language = (clsLanguage) m_PWDO.PWMainLanguage;
+            m_PWDO = node.PWDO;
+			m_PWBO = m_PWDO.PWBO;
+			m_Language = m_PWDO.PWMainLanguage;
 
 			m_EnvironmentWindowCallback = callback;
 
@@ -85,31 +85,31 @@ namespace PWDO_FDT.Controls
         /// </summary>
         private static T CreateInstance<T>(string assemblyname, string typename, bool useloadfrom) where T : class
         {
-            System.Reflection.Assembly tmp;
+            System.Reflection.Assembly assembly;
             try
             {
                 if (!useloadfrom)
                 {
-                    tmp = System.Reflection.Assembly.Load(assemblyname);
+                    assembly = System.Reflection.Assembly.Load(assemblyname);
                 }
                 else
                 {
-                    tmp = System.Reflection.Assembly.LoadFrom(assemblyname);
+                    assembly = System.Reflection.Assembly.LoadFrom(assemblyname);
                 }
             }
             catch (Exception exc)
             {
                 throw new RuntimeFrameException(null, "Load the runtime module [" + assemblyname + "] failed.", exc);
             }
-            Type type = tmp.GetType(typename);
+            Type type = assembly.GetType(typename);
             if (type == null)
             {
-                throw new RuntimeFrameException(null, "Can't find type [" + typename + "] from the assembly [" + tmp.Location + "].");
+                throw new RuntimeFrameException(null, "Can't find type [" + typename + "] from the assembly [" + assembly.Location + "].");
             }
-            object obj;
+            object instance;
             try
             {
-                obj = Activator.CreateInstance(type);
+                instance = Activator.CreateInstance(type);
             }
             catch (Exception exc)
             {
@@ -117,7 +117,7 @@ namespace PWDO_FDT.Controls
             }
             // A type that exists but does not implement T is reported separately instead of
             // surfacing later as a null reference.
-            T res = obj as T;
+            T res = instance as T;
             if (res == null)
             {
                 throw new RuntimeFrameException(null, "The created instance of type [" + type.AssemblyQualifiedName + "] can't be converted to " + typeof(T).AssemblyQualifiedName + ".");
@@ -137,10 +137,9 @@ namespace PWDO_FDT.Controls
 
                 // The web host is only disposed if it implements IDisposable; the interface itself
                 // does not require it.
-                IDtmWebUiHost webuihost = m_WebUiHost ;
-                if (webuihost is IDisposable)
+                if (m_WebUiHost is IDisposable)
                 {
-                    ((IDisposable)webuihost).Dispose();
+                    ((IDisposable)m_WebUiHost).Dispose();
                 }
             }
 
