@@ -43,7 +43,7 @@ namespace PWDO_FDT.Controls
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            this.ToolTip1 = new System.Windows.Forms.ToolTip(this.components);
+            this.ToolTip = new System.Windows.Forms.ToolTip(this.components);
             this.lblModuleDesc = new System.Windows.Forms.Label();
             this.lblModule = new System.Windows.Forms.Label();
             this.tabData = new System.Windows.Forms.TabControl();
@@ -284,7 +284,7 @@ namespace PWDO_FDT.Controls
         }
         #endregion
 
-        public System.Windows.Forms.ToolTip ToolTip1;
+        public System.Windows.Forms.ToolTip ToolTip;
         internal System.Windows.Forms.Label lblModuleDesc;
         internal System.Windows.Forms.Label lblModule;
         internal System.Windows.Forms.TabControl tabData;

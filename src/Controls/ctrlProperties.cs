@@ -62,7 +62,7 @@ namespace PWDO_FDT.Controls
 
 			// Stays false on any exception or when base initialisation or the catalogue lookup
 			// fails, so the host can reject the panel.
-			bool _retValue = false;
+			bool result = false;
 			try 
 			{
 				PWDebug.TraceIn();
@@ -124,7 +124,7 @@ namespace PWDO_FDT.Controls
                         m_ChangeBlocked = false;
 
                         SetLanguage();
-                        _retValue = true;
+                        result = true;
 					}
 
 				}
@@ -134,7 +134,7 @@ namespace PWDO_FDT.Controls
 			{
 				PWDebug.ShowException(e);
 			}
-			return _retValue;
+			return result;
 		}
 		#endregion
 
@@ -142,7 +142,7 @@ namespace PWDO_FDT.Controls
 
 		protected override bool OnUnload() 
 		{
-			bool _retValue = false;
+			bool result = false;
 			try 
 			{
 				PWDebug.TraceIn();
@@ -150,7 +150,7 @@ namespace PWDO_FDT.Controls
 				{
                     (m_Source as IPropertySupport).Comment = txtDesc.Text;
                     m_Source = null;
-					_retValue = true;
+					result = true;
 				}
 				PWDebug.TraceOut ();
 			}
@@ -158,7 +158,7 @@ namespace PWDO_FDT.Controls
 			{
 				PWDebug.ShowException(_e);
 			}
-			return _retValue;
+			return result;
 		}
 		#endregion
 
