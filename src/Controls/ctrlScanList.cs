@@ -209,9 +209,9 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
             if (modMessage.ShowMessage(m_MainLanguage, m_PWPO, enumMessage.NoConnection, PACTwareEnumMessageTypes.Information | PACTwareEnumMessageTypes.YesNo, m_Source.Caption) == PACTwareEnumMessageReturn.Yes)
             {
                 {
-                    IAsyncResult FDT212Ret = m_PWPO.PACTwareKernel.Project.BeginConnectNode(clsGuid.GetGuid(false), m_Source.Id, false, true, null, null);
-                    if (FDT212Ret != null)
-                        m_PWPO.PACTwareKernel.Project.EndConnectNode(FDT212Ret);
+                    IAsyncResult connectResult = m_PWPO.PACTwareKernel.Project.BeginConnectNode(clsGuid.GetGuid(false), m_Source.Id, false, true, null, null);
+                    if (connectResult != null)
+                        m_PWPO.PACTwareKernel.Project.EndConnectNode(connectResult);
                 }
             }
         }
@@ -219,7 +219,7 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
         if (m_Source.OnlineState == PACTwareEnumNodeOnlineState.Online || m_Source.OnlineState == PACTwareEnumNodeOnlineState.OnlineProtected)
         {
             bool bRet = false;
-            object objTmp = null;
+            object dtmObject = null;
             picHelp.Visible = true;
             lblHelp.Visible = false;
             btCancel.Visible = true;
@@ -231,23 +231,22 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
             treeScan.Nodes.Clear();
             // The object pointer must be released again, whatever the scan outcome, which happens
             // in the block below.
-            var FDT212Ret = m_Source.BeginGetObjectPointer(clsGuid.GetGuid(false), null, null);
-            if (FDT212Ret != null)
-                objTmp = m_Source.EndGetObjectPointer(FDT212Ret);
+            var pointerResult = m_Source.BeginGetObjectPointer(clsGuid.GetGuid(false), null, null);
+            if (pointerResult != null)
+                dtmObject = m_Source.EndGetObjectPointer(pointerResult);
 
-            if (objTmp != null)
+            if (dtmObject != null)
             {
                 // DTM oder DTM 2
-                if ((objTmp as Jigfdt.Fdt100.IDtm != null) || (objTmp as Jigfdt.Fdt100.IDtm2 != null))
-                    bRet = StartFDT12Scan(objTmp);
-                else if (objTmp as Fdt.Dtm.IDtm != null)
-                    bRet = StartFDT2Scan(objTmp);
+                if ((dtmObject as Jigfdt.Fdt100.IDtm != null) || (dtmObject as Jigfdt.Fdt100.IDtm2 != null))
+                    bRet = StartFDT12Scan(dtmObject);
+                else if (dtmObject as Fdt.Dtm.IDtm != null)
+                    bRet = StartFDT2Scan(dtmObject);
 
                 {
-                    var withBlock = m_Source;
-                    IAsyncResult FDT212NodeRet = m_Source.BeginReleaseObjectPointer(clsGuid.GetGuid(false), null, null);
-                    if (FDT212NodeRet != null)
-                        withBlock.EndReleaseObjectPointer(FDT212NodeRet);
+                    IAsyncResult releaseResult = m_Source.BeginReleaseObjectPointer(clsGuid.GetGuid(false), null, null);
+                    if (releaseResult != null)
+                        m_Source.EndReleaseObjectPointer(releaseResult);
                 }
             }
             // This covers both a rejected request and the case where the object pointer could not
@@ -270,19 +269,19 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
     {
         bool bRet = false;
 
-        IDtmChannel dc2 = null;
+        IDtmChannel dtmChannel = null;
         if (obj as IDtmChannel != null)
         {
             // The control must be registered as a callback observer before the request is sent, or
             // the scan response events would not reach it. Every failure path below removes the
             // observer again.
-            var FDT121Ret = m_Source.BeginAddObjectCallbackObserver(clsGuid.GetGuid(false), this, null, null);
-            if (FDT121Ret != null)
+            var observerResult = m_Source.BeginAddObjectCallbackObserver(clsGuid.GetGuid(false), this, null, null);
+            if (observerResult != null)
             {
-                if (m_Source.EndAddObjectCallbackObserver(FDT121Ret) == true)
+                if (m_Source.EndAddObjectCallbackObserver(observerResult) == true)
                 {
-                    dc2 = obj as IDtmChannel;
-                    IFdtChannelCollection channels = PWDO_FDT.Classes.modFdtCall.GetChannels(m_Source, dc2);
+                    dtmChannel = obj as IDtmChannel;
+                    IFdtChannelCollection channels = PWDO_FDT.Classes.modFdtCall.GetChannels(m_Source, dtmChannel);
                     if (channels != null)
                     {
                         // The combo item data is an index into m_Source.Children. The matching FDT
@@ -349,9 +348,9 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
 
                     if (bRet == false)
                     {
-                        FDT121Ret = m_Source.BeginRemoveObjectCallbackObserver(clsGuid.GetGuid(false), this, null, null);
-                        if (FDT121Ret != null)
-                            m_Source.EndRemoveObjectCallbackObserver(FDT121Ret);
+                        observerResult = m_Source.BeginRemoveObjectCallbackObserver(clsGuid.GetGuid(false), this, null, null);
+                        if (observerResult != null)
+                            m_Source.EndRemoveObjectCallbackObserver(observerResult);
                     }
                 }
             }
@@ -370,8 +369,8 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
     {
         bool bRet = false;
         // The caller has already checked that obj implements this interface.
-        Fdt.Dtm.IDtm IDtm = obj as Fdt.Dtm.IDtm;
-        if (IDtm.Channels != null)
+        Fdt.Dtm.IDtm dtm = obj as Fdt.Dtm.IDtm;
+        if (dtm.Channels != null)
         {
             int channelIdx = clsComboBox.GetComboItemData(cmbChannel);
             ICommunicationChannel selectedChannel = null;
@@ -380,7 +379,7 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
                 string selectedStr = m_Source.Children[channelIdx].Caption;
                 // A channel is matched by comparing its dictionary key with the caption of the
                 // selected child node.
-                foreach (var item in IDtm.Channels.CommunicationChannels)
+                foreach (var item in dtm.Channels.CommunicationChannels)
                 {
                     if (selectedStr == item.Key)
                     {
@@ -444,9 +443,9 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
             c_FDT2Channel.Scanning.CancelScanRequest(c_FDT2Result);
         m_InvokeId = "";
 
-        var FDT121Ret = m_Source.BeginRemoveObjectCallbackObserver(clsGuid.GetGuid(false), this, null, null);
-        if (FDT121Ret != null)
-            m_Source.EndRemoveObjectCallbackObserver(FDT121Ret);
+        var observerResult = m_Source.BeginRemoveObjectCallbackObserver(clsGuid.GetGuid(false), this, null, null);
+        if (observerResult != null)
+            m_Source.EndRemoveObjectCallbackObserver(observerResult);
 
         picHelp.Visible = false;
         btRefresh.Enabled = true;
@@ -925,9 +924,9 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
             // request are ignored.
             if (m_InvokeId == invokeId)
             {
-                var FDT121Ret = m_Source.BeginRemoveObjectCallbackObserver(clsGuid.GetGuid(false), this, null, null);
-                if (FDT121Ret != null)
-                    m_Source.EndRemoveObjectCallbackObserver(FDT121Ret);
+                var observerResult = m_Source.BeginRemoveObjectCallbackObserver(clsGuid.GetGuid(false), this, null, null);
+                if (observerResult != null)
+                    m_Source.EndRemoveObjectCallbackObserver(observerResult);
 
                 if (this.InvokeRequired)
                     this.BeginInvoke(new Action<string>(this.InterpretFdt12ScanResponse), response);
@@ -1116,9 +1115,9 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
         // holds it.
         if(c_Fdt121ScanList != null)
         {
-            var FDT121Ret = m_Source.BeginRemoveObjectCallbackObserver(clsGuid.GetGuid(false), this, null, null);
-            if (FDT121Ret != null)
-                m_Source.EndRemoveObjectCallbackObserver(FDT121Ret);
+            var observerResult = m_Source.BeginRemoveObjectCallbackObserver(clsGuid.GetGuid(false), this, null, null);
+            if (observerResult != null)
+                m_Source.EndRemoveObjectCallbackObserver(observerResult);
 
             if (this.InvokeRequired)
                 this.BeginInvoke(new Action<Dictionary<PACTwareProtocol, string>>(this.InterpretFdt121ScanResponse), c_Fdt121ScanList);
