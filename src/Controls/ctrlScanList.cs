@@ -161,9 +161,9 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
                 readerSettings.XmlResolver = null;
                 XPathDocument navigatablexml = new XPathDocument(XmlReader.Create(new StringReader(srcxml), readerSettings));
                 StringBuilder xml = new StringBuilder();
-                TextWriter tmpwrt = new StringWriter(xml);
+                TextWriter writer = new StringWriter(xml);
                 transform.Load(xslfile);
-                transform.Transform(navigatablexml, null, tmpwrt);
+                transform.Transform(navigatablexml, null, writer);
                 stringData = xml.ToString();
                 PWDebug.ShowData(clsFdtBase.enumInterpretError.InterpretTrace, " Transformed Response <" + stringData + ">");
             }
@@ -496,8 +496,7 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
                 name = element.LocalName;
         if (element.HasAttribute("ident:value"))
         {
-            string sTmp = element.Attributes["ident:value"].Value;
-            slist.Add(name + "#FS#" + sTmp);
+            slist.Add(name + "#FS#" + element.Attributes["ident:value"].Value);
         }
     }
 
@@ -536,10 +535,10 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
                         protocolnode = treeScan.Nodes.Add(name);
                     }
                     int iScanCount = 1;
-                    clsXml xmlTmp = new clsXml("x", "x-schema:DTMScanIdentSchema.xml");
+                    clsXml scanXml = new clsXml("x", "x-schema:DTMScanIdentSchema.xml");
                     XmlElement element = null;
-                    xmlTmp.XmlStream = itm.Value;
-                    element = xmlTmp.GetFirstElement("x:FDT/x:ScanIdentifications");
+                    scanXml.XmlStream = itm.Value;
+                    element = scanXml.GetFirstElement("x:FDT/x:ScanIdentifications");
                     if (element != null)
                     {
                         e = null;
@@ -563,35 +562,35 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
 
                                     if (bUse == true)
                                     {
-                                        TreeNode nodeTmp = null;
+                                        TreeNode scanInfoNode = null;
                                         List<string> sl = new List<string>();
                                         if (protocolnode == null)
-                                            nodeTmp = treeScan.Nodes.Add("ScanInfo " + (iScanCount++).ToString());
+                                            scanInfoNode = treeScan.Nodes.Add("ScanInfo " + (iScanCount++).ToString());
                                         else
-                                            nodeTmp = protocolnode.Nodes.Add("ScanInfo " + (iScanCount++).ToString());
+                                            scanInfoNode = protocolnode.Nodes.Add("ScanInfo " + (iScanCount++).ToString());
 
                                         // The bus protocol element is left out, and each IdValue
                                         // inside IdValues becomes its own entry.
-                                        foreach (var e2 in e.ChildNodes)
+                                        foreach (var childNode in e.ChildNodes)
                                         {
-                                            var ea = e2 as XmlElement;
-                                            if (ea != null)
+                                            var child = childNode as XmlElement;
+                                            if (child != null)
                                             {
-                                                if (ea.LocalName == "IdValues")
+                                                if (child.LocalName == "IdValues")
                                                 {
-                                                    XmlElement e3 = null;
-                                                    foreach (var e4 in ea.ChildNodes)
+                                                    XmlElement idValue = null;
+                                                    foreach (var idNode in child.ChildNodes)
                                                     {
-                                                        e3 = e4 as XmlElement;
-                                                        if (e3 != null && e3.LocalName == "IdValue")
-                                                            SetData(sl, e3, true);
+                                                        idValue = idNode as XmlElement;
+                                                        if (idValue != null && idValue.LocalName == "IdValue")
+                                                            SetData(sl, idValue, true);
                                                     }
                                                 }
-                                                else if (ea.LocalName != "IdBusProtocol")
-                                                    SetData(sl, ea, false);
+                                                else if (child.LocalName != "IdBusProtocol")
+                                                    SetData(sl, child, false);
                                             }
                                         }
-                                        nodeTmp.Tag = sl;
+                                        scanInfoNode.Tag = sl;
                                     }
                                 }
                             }
@@ -601,11 +600,11 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
                     // under the first root node.
                     if (treeScan.Nodes.Count > 0)
                     {
-                        TreeNode n2 = treeScan.Nodes[0];
-                        if (n2.FirstNode != null)
-                            n2 = n2.FirstNode;
+                        TreeNode nodeToSelect = treeScan.Nodes[0];
+                        if (nodeToSelect.FirstNode != null)
+                            nodeToSelect = nodeToSelect.FirstNode;
                         treeScan.ExpandAll();
-                        treeScan.SelectedNode = n2;
+                        treeScan.SelectedNode = nodeToSelect;
                     }
                 }
             }
@@ -651,12 +650,12 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
 
                     foreach (DeviceScanInfo scanDevices in itm.Value.Item2)
                     {
-                        TreeNode nodeTmp = null;
+                        TreeNode scanInfoNode = null;
                         List<string> sl = new List<string>();
                         if (protocolnode == null)
-                            nodeTmp = treeScan.Nodes.Add("ScanInfo " + (iScanCount++).ToString());
+                            scanInfoNode = treeScan.Nodes.Add("ScanInfo " + (iScanCount++).ToString());
                         else
-                            nodeTmp = protocolnode.Nodes.Add("ScanInfo " + (iScanCount++).ToString());
+                            scanInfoNode = protocolnode.Nodes.Add("ScanInfo " + (iScanCount++).ToString());
 
                         if (scanDevices.Address != null)
                             sl.Add("Address#FS#" + scanDevices.Address.Address);
@@ -684,16 +683,16 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
                                 sl.Add(dspv.ProtocolSpecificName + "#FS#" + dspv.Value);
                             }
                         }
-                        nodeTmp.Tag = sl;
+                        scanInfoNode.Tag = sl;
                     }
 
                     if (treeScan.Nodes.Count > 0)
                     {
-                        TreeNode n2 = treeScan.Nodes[0];
-                        if (n2.FirstNode != null)
-                            n2 = n2.FirstNode;
+                        TreeNode nodeToSelect = treeScan.Nodes[0];
+                        if (nodeToSelect.FirstNode != null)
+                            nodeToSelect = nodeToSelect.FirstNode;
                         treeScan.ExpandAll();
-                        treeScan.SelectedNode = n2;
+                        treeScan.SelectedNode = nodeToSelect;
                     }
                 }
             }
@@ -714,8 +713,8 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
         {
             if (e.LocalName != "Schema")
             {
-                TreeNode tmp = DisplayElement(rnode, e);
-                ShowElement(tmp, e);
+                TreeNode node = DisplayElement(rnode, e);
+                ShowElement(node, e);
             }
 
             e = m_Xml.GetNextElement(e);
@@ -734,15 +733,15 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
         List<string> sl = new List<string>();
         // The namespace prefix is stripped from the name. Example: "fdt:Address" becomes
         // "ADDRESS". A name without a colon stays as it is.
-        string museinser = relement.Name.ToUpper();
-        string strentf = clsStringUtil.NextString(ref museinser, ":");
-        if (museinser == "")
-            museinser = strentf;
+        string name = relement.Name.ToUpper();
+        string prefix = clsStringUtil.NextString(ref name, ":");
+        if (name == "")
+            name = prefix;
 
         if (rnode == null)
-            node = treeScan.Nodes.Add(museinser);
+            node = treeScan.Nodes.Add(name);
         else
-            node = rnode.Nodes.Add(museinser);
+            node = rnode.Nodes.Add(name);
 
         for (int i = 0; i <= relement.Attributes.Count - 1; i++)
         {
@@ -751,12 +750,11 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
             // xmlns declaration does not appear as a property.
             if (attribute.Value != relement.NamespaceURI)
             {
-                museinser = attribute.Name.ToUpper();
-                strentf = clsStringUtil.NextString(ref museinser, ":");
-                if (museinser == "")
-                    museinser = strentf;
-                string sTmp = attribute.Value;
-                sl.Add(museinser + "#FS#" + sTmp);
+                name = attribute.Name.ToUpper();
+                prefix = clsStringUtil.NextString(ref name, ":");
+                if (name == "")
+                    name = prefix;
+                sl.Add(name + "#FS#" + attribute.Value);
             }
         }
         node.Tag = sl;
@@ -1237,17 +1235,17 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
             lsvScan.Items.Clear();
             if (treeScan.SelectedNode != null)
             {
-                List<String> l = treeScan.SelectedNode.Tag as List<String>;
-                if (l != null)
+                List<String> properties = treeScan.SelectedNode.Tag as List<String>;
+                if (properties != null)
                 {
-                    for (int i = 0; i < l.Count; i++)
+                    for (int i = 0; i < properties.Count; i++)
                     {
-                        string s_tmp = l[i];
+                        string value = properties[i];
                         // Each tag entry is split at the first "#FS#" into the property name and
                         // the value column.
-                        string s_Property = clsStringUtil.NextString(ref s_tmp, "#FS#");
+                        string s_Property = clsStringUtil.NextString(ref value, "#FS#");
                         var lvi = lsvScan.Items.Add(s_Property);
-                        lvi.SubItems.Add(s_tmp);
+                        lvi.SubItems.Add(value);
                     }
                 }
             }
