@@ -79,7 +79,7 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
 
     private IContainer components;
 
-    public System.Windows.Forms.ToolTip ToolTip1;
+    public System.Windows.Forms.ToolTip ToolTip;
     public System.Windows.Forms.Label lblModuleDesc;
     public System.Windows.Forms.Label lblHelp;
     public System.Windows.Forms.Panel picHelp;
@@ -92,15 +92,15 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
     public Label lblScan;
     internal Panel panelLeft;
     public TreeView treeScan;
-    internal Splitter Splitter1;
+    internal Splitter splitter;
     internal Panel pnlRight;
     public ctrlListView lsvScan;
-    internal ColumnHeader ColumnHeader1;
-    internal ColumnHeader ColumnHeader2;
+    internal ColumnHeader colDescription;
+    internal ColumnHeader colValue;
     public Label Label1;
     private Panel panelBottom;
     public Button btRefresh;
-    private Panel panel1;
+    private Panel panelChannel;
     public ComboBox cmbChannel;
     public Label lblChannel;
 
@@ -1284,7 +1284,7 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
     private void InitializeComponent()
     {
         this.components = new System.ComponentModel.Container();
-        this.ToolTip1 = new System.Windows.Forms.ToolTip(this.components);
+        this.ToolTip = new System.Windows.Forms.ToolTip(this.components);
         this.picHelp = new System.Windows.Forms.Panel();
         this.btCancel = new System.Windows.Forms.Button();
         this.lblScan = new System.Windows.Forms.Label();
@@ -1294,16 +1294,16 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
         this.tabDataPage1 = new System.Windows.Forms.TabPage();
         this.pnlRight = new System.Windows.Forms.Panel();
         this.lsvScan = new PWUtil5.ctrlListView();
-        this.ColumnHeader1 = new System.Windows.Forms.ColumnHeader();
-        this.ColumnHeader2 = new System.Windows.Forms.ColumnHeader();
-        this.Splitter1 = new System.Windows.Forms.Splitter();
+        this.colDescription = new System.Windows.Forms.ColumnHeader();
+        this.colValue = new System.Windows.Forms.ColumnHeader();
+        this.splitter = new System.Windows.Forms.Splitter();
         this.panelLeft = new System.Windows.Forms.Panel();
         this.treeScan = new System.Windows.Forms.TreeView();
         this.tabDataPage2 = new System.Windows.Forms.TabPage();
         this.Label1 = new System.Windows.Forms.Label();
         this.panelBottom = new System.Windows.Forms.Panel();
         this.btRefresh = new System.Windows.Forms.Button();
-        this.panel1 = new System.Windows.Forms.Panel();
+        this.panelChannel = new System.Windows.Forms.Panel();
         this.cmbChannel = new System.Windows.Forms.ComboBox();
         this.lblChannel = new System.Windows.Forms.Label();
         this.picHelp.SuspendLayout();
@@ -1313,7 +1313,7 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
         this.pnlRight.SuspendLayout();
         this.panelLeft.SuspendLayout();
         this.panelBottom.SuspendLayout();
-        this.panel1.SuspendLayout();
+        this.panelChannel.SuspendLayout();
         this.SuspendLayout();
         // 
         // picHelp
@@ -1400,7 +1400,7 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
         // tabDataPage1
         // 
         this.tabDataPage1.Controls.Add(this.pnlRight);
-        this.tabDataPage1.Controls.Add(this.Splitter1);
+        this.tabDataPage1.Controls.Add(this.splitter);
         this.tabDataPage1.Controls.Add(this.panelLeft);
         this.tabDataPage1.Location = new System.Drawing.Point(4, 22);
         this.tabDataPage1.Name = "tabDataPage1";
@@ -1421,8 +1421,8 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
         // 
         this.lsvScan.BackColor = System.Drawing.SystemColors.Control;
         this.lsvScan.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
-            this.ColumnHeader1,
-            this.ColumnHeader2});
+            this.colDescription,
+            this.colValue});
         this.lsvScan.Dock = System.Windows.Forms.DockStyle.Fill;
         this.lsvScan.Location = new System.Drawing.Point(0, 0);
         this.lsvScan.Name = "lsvScan";
@@ -1431,23 +1431,23 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
         this.lsvScan.UseCompatibleStateImageBehavior = false;
         this.lsvScan.View = System.Windows.Forms.View.Details;
         // 
-        // ColumnHeader1
+        // colDescription
         // 
-        this.ColumnHeader1.Text = "Beschreibung";
-        this.ColumnHeader1.Width = 171;
+        this.colDescription.Text = "Beschreibung";
+        this.colDescription.Width = 171;
         // 
-        // ColumnHeader2
+        // colValue
         // 
-        this.ColumnHeader2.Text = "Wert";
-        this.ColumnHeader2.Width = 284;
+        this.colValue.Text = "Wert";
+        this.colValue.Width = 284;
         // 
-        // Splitter1
+        // splitter
         // 
-        this.Splitter1.Location = new System.Drawing.Point(148, 0);
-        this.Splitter1.Name = "Splitter1";
-        this.Splitter1.Size = new System.Drawing.Size(4, 329);
-        this.Splitter1.TabIndex = 12;
-        this.Splitter1.TabStop = false;
+        this.splitter.Location = new System.Drawing.Point(148, 0);
+        this.splitter.Name = "splitter";
+        this.splitter.Size = new System.Drawing.Size(4, 329);
+        this.splitter.TabIndex = 12;
+        this.splitter.TabStop = false;
         // 
         // panelLeft
         // 
@@ -1513,15 +1513,15 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
         this.btRefresh.Text = "&Aktualisieren";
         this.btRefresh.UseVisualStyleBackColor = false;
         // 
-        // panel1
+        // panelChannel
         // 
-        this.panel1.Controls.Add(this.cmbChannel);
-        this.panel1.Controls.Add(this.lblChannel);
-        this.panel1.Dock = System.Windows.Forms.DockStyle.Top;
-        this.panel1.Location = new System.Drawing.Point(0, 0);
-        this.panel1.Name = "panel1";
-        this.panel1.Size = new System.Drawing.Size(619, 32);
-        this.panel1.TabIndex = 15;
+        this.panelChannel.Controls.Add(this.cmbChannel);
+        this.panelChannel.Controls.Add(this.lblChannel);
+        this.panelChannel.Dock = System.Windows.Forms.DockStyle.Top;
+        this.panelChannel.Location = new System.Drawing.Point(0, 0);
+        this.panelChannel.Name = "panelChannel";
+        this.panelChannel.Size = new System.Drawing.Size(619, 32);
+        this.panelChannel.TabIndex = 15;
         // 
         // cmbChannel
         // 
@@ -1556,7 +1556,7 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
         this.BackColor = System.Drawing.SystemColors.Control;
         this.Controls.Add(this.picHelp);
         this.Controls.Add(this.tabData);
-        this.Controls.Add(this.panel1);
+        this.Controls.Add(this.panelChannel);
         this.Controls.Add(this.panelBottom);
         this.Cursor = System.Windows.Forms.Cursors.Default;
         this.Location = new System.Drawing.Point(0, 52);
@@ -1570,7 +1570,7 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
         this.pnlRight.ResumeLayout(false);
         this.panelLeft.ResumeLayout(false);
         this.panelBottom.ResumeLayout(false);
-        this.panel1.ResumeLayout(false);
+        this.panelChannel.ResumeLayout(false);
         this.ResumeLayout(false);
 
     }
