@@ -31,21 +31,21 @@ namespace PWDO_FDT.Controls
 				if (base.OnControlInitialise()) {
 					// Source must be a catalogue node; any other type throws and is reported by
 					// the catch, returning false.
-					var j = (PWID.Interfaces.IPACTwareCatalogueNode)this.SourceObject;
+					var catalogueNode = (PWID.Interfaces.IPACTwareCatalogueNode)this.SourceObject;
 
-					var o = (Classes.clsPWDO)j.DeviceObject;
-					m_MainLanguage = o.PWLanguage;
+					var pwdo = (Classes.clsPWDO)catalogueNode.DeviceObject;
+					m_MainLanguage = pwdo.PWLanguage;
 
 
 					var vm = new clsVMAboutCatalogueNode(UnloadUi);
 
 					// InitialiseView with DTM Version Information for Catalogue (Catalogue provides default Ident Instance Info and Data)
-					this.ctrlWPFDTMVersionInfo.SetViewmodel(new clsVMDTMVersionInfo(j, null));
+					this.ctrlWPFDTMVersionInfo.SetViewmodel(new clsVMDTMVersionInfo(catalogueNode, null));
 				
 					this.DataContext = vm;
 
 					// The caption is built from the node name and is not translated.
-					this.Wnd.BeginSetCaption(clsGuid.GetGuid(), $"{j.Name} Info", null, null);
+					this.Wnd.BeginSetCaption(clsGuid.GetGuid(), $"{catalogueNode.Name} Info", null, null);
 
 					// Done after DataContext is set so the nested labels translate with the loaded
 					// data.

@@ -36,22 +36,22 @@ namespace PWDO_FDT.Controls
 					// Source must be a project node; its catalogue entry supplies the device
 					// object and name, while the node itself makes the version info project
 					// specific.
-					var j = (PWID.Interfaces.IPACTwareProjectNode)this.SourceObject;
-					var baseStation = j.CatalogueObject;
+					var projectNode = (PWID.Interfaces.IPACTwareProjectNode)this.SourceObject;
+					var catalogueNode = projectNode.CatalogueObject;
 
 
-					var o = (Classes.clsPWDO)baseStation.DeviceObject;
-					m_MainLanguage = o.PWLanguage;
+					var pwdo = (Classes.clsPWDO)catalogueNode.DeviceObject;
+					m_MainLanguage = pwdo.PWLanguage;
 
 					// The unload callback lets the view model close the window itself.
 					var vm = new clsVMAboutCatalogueNode(UnloadUi);
 
 					// InitialiseView with DTM Version Information (In Project, this is a project specific DTM)
-					this.ctrlWPFDTMVersionInfo.SetViewmodel(new clsVMDTMVersionInfo(baseStation, j));
+					this.ctrlWPFDTMVersionInfo.SetViewmodel(new clsVMDTMVersionInfo(catalogueNode, projectNode));
 
 					this.DataContext = vm;
 
-					this.Wnd.BeginSetCaption(clsGuid.GetGuid(), $"{baseStation.Name} Info", null, null);
+					this.Wnd.BeginSetCaption(clsGuid.GetGuid(), $"{catalogueNode.Name} Info", null, null);
 
 					// Runs after the version view model is set so the nested control translates
 					// its labels too.
