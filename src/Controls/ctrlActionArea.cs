@@ -546,9 +546,9 @@ namespace PWDO_FDT.Controls
 				helpButton.TabIndex = tabindex;
 				helpButton.TabStop = true;
 				helpButton.Top = (this.Height -  helpButton.Height) / 2;
-				// Placed 8 px from the right edge of this control, independent of the left
+				// Placed CBUTTONDISTANCE from the right edge of this control, independent of the left
 				// positions of the other buttons.
-				helpButton.Left = (this.Width -  helpButton.Width) - 8;
+				helpButton.Left = (this.Width -  helpButton.Width) - CBUTTONDISTANCE;
 				helpButton.Tag = StandardButtonType.Help;
 				helpButton.Click += new System.EventHandler(StandardButton_Click);
 				buttonBar.Controls.Add(helpButton);
