@@ -79,7 +79,7 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
 
     private IContainer components;
 
-    public System.Windows.Forms.ToolTip ToolTip1;
+    public System.Windows.Forms.ToolTip ToolTip;
     public System.Windows.Forms.Label lblModuleDesc;
     public System.Windows.Forms.Label lblHelp;
     public System.Windows.Forms.Panel picHelp;
@@ -92,15 +92,15 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
     public Label lblScan;
     internal Panel panelLeft;
     public TreeView treeScan;
-    internal Splitter Splitter1;
+    internal Splitter splitter;
     internal Panel pnlRight;
     public ctrlListView lsvScan;
-    internal ColumnHeader ColumnHeader1;
-    internal ColumnHeader ColumnHeader2;
+    internal ColumnHeader colDescription;
+    internal ColumnHeader colValue;
     public Label Label1;
     private Panel panelBottom;
     public Button btRefresh;
-    private Panel panel1;
+    private Panel panelChannel;
     public ComboBox cmbChannel;
     public Label lblChannel;
 
@@ -161,9 +161,9 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
                 readerSettings.XmlResolver = null;
                 XPathDocument navigatablexml = new XPathDocument(XmlReader.Create(new StringReader(srcxml), readerSettings));
                 StringBuilder xml = new StringBuilder();
-                TextWriter tmpwrt = new StringWriter(xml);
+                TextWriter writer = new StringWriter(xml);
                 transform.Load(xslfile);
-                transform.Transform(navigatablexml, null, tmpwrt);
+                transform.Transform(navigatablexml, null, writer);
                 stringData = xml.ToString();
                 PWDebug.ShowData(clsFdtBase.enumInterpretError.InterpretTrace, " Transformed Response <" + stringData + ">");
             }
@@ -209,9 +209,9 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
             if (modMessage.ShowMessage(m_MainLanguage, m_PWPO, enumMessage.NoConnection, PACTwareEnumMessageTypes.Information | PACTwareEnumMessageTypes.YesNo, m_Source.Caption) == PACTwareEnumMessageReturn.Yes)
             {
                 {
-                    IAsyncResult FDT212Ret = m_PWPO.PACTwareKernel.Project.BeginConnectNode(clsGuid.GetGuid(false), m_Source.Id, false, true, null, null);
-                    if (FDT212Ret != null)
-                        m_PWPO.PACTwareKernel.Project.EndConnectNode(FDT212Ret);
+                    IAsyncResult connectResult = m_PWPO.PACTwareKernel.Project.BeginConnectNode(clsGuid.GetGuid(false), m_Source.Id, false, true, null, null);
+                    if (connectResult != null)
+                        m_PWPO.PACTwareKernel.Project.EndConnectNode(connectResult);
                 }
             }
         }
@@ -219,7 +219,7 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
         if (m_Source.OnlineState == PACTwareEnumNodeOnlineState.Online || m_Source.OnlineState == PACTwareEnumNodeOnlineState.OnlineProtected)
         {
             bool bRet = false;
-            object objTmp = null;
+            object dtmObject = null;
             picHelp.Visible = true;
             lblHelp.Visible = false;
             btCancel.Visible = true;
@@ -231,23 +231,22 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
             treeScan.Nodes.Clear();
             // The object pointer must be released again, whatever the scan outcome, which happens
             // in the block below.
-            var FDT212Ret = m_Source.BeginGetObjectPointer(clsGuid.GetGuid(false), null, null);
-            if (FDT212Ret != null)
-                objTmp = m_Source.EndGetObjectPointer(FDT212Ret);
+            var pointerResult = m_Source.BeginGetObjectPointer(clsGuid.GetGuid(false), null, null);
+            if (pointerResult != null)
+                dtmObject = m_Source.EndGetObjectPointer(pointerResult);
 
-            if (objTmp != null)
+            if (dtmObject != null)
             {
                 // DTM oder DTM 2
-                if ((objTmp as Jigfdt.Fdt100.IDtm != null) || (objTmp as Jigfdt.Fdt100.IDtm2 != null))
-                    bRet = StartFDT12Scan(objTmp);
-                else if (objTmp as Fdt.Dtm.IDtm != null)
-                    bRet = StartFDT2Scan(objTmp);
+                if ((dtmObject as Jigfdt.Fdt100.IDtm != null) || (dtmObject as Jigfdt.Fdt100.IDtm2 != null))
+                    bRet = StartFDT12Scan(dtmObject);
+                else if (dtmObject as Fdt.Dtm.IDtm != null)
+                    bRet = StartFDT2Scan(dtmObject);
 
                 {
-                    var withBlock = m_Source;
-                    IAsyncResult FDT212NodeRet = m_Source.BeginReleaseObjectPointer(clsGuid.GetGuid(false), null, null);
-                    if (FDT212NodeRet != null)
-                        withBlock.EndReleaseObjectPointer(FDT212NodeRet);
+                    IAsyncResult releaseResult = m_Source.BeginReleaseObjectPointer(clsGuid.GetGuid(false), null, null);
+                    if (releaseResult != null)
+                        m_Source.EndReleaseObjectPointer(releaseResult);
                 }
             }
             // This covers both a rejected request and the case where the object pointer could not
@@ -270,19 +269,19 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
     {
         bool bRet = false;
 
-        IDtmChannel dc2 = null;
+        IDtmChannel dtmChannel = null;
         if (obj as IDtmChannel != null)
         {
             // The control must be registered as a callback observer before the request is sent, or
             // the scan response events would not reach it. Every failure path below removes the
             // observer again.
-            var FDT121Ret = m_Source.BeginAddObjectCallbackObserver(clsGuid.GetGuid(false), this, null, null);
-            if (FDT121Ret != null)
+            var observerResult = m_Source.BeginAddObjectCallbackObserver(clsGuid.GetGuid(false), this, null, null);
+            if (observerResult != null)
             {
-                if (m_Source.EndAddObjectCallbackObserver(FDT121Ret) == true)
+                if (m_Source.EndAddObjectCallbackObserver(observerResult) == true)
                 {
-                    dc2 = obj as IDtmChannel;
-                    IFdtChannelCollection channels = PWDO_FDT.Classes.modFdtCall.GetChannels(m_Source, dc2);
+                    dtmChannel = obj as IDtmChannel;
+                    IFdtChannelCollection channels = PWDO_FDT.Classes.modFdtCall.GetChannels(m_Source, dtmChannel);
                     if (channels != null)
                     {
                         // The combo item data is an index into m_Source.Children. The matching FDT
@@ -349,9 +348,9 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
 
                     if (bRet == false)
                     {
-                        FDT121Ret = m_Source.BeginRemoveObjectCallbackObserver(clsGuid.GetGuid(false), this, null, null);
-                        if (FDT121Ret != null)
-                            m_Source.EndRemoveObjectCallbackObserver(FDT121Ret);
+                        observerResult = m_Source.BeginRemoveObjectCallbackObserver(clsGuid.GetGuid(false), this, null, null);
+                        if (observerResult != null)
+                            m_Source.EndRemoveObjectCallbackObserver(observerResult);
                     }
                 }
             }
@@ -370,8 +369,8 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
     {
         bool bRet = false;
         // The caller has already checked that obj implements this interface.
-        Fdt.Dtm.IDtm IDtm = obj as Fdt.Dtm.IDtm;
-        if (IDtm.Channels != null)
+        Fdt.Dtm.IDtm dtm = obj as Fdt.Dtm.IDtm;
+        if (dtm.Channels != null)
         {
             int channelIdx = clsComboBox.GetComboItemData(cmbChannel);
             ICommunicationChannel selectedChannel = null;
@@ -380,7 +379,7 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
                 string selectedStr = m_Source.Children[channelIdx].Caption;
                 // A channel is matched by comparing its dictionary key with the caption of the
                 // selected child node.
-                foreach (var item in IDtm.Channels.CommunicationChannels)
+                foreach (var item in dtm.Channels.CommunicationChannels)
                 {
                     if (selectedStr == item.Key)
                     {
@@ -444,9 +443,9 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
             c_FDT2Channel.Scanning.CancelScanRequest(c_FDT2Result);
         m_InvokeId = "";
 
-        var FDT121Ret = m_Source.BeginRemoveObjectCallbackObserver(clsGuid.GetGuid(false), this, null, null);
-        if (FDT121Ret != null)
-            m_Source.EndRemoveObjectCallbackObserver(FDT121Ret);
+        var observerResult = m_Source.BeginRemoveObjectCallbackObserver(clsGuid.GetGuid(false), this, null, null);
+        if (observerResult != null)
+            m_Source.EndRemoveObjectCallbackObserver(observerResult);
 
         picHelp.Visible = false;
         btRefresh.Enabled = true;
@@ -497,8 +496,7 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
                 name = element.LocalName;
         if (element.HasAttribute("ident:value"))
         {
-            string sTmp = element.Attributes["ident:value"].Value;
-            slist.Add(name + "#FS#" + sTmp);
+            slist.Add(name + "#FS#" + element.Attributes["ident:value"].Value);
         }
     }
 
@@ -537,10 +535,10 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
                         protocolnode = treeScan.Nodes.Add(name);
                     }
                     int iScanCount = 1;
-                    clsXml xmlTmp = new clsXml("x", "x-schema:DTMScanIdentSchema.xml");
+                    clsXml scanXml = new clsXml("x", "x-schema:DTMScanIdentSchema.xml");
                     XmlElement element = null;
-                    xmlTmp.XmlStream = itm.Value;
-                    element = xmlTmp.GetFirstElement("x:FDT/x:ScanIdentifications");
+                    scanXml.XmlStream = itm.Value;
+                    element = scanXml.GetFirstElement("x:FDT/x:ScanIdentifications");
                     if (element != null)
                     {
                         e = null;
@@ -564,35 +562,35 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
 
                                     if (bUse == true)
                                     {
-                                        TreeNode nodeTmp = null;
+                                        TreeNode scanInfoNode = null;
                                         List<string> sl = new List<string>();
                                         if (protocolnode == null)
-                                            nodeTmp = treeScan.Nodes.Add("ScanInfo " + (iScanCount++).ToString());
+                                            scanInfoNode = treeScan.Nodes.Add("ScanInfo " + (iScanCount++).ToString());
                                         else
-                                            nodeTmp = protocolnode.Nodes.Add("ScanInfo " + (iScanCount++).ToString());
+                                            scanInfoNode = protocolnode.Nodes.Add("ScanInfo " + (iScanCount++).ToString());
 
                                         // The bus protocol element is left out, and each IdValue
                                         // inside IdValues becomes its own entry.
-                                        foreach (var e2 in e.ChildNodes)
+                                        foreach (var childNode in e.ChildNodes)
                                         {
-                                            var ea = e2 as XmlElement;
-                                            if (ea != null)
+                                            var child = childNode as XmlElement;
+                                            if (child != null)
                                             {
-                                                if (ea.LocalName == "IdValues")
+                                                if (child.LocalName == "IdValues")
                                                 {
-                                                    XmlElement e3 = null;
-                                                    foreach (var e4 in ea.ChildNodes)
+                                                    XmlElement idValue = null;
+                                                    foreach (var idNode in child.ChildNodes)
                                                     {
-                                                        e3 = e4 as XmlElement;
-                                                        if (e3 != null && e3.LocalName == "IdValue")
-                                                            SetData(sl, e3, true);
+                                                        idValue = idNode as XmlElement;
+                                                        if (idValue != null && idValue.LocalName == "IdValue")
+                                                            SetData(sl, idValue, true);
                                                     }
                                                 }
-                                                else if (ea.LocalName != "IdBusProtocol")
-                                                    SetData(sl, ea, false);
+                                                else if (child.LocalName != "IdBusProtocol")
+                                                    SetData(sl, child, false);
                                             }
                                         }
-                                        nodeTmp.Tag = sl;
+                                        scanInfoNode.Tag = sl;
                                     }
                                 }
                             }
@@ -602,11 +600,11 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
                     // under the first root node.
                     if (treeScan.Nodes.Count > 0)
                     {
-                        TreeNode n2 = treeScan.Nodes[0];
-                        if (n2.FirstNode != null)
-                            n2 = n2.FirstNode;
+                        TreeNode nodeToSelect = treeScan.Nodes[0];
+                        if (nodeToSelect.FirstNode != null)
+                            nodeToSelect = nodeToSelect.FirstNode;
                         treeScan.ExpandAll();
-                        treeScan.SelectedNode = n2;
+                        treeScan.SelectedNode = nodeToSelect;
                     }
                 }
             }
@@ -652,12 +650,12 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
 
                     foreach (DeviceScanInfo scanDevices in itm.Value.Item2)
                     {
-                        TreeNode nodeTmp = null;
+                        TreeNode scanInfoNode = null;
                         List<string> sl = new List<string>();
                         if (protocolnode == null)
-                            nodeTmp = treeScan.Nodes.Add("ScanInfo " + (iScanCount++).ToString());
+                            scanInfoNode = treeScan.Nodes.Add("ScanInfo " + (iScanCount++).ToString());
                         else
-                            nodeTmp = protocolnode.Nodes.Add("ScanInfo " + (iScanCount++).ToString());
+                            scanInfoNode = protocolnode.Nodes.Add("ScanInfo " + (iScanCount++).ToString());
 
                         if (scanDevices.Address != null)
                             sl.Add("Address#FS#" + scanDevices.Address.Address);
@@ -685,16 +683,16 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
                                 sl.Add(dspv.ProtocolSpecificName + "#FS#" + dspv.Value);
                             }
                         }
-                        nodeTmp.Tag = sl;
+                        scanInfoNode.Tag = sl;
                     }
 
                     if (treeScan.Nodes.Count > 0)
                     {
-                        TreeNode n2 = treeScan.Nodes[0];
-                        if (n2.FirstNode != null)
-                            n2 = n2.FirstNode;
+                        TreeNode nodeToSelect = treeScan.Nodes[0];
+                        if (nodeToSelect.FirstNode != null)
+                            nodeToSelect = nodeToSelect.FirstNode;
                         treeScan.ExpandAll();
-                        treeScan.SelectedNode = n2;
+                        treeScan.SelectedNode = nodeToSelect;
                     }
                 }
             }
@@ -715,8 +713,8 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
         {
             if (e.LocalName != "Schema")
             {
-                TreeNode tmp = DisplayElement(rnode, e);
-                ShowElement(tmp, e);
+                TreeNode node = DisplayElement(rnode, e);
+                ShowElement(node, e);
             }
 
             e = m_Xml.GetNextElement(e);
@@ -735,15 +733,15 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
         List<string> sl = new List<string>();
         // The namespace prefix is stripped from the name. Example: "fdt:Address" becomes
         // "ADDRESS". A name without a colon stays as it is.
-        string museinser = relement.Name.ToUpper();
-        string strentf = clsStringUtil.NextString(ref museinser, ":");
-        if (museinser == "")
-            museinser = strentf;
+        string name = relement.Name.ToUpper();
+        string prefix = clsStringUtil.NextString(ref name, ":");
+        if (name == "")
+            name = prefix;
 
         if (rnode == null)
-            node = treeScan.Nodes.Add(museinser);
+            node = treeScan.Nodes.Add(name);
         else
-            node = rnode.Nodes.Add(museinser);
+            node = rnode.Nodes.Add(name);
 
         for (int i = 0; i <= relement.Attributes.Count - 1; i++)
         {
@@ -752,12 +750,11 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
             // xmlns declaration does not appear as a property.
             if (attribute.Value != relement.NamespaceURI)
             {
-                museinser = attribute.Name.ToUpper();
-                strentf = clsStringUtil.NextString(ref museinser, ":");
-                if (museinser == "")
-                    museinser = strentf;
-                string sTmp = attribute.Value;
-                sl.Add(museinser + "#FS#" + sTmp);
+                name = attribute.Name.ToUpper();
+                prefix = clsStringUtil.NextString(ref name, ":");
+                if (name == "")
+                    name = prefix;
+                sl.Add(name + "#FS#" + attribute.Value);
             }
         }
         node.Tag = sl;
@@ -925,9 +922,9 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
             // request are ignored.
             if (m_InvokeId == invokeId)
             {
-                var FDT121Ret = m_Source.BeginRemoveObjectCallbackObserver(clsGuid.GetGuid(false), this, null, null);
-                if (FDT121Ret != null)
-                    m_Source.EndRemoveObjectCallbackObserver(FDT121Ret);
+                var observerResult = m_Source.BeginRemoveObjectCallbackObserver(clsGuid.GetGuid(false), this, null, null);
+                if (observerResult != null)
+                    m_Source.EndRemoveObjectCallbackObserver(observerResult);
 
                 if (this.InvokeRequired)
                     this.BeginInvoke(new Action<string>(this.InterpretFdt12ScanResponse), response);
@@ -1116,9 +1113,9 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
         // holds it.
         if(c_Fdt121ScanList != null)
         {
-            var FDT121Ret = m_Source.BeginRemoveObjectCallbackObserver(clsGuid.GetGuid(false), this, null, null);
-            if (FDT121Ret != null)
-                m_Source.EndRemoveObjectCallbackObserver(FDT121Ret);
+            var observerResult = m_Source.BeginRemoveObjectCallbackObserver(clsGuid.GetGuid(false), this, null, null);
+            if (observerResult != null)
+                m_Source.EndRemoveObjectCallbackObserver(observerResult);
 
             if (this.InvokeRequired)
                 this.BeginInvoke(new Action<Dictionary<PACTwareProtocol, string>>(this.InterpretFdt121ScanResponse), c_Fdt121ScanList);
@@ -1238,17 +1235,17 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
             lsvScan.Items.Clear();
             if (treeScan.SelectedNode != null)
             {
-                List<String> l = treeScan.SelectedNode.Tag as List<String>;
-                if (l != null)
+                List<String> properties = treeScan.SelectedNode.Tag as List<String>;
+                if (properties != null)
                 {
-                    for (int i = 0; i < l.Count; i++)
+                    for (int i = 0; i < properties.Count; i++)
                     {
-                        string s_tmp = l[i];
+                        string value = properties[i];
                         // Each tag entry is split at the first "#FS#" into the property name and
                         // the value column.
-                        string s_Property = clsStringUtil.NextString(ref s_tmp, "#FS#");
+                        string s_Property = clsStringUtil.NextString(ref value, "#FS#");
                         var lvi = lsvScan.Items.Add(s_Property);
-                        lvi.SubItems.Add(s_tmp);
+                        lvi.SubItems.Add(value);
                     }
                 }
             }
@@ -1287,7 +1284,7 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
     private void InitializeComponent()
     {
         this.components = new System.ComponentModel.Container();
-        this.ToolTip1 = new System.Windows.Forms.ToolTip(this.components);
+        this.ToolTip = new System.Windows.Forms.ToolTip(this.components);
         this.picHelp = new System.Windows.Forms.Panel();
         this.btCancel = new System.Windows.Forms.Button();
         this.lblScan = new System.Windows.Forms.Label();
@@ -1297,16 +1294,16 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
         this.tabDataPage1 = new System.Windows.Forms.TabPage();
         this.pnlRight = new System.Windows.Forms.Panel();
         this.lsvScan = new PWUtil5.ctrlListView();
-        this.ColumnHeader1 = new System.Windows.Forms.ColumnHeader();
-        this.ColumnHeader2 = new System.Windows.Forms.ColumnHeader();
-        this.Splitter1 = new System.Windows.Forms.Splitter();
+        this.colDescription = new System.Windows.Forms.ColumnHeader();
+        this.colValue = new System.Windows.Forms.ColumnHeader();
+        this.splitter = new System.Windows.Forms.Splitter();
         this.panelLeft = new System.Windows.Forms.Panel();
         this.treeScan = new System.Windows.Forms.TreeView();
         this.tabDataPage2 = new System.Windows.Forms.TabPage();
         this.Label1 = new System.Windows.Forms.Label();
         this.panelBottom = new System.Windows.Forms.Panel();
         this.btRefresh = new System.Windows.Forms.Button();
-        this.panel1 = new System.Windows.Forms.Panel();
+        this.panelChannel = new System.Windows.Forms.Panel();
         this.cmbChannel = new System.Windows.Forms.ComboBox();
         this.lblChannel = new System.Windows.Forms.Label();
         this.picHelp.SuspendLayout();
@@ -1316,7 +1313,7 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
         this.pnlRight.SuspendLayout();
         this.panelLeft.SuspendLayout();
         this.panelBottom.SuspendLayout();
-        this.panel1.SuspendLayout();
+        this.panelChannel.SuspendLayout();
         this.SuspendLayout();
         // 
         // picHelp
@@ -1403,7 +1400,7 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
         // tabDataPage1
         // 
         this.tabDataPage1.Controls.Add(this.pnlRight);
-        this.tabDataPage1.Controls.Add(this.Splitter1);
+        this.tabDataPage1.Controls.Add(this.splitter);
         this.tabDataPage1.Controls.Add(this.panelLeft);
         this.tabDataPage1.Location = new System.Drawing.Point(4, 22);
         this.tabDataPage1.Name = "tabDataPage1";
@@ -1424,8 +1421,8 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
         // 
         this.lsvScan.BackColor = System.Drawing.SystemColors.Control;
         this.lsvScan.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
-            this.ColumnHeader1,
-            this.ColumnHeader2});
+            this.colDescription,
+            this.colValue});
         this.lsvScan.Dock = System.Windows.Forms.DockStyle.Fill;
         this.lsvScan.Location = new System.Drawing.Point(0, 0);
         this.lsvScan.Name = "lsvScan";
@@ -1434,23 +1431,23 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
         this.lsvScan.UseCompatibleStateImageBehavior = false;
         this.lsvScan.View = System.Windows.Forms.View.Details;
         // 
-        // ColumnHeader1
+        // colDescription
         // 
-        this.ColumnHeader1.Text = "Beschreibung";
-        this.ColumnHeader1.Width = 171;
+        this.colDescription.Text = "Beschreibung";
+        this.colDescription.Width = 171;
         // 
-        // ColumnHeader2
+        // colValue
         // 
-        this.ColumnHeader2.Text = "Wert";
-        this.ColumnHeader2.Width = 284;
+        this.colValue.Text = "Wert";
+        this.colValue.Width = 284;
         // 
-        // Splitter1
+        // splitter
         // 
-        this.Splitter1.Location = new System.Drawing.Point(148, 0);
-        this.Splitter1.Name = "Splitter1";
-        this.Splitter1.Size = new System.Drawing.Size(4, 329);
-        this.Splitter1.TabIndex = 12;
-        this.Splitter1.TabStop = false;
+        this.splitter.Location = new System.Drawing.Point(148, 0);
+        this.splitter.Name = "splitter";
+        this.splitter.Size = new System.Drawing.Size(4, 329);
+        this.splitter.TabIndex = 12;
+        this.splitter.TabStop = false;
         // 
         // panelLeft
         // 
@@ -1516,15 +1513,15 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
         this.btRefresh.Text = "&Aktualisieren";
         this.btRefresh.UseVisualStyleBackColor = false;
         // 
-        // panel1
+        // panelChannel
         // 
-        this.panel1.Controls.Add(this.cmbChannel);
-        this.panel1.Controls.Add(this.lblChannel);
-        this.panel1.Dock = System.Windows.Forms.DockStyle.Top;
-        this.panel1.Location = new System.Drawing.Point(0, 0);
-        this.panel1.Name = "panel1";
-        this.panel1.Size = new System.Drawing.Size(619, 32);
-        this.panel1.TabIndex = 15;
+        this.panelChannel.Controls.Add(this.cmbChannel);
+        this.panelChannel.Controls.Add(this.lblChannel);
+        this.panelChannel.Dock = System.Windows.Forms.DockStyle.Top;
+        this.panelChannel.Location = new System.Drawing.Point(0, 0);
+        this.panelChannel.Name = "panelChannel";
+        this.panelChannel.Size = new System.Drawing.Size(619, 32);
+        this.panelChannel.TabIndex = 15;
         // 
         // cmbChannel
         // 
@@ -1559,7 +1556,7 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
         this.BackColor = System.Drawing.SystemColors.Control;
         this.Controls.Add(this.picHelp);
         this.Controls.Add(this.tabData);
-        this.Controls.Add(this.panel1);
+        this.Controls.Add(this.panelChannel);
         this.Controls.Add(this.panelBottom);
         this.Cursor = System.Windows.Forms.Cursors.Default;
         this.Location = new System.Drawing.Point(0, 52);
@@ -1573,7 +1570,7 @@ public class ctrlScanList : PWUtil5.ctrlPWBase, IDtmEvents, IDtmScanEvents
         this.pnlRight.ResumeLayout(false);
         this.panelLeft.ResumeLayout(false);
         this.panelBottom.ResumeLayout(false);
-        this.panel1.ResumeLayout(false);
+        this.panelChannel.ResumeLayout(false);
         this.ResumeLayout(false);
 
     }

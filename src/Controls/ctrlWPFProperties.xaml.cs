@@ -9,14 +9,18 @@ using PWUtil.Language.Classes;
 namespace PWDO_FDT.Controls
 {
 	/// <summary>
-	/// Interaction logic for ctrlWpfAboutCatalogueNode.xaml
+	/// Interaction logic for ctrlWPFProperties.xaml
 	/// </summary>
-	public partial class ctrlWPFAboutCatalogueNode
+	public partial class ctrlWPFProperties
 	{
+		/// <summary>
+		/// Set during initialisation; OnLanguage and SetLanguage use it, so a language change
+		/// before successful initialisation would dereference null.
+		/// </summary>
 		Language m_MainLanguage;
 
 
-		public ctrlWPFAboutCatalogueNode()
+		public ctrlWPFProperties()
 		{
 			InitializeComponent();
 			this.AddTranslateControl(this.btOK);
@@ -29,26 +33,28 @@ namespace PWDO_FDT.Controls
 			try {
 				PWDebug.TraceIn();
 				if (base.OnControlInitialise()) {
-					// Source must be a catalogue node; any other type throws and is reported by
-					// the catch, returning false.
-					var j = (PWID.Interfaces.IPACTwareCatalogueNode)this.SourceObject;
+					// Source must be a project node; its catalogue entry supplies the device
+					// object and name, while the node itself makes the version info project
+					// specific.
+					var projectNode = (PWID.Interfaces.IPACTwareProjectNode)this.SourceObject;
+					var catalogueNode = projectNode.CatalogueObject;
 
-					var o = (Classes.clsPWDO)j.DeviceObject;
-					m_MainLanguage = o.PWLanguage;
 
+					var pwdo = (Classes.clsPWDO)catalogueNode.DeviceObject;
+					m_MainLanguage = pwdo.PWLanguage;
 
+					// The unload callback lets the view model close the window itself.
 					var vm = new clsVMAboutCatalogueNode(UnloadUi);
 
-					// InitialiseView with DTM Version Information for Catalogue (Catalogue provides default Ident Instance Info and Data)
-					this.ctrlWPFDTMVersionInfo.SetViewmodel(new clsVMDTMVersionInfo(j, null));
-				
+					// InitialiseView with DTM Version Information (In Project, this is a project specific DTM)
+					this.ctrlWPFDTMVersionInfo.SetViewmodel(new clsVMDTMVersionInfo(catalogueNode, projectNode));
+
 					this.DataContext = vm;
 
-					// The caption is built from the node name and is not translated.
-					this.Wnd.BeginSetCaption(clsGuid.GetGuid(), $"{j.Name} Info", null, null);
+					this.Wnd.BeginSetCaption(clsGuid.GetGuid(), $"{catalogueNode.Name} Info", null, null);
 
-					// Done after DataContext is set so the nested labels translate with the loaded
-					// data.
+					// Runs after the version view model is set so the nested control translates
+					// its labels too.
 					this.SetLanguage(m_MainLanguage);
 					result = true;
 				}
@@ -64,8 +70,6 @@ namespace PWDO_FDT.Controls
 			try {
 				PWDebug.TraceIn();
 				base.OnLanguage();
-				// Updates the shared language object to the control's current LCID before
-				// translating again.
 				m_MainLanguage.SetLanguageLCID(((PWID.Interfaces.IPACTwareControl)this).Language);
 				SetLanguage(m_MainLanguage);
 				PWDebug.TraceOut(null);
@@ -77,6 +81,7 @@ namespace PWDO_FDT.Controls
 		public override void SetLanguage(Language language)
 		{
 			base.SetLanguage(language);
+			// Always passes the stored language, not the argument, to the nested control.
 			this.ctrlWPFDTMVersionInfo.SetLanguage(m_MainLanguage);
 		}
 

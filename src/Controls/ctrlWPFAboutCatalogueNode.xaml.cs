@@ -9,18 +9,14 @@ using PWUtil.Language.Classes;
 namespace PWDO_FDT.Controls
 {
 	/// <summary>
-	/// Interaction logic for ctrlWpfProperties.xaml
+	/// Interaction logic for ctrlWPFAboutCatalogueNode.xaml
 	/// </summary>
-	public partial class ctrlWPFProperties
+	public partial class ctrlWPFAboutCatalogueNode
 	{
-		/// <summary>
-		/// Set during initialisation; OnLanguage and SetLanguage use it, so a language change
-		/// before successful initialisation would dereference null.
-		/// </summary>
 		Language m_MainLanguage;
 
 
-		public ctrlWPFProperties()
+		public ctrlWPFAboutCatalogueNode()
 		{
 			InitializeComponent();
 			this.AddTranslateControl(this.btOK);
@@ -33,28 +29,26 @@ namespace PWDO_FDT.Controls
 			try {
 				PWDebug.TraceIn();
 				if (base.OnControlInitialise()) {
-					// Source must be a project node; its catalogue entry supplies the device
-					// object and name, while the node itself makes the version info project
-					// specific.
-					var j = (PWID.Interfaces.IPACTwareProjectNode)this.SourceObject;
-					var baseStation = j.CatalogueObject;
+					// Source must be a catalogue node; any other type throws and is reported by
+					// the catch, returning false.
+					var catalogueNode = (PWID.Interfaces.IPACTwareCatalogueNode)this.SourceObject;
+
+					var pwdo = (Classes.clsPWDO)catalogueNode.DeviceObject;
+					m_MainLanguage = pwdo.PWLanguage;
 
 
-					var o = (Classes.clsPWDO)baseStation.DeviceObject;
-					m_MainLanguage = o.PWLanguage;
-
-					// The unload callback lets the view model close the window itself.
 					var vm = new clsVMAboutCatalogueNode(UnloadUi);
 
-					// InitialiseView with DTM Version Information (In Project, this is a project specific DTM)
-					this.ctrlWPFDTMVersionInfo.SetViewmodel(new clsVMDTMVersionInfo(baseStation, j));
-
+					// InitialiseView with DTM Version Information for Catalogue (Catalogue provides default Ident Instance Info and Data)
+					this.ctrlWPFDTMVersionInfo.SetViewmodel(new clsVMDTMVersionInfo(catalogueNode, null));
+				
 					this.DataContext = vm;
 
-					this.Wnd.BeginSetCaption(clsGuid.GetGuid(), $"{baseStation.Name} Info", null, null);
+					// The caption is built from the node name and is not translated.
+					this.Wnd.BeginSetCaption(clsGuid.GetGuid(), $"{catalogueNode.Name} Info", null, null);
 
-					// Runs after the version view model is set so the nested control translates
-					// its labels too.
+					// Done after DataContext is set so the nested labels translate with the loaded
+					// data.
 					this.SetLanguage(m_MainLanguage);
 					result = true;
 				}
@@ -70,6 +64,8 @@ namespace PWDO_FDT.Controls
 			try {
 				PWDebug.TraceIn();
 				base.OnLanguage();
+				// Updates the shared language object to the control's current LCID before
+				// translating again.
 				m_MainLanguage.SetLanguageLCID(((PWID.Interfaces.IPACTwareControl)this).Language);
 				SetLanguage(m_MainLanguage);
 				PWDebug.TraceOut(null);
@@ -81,7 +77,6 @@ namespace PWDO_FDT.Controls
 		public override void SetLanguage(Language language)
 		{
 			base.SetLanguage(language);
-			// Always passes the stored language, not the argument, to the nested control.
 			this.ctrlWPFDTMVersionInfo.SetLanguage(m_MainLanguage);
 		}
 
