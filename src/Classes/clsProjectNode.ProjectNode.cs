@@ -107,9 +107,9 @@ namespace PWDO_FDT.Classes
 						}
 					}
 				}
-				catch (Exception ex1)
+				catch (Exception e)
 				{
-					ex = ex1;
+					ex = e;
 				}
 
 				// The handler is copied into a local so that a concurrent unsubscribe cannot null
@@ -134,9 +134,9 @@ namespace PWDO_FDT.Classes
 
 				PWDebug.TraceOut();
 			}
-			catch (Exception ex2)
+			catch (Exception e)
 			{
-				PWDebug.ShowException(ex2);
+				PWDebug.ShowException(e);
 			}
 		}
 
@@ -417,9 +417,9 @@ namespace PWDO_FDT.Classes
 				
 				PWDebug.TraceOut();
 			}
-			catch (Exception ex2)
+			catch (Exception e)
 			{
-				PWDebug.ShowException(ex2);
+				PWDebug.ShowException(e);
 			}
 		}
 
@@ -510,9 +510,9 @@ namespace PWDO_FDT.Classes
 				
 				PWDebug.TraceOut();
 			}
-			catch (Exception ex2)
+			catch (Exception e)
 			{
-				PWDebug.ShowException(ex2);
+				PWDebug.ShowException(e);
 			}
 		}
 
@@ -607,9 +607,9 @@ namespace PWDO_FDT.Classes
 				
 				PWDebug.TraceOut();
 			}
-			catch (Exception ex2)
+			catch (Exception e)
 			{
-				PWDebug.ShowException(ex2);
+				PWDebug.ShowException(e);
 			}
 		}
 
@@ -707,9 +707,9 @@ namespace PWDO_FDT.Classes
 				
 				PWDebug.TraceOut();
 			}
-			catch (Exception ex2)
+			catch (Exception e)
 			{
-				PWDebug.ShowException(ex2);
+				PWDebug.ShowException(e);
 			}
 		}
 
@@ -761,9 +761,9 @@ namespace PWDO_FDT.Classes
 
 				PWDebug.TraceOut();
 			}
-			catch (Exception ex2)
+			catch (Exception e)
 			{
-				PWDebug.ShowException(ex2);
+				PWDebug.ShowException(e);
 			}
 		}
 
@@ -846,9 +846,9 @@ namespace PWDO_FDT.Classes
 
 				PWDebug.TraceOut();
 			}
-			catch (Exception ex2)
+			catch (Exception e)
 			{
-				PWDebug.ShowException(ex2);
+				PWDebug.ShowException(e);
 			}
 		}
 
@@ -922,9 +922,9 @@ namespace PWDO_FDT.Classes
 
 				PWDebug.TraceOut();
 			}
-			catch (Exception ex2)
+			catch (Exception e)
 			{
-				PWDebug.ShowException(ex2);
+				PWDebug.ShowException(e);
 			}
 		}
 
@@ -1096,9 +1096,9 @@ namespace PWDO_FDT.Classes
 				}
 				PWDebug.TraceOut();
 			}
-			catch (Exception ex2)
+			catch (Exception e)
 			{
-				PWDebug.ShowException(ex2);
+				PWDebug.ShowException(e);
 			}
 		}
 
